@@ -1,0 +1,22 @@
+using Application;
+using Application.Contracts.Dtos;
+using ObdaNo.Application.Contracts;
+using ObdaNo.Domain.IRepository;
+using ObdaNo.Domain.Model.Entities;
+
+namespace ObdaNo.Application;
+
+public class SysFunctionsGroupServices : BaseServices<SysFunctionsGroup>, ISysFunctionsGroupServices
+{
+    public SysFunctionsGroupServices(ISysFunctionsGroupRepository sysFunctionsGroupRepository)
+            : base(sysFunctionsGroupRepository)
+    {
+    }
+
+    public async Task<ResultDto<global::Domain.Model.PageModel<SysFunctionsGroup>>> SyncData(int pageIndex, int pageSize = 500)
+    {
+        var model = await QueryPage(null, pageIndex, pageSize, "Id");
+
+        return Success(model);
+    }
+}

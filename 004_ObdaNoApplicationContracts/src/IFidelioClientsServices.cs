@@ -1,0 +1,29 @@
+namespace ObdaNo.Application.Contracts
+{
+    using System.Threading.Tasks;
+    using global::Application.Contracts;
+    using global::Application.Contracts.Dtos;
+    using global::Domain.Model;
+    using ObdaNo.Domain.Model.Dtos;
+    using ObdaNo.Domain.Model.Entities;
+    using Furion.DependencyInjection;
+    using Furion.DynamicApiController;
+
+    /// <summary>
+    /// 费迪欧客户表服务
+    /// </summary>
+    public interface IFidelioClientsServices : IBaseServices<FidelioClients>, ITransient, IPrivateDependency, 
+        IDynamicApiController
+    {
+        /// <summary>
+        /// 同步数据的url
+        /// </summary>
+        public const string SyncDataUrl = "/Api/FidelioClients/SyncData";
+
+        /// <summary>
+        ///     同步状态表
+        /// </summary>
+        /// <returns></returns>
+       Task<ResultDto<PageModel<FidelioClients>>> SyncData(int pageIndex, int pageSize);
+    }
+}

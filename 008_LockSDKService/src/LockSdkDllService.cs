@@ -1,0 +1,9 @@
+namespace LockSDK.Service
+{
+    /// <inheritdoc/>
+    public partial class LockSdkDllService : PubFunsDllService
+    {
+
+    }
+
+}

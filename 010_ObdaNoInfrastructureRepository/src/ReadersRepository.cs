@@ -1,0 +1,20 @@
+using Domain.IRepository.UnitOfWorks;
+using ObdaNo.Domain.IRepository;
+using ObdaNo.Domain.Model;
+using ObdaNo.Domain.Model.Entities;
+using Furion.DependencyInjection;
+using Infrastructure.Repository;
+
+namespace ObdaNo.Infrastructure.Repository
+{
+    /// <summary>
+    /// Basic storage for reader records; adds nothing beyond the base repository.
+    /// </summary>
+    public class ReadersRepository : BaseRepository<Readers>,
+        IReadersRepository
+    {
+        public ReadersRepository(IUnitOfWorkManage unitOfWorkManage) : base(unitOfWorkManage)
+        {
+        }
+    }
+}

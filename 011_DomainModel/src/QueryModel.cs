@@ -1,0 +1,22 @@
+namespace Domain.Model;
+
+public class QueryModel
+{
+    public QueryType QueryType { get; set; }
+}
+
+/// <summary>
+/// Reload is 0, so an unset QueryType means reload from the start.
+/// </summary>
+public enum QueryType
+{
+    /// <summary>
+    /// 重头再加载
+    /// </summary>
+    Reload = 0,
+
+    /// <summary>
+    /// 加载下一页
+    /// </summary>
+    Next = 1,
+}

@@ -1,0 +1,69 @@
+using Application.Contracts;
+using Application.Contracts.Dtos;
+using CommunityToolkit.Mvvm.Collections;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Domain.Shared;
+using ObdaNo.Application.Contracts.IServices;
+using ObdaNo.Domain.Model.Dtos.BillInfos;
+using ObdaNo.Domain.Model.Dtos.RoomInfo;
+using ObdaNo.Domain.Model.Dtos.RoomStatusData;
+using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Models;
+using ObdaNo.Shared.ViewModels.Base;
+using ObdaNo.Shared.Views.Mains.RoomStatus.ContextMenus;
+using Furion;
+using Furion.DataEncryption;
+using Furion.Localization;
+using Furion.UnifyResult;
+using System.CodeDom.Compiler;
+using System.Collections.ObjectModel;
+using System.Diagnostics.CodeAnalysis;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using Timer = System.Timers.Timer;
+using WinWpf.Base.Shared.Models.settings;
+
+namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus;
+
+public partial class RoomStatusViewModel
+{
+    //房间信息提示
+    [ObservableProperty]
+    private Visibility _RoomInfoHintVisibility;
+
+    /// <summary>
+    /// The hint text and its visibility are separate properties and must be set together for the
+    /// hint to show.
+    /// </summary>
+    [ObservableProperty]
+    private string _RoomInfoHint;
+
+    //计价方式
+    [ObservableProperty]
+    private ObservableCollection<SysType> _calcPriceTypes;
+
+    //账单状态
+    [ObservableProperty]
+    private ObservableCollection<SysType> _billStatus;
+
+    /// <summary>
+    /// Starts collapsed, so the bill rooms panel stays hidden until it is made visible.
+    /// </summary>
+    [ObservableProperty]
+    private Visibility _billRoomsVisibility = Visibility.Collapsed;
+
+    //结算房间
+    [ObservableProperty]
+    private ObservableCollection<BillRoomDto> _billRooms;
+
+    /// <summary>
+    /// The other menu items also have an IsEnabled property; this one has only a visibility.
+    /// </summary>
+    [ObservableProperty]
+    private Visibility _MenuChangeToVacantDirtyVisibility;
+
+}

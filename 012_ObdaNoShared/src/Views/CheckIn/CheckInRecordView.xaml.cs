@@ -1,0 +1,18 @@
+using ObdaNo.Shared.Views.Base;
+using System.Windows.Controls;
+
+namespace ObdaNo.Shared.Views.CheckIn;
+
+/// <summary>
+/// CheckInRecordView.xaml 的交互逻辑
+/// </summary>
+public partial class CheckInRecordView : ViewBase
+{
+    /// <summary>
+    /// Deriving from ViewBase gives this window the Shift+F12 and F2 hotkeys.
+    /// </summary>
+    public CheckInRecordView() : base()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,12 @@
+using ObdaNo.Shared.Views.Base;
+
+namespace ObdaNo.Shared.Views.Mains;
+
+public partial class MainV5View
+{
+    public MainV5View()
+    {
+        // Loads the XAML; named elements stay null until this call returns.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,20 @@
+using ObdaNo.Shared.Views.Base;
+using Serilog;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ObdaNo.Shared.Views.Sdks
+{
+    /// <summary>
+    /// DownloadSdkView.xaml 的交互逻辑
+    /// </summary>
+    public partial class DownloadSdkView : ViewBase
+    {
+        public DownloadSdkView()
+        {
+            // InitializeComponent loads the XAML markup and must run before named elements are
+            // used.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using ObdaNo.Shared.Views.Base;
+using System.Windows.Controls;
+
+namespace ObdaNo.Shared.Views.SysManagement;
+
+/// <summary>
+/// CustomerTypeView.xaml 的交互逻辑
+/// </summary>
+public partial class CustomerTypeView : UserControlViewBase
+{
+    public CustomerTypeView()
+    {
+        // Only loads the XAML; any behaviour lives in the bound view model or base class.
+        InitializeComponent();
+    }
+
+}

@@ -1,0 +1,17 @@
+// Stand-in for the AutoUpdater.NET package: the result of an app-cast check.
+namespace AutoUpdaterDotNET;
+
+public class UpdateInfoEventArgs : EventArgs
+{
+    public bool IsUpdateAvailable { get; set; }
+    public Exception? Error { get; set; }
+    public string? DownloadURL { get; set; }
+    public string? CurrentVersion { get; set; }
+    public Version? InstalledVersion { get; set; }
+
+    /// <summary>Name of the Windows service the installer restarts after the update.</summary>
+    public string? ServiceName { get; set; }
+
+    /// <summary>Whether the installer starts the service's UI after the update.</summary>
+    public bool IsStartServiceUI { get; set; }
+}

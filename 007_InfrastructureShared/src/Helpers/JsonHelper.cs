@@ -4,7 +4,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
 using System.Text.Unicode;
-using static Infrastructure.Shared.Helpers.JsonConvertHelper;
+using Infrastructure.Shared.Helpers.JsonConvertHelper;
 
 namespace Infrastructure.Shared.Helpers
 {

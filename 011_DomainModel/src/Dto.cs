@@ -2,6 +2,17 @@ namespace Domain.Model;
 
 public class QueryDto<T>
 {
+    public QueryDto()
+    {
+    }
+
+    [System.Text.Json.Serialization.JsonConstructor]
+    public QueryDto(T queryModel, PaginationModel paginationModel)
+    {
+        QueryModel = queryModel;
+        PaginationModel = paginationModel;
+    }
+
     #region  属性集
 
     public T QueryModel { get; set; }
@@ -40,6 +51,12 @@ public class PaginationModel
     /// Gets or sets the page number starting from 1.
     /// </summary>
     public int PageNumber { get; set; } = 1;
+
+    /// <summary>
+    /// The page number under the name the repositories read.
+    /// </summary>
+    [System.Text.Json.Serialization.JsonIgnore]
+    public int PageIndex { get => PageNumber; set => PageNumber = value; }
 
     /// <summary>
     /// Gets or sets the page size, default value is 20.

@@ -19,4 +19,11 @@ public enum QueryType
     /// 加载下一页
     /// </summary>
     Next = 1,
+
+    // Client names: a first/initial/new query reloads from page one, a scroll loads the next page.
+    Initialize = Reload,
+    First = Reload,
+    Query = Reload,
+    Page = Reload,
+    Scroll = Next,
 }

@@ -32,4 +32,10 @@ public enum WorkStationType
     Client = 1,
 
     Server = 2,
+
+    /// <summary>
+    /// 协议端(天车系统)添加的工作站: any station that is not a client (EmployeesServices.OfflineUser)
+    /// </summary>
+    WorkStation = 3,
+    天车系统 = WorkStation,
 }

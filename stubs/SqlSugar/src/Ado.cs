@@ -30,7 +30,9 @@ internal sealed class AdoProvider(SqlSugarScope scope) : IAdo
 {
     /// <summary>The transaction's connection, else an unopened one of the configured string (for its Database).</summary>
     public IDbConnection Connection =>
-        scope.Current?.OpenDbConnection() ?? (IDbConnection)new MySqlConnector.MySqlConnection(scope.CurrentConnectionConfig.ConnectionString);
+        scope.Current?.OpenDbConnection() ?? (scope.CurrentConnectionConfig.DbType == DbType.SqlServer
+            ? new Microsoft.Data.SqlClient.SqlConnection(scope.CurrentConnectionConfig.ConnectionString)
+            : new MySqlConnector.MySqlConnection(scope.CurrentConnectionConfig.ConnectionString));
 
     public void BeginTran() => scope.BeginTran();
     public void CommitTran() => scope.CommitTran();
@@ -168,12 +170,15 @@ public interface IDbMaintenance
 
 internal sealed class DbMaintenanceProvider(SqlSugarScope scope) : IDbMaintenance
 {
+    // SQL Server's INFORMATION_SCHEMA views cover the current database only; MySQL's cover every schema.
+    private string InDb => scope.CurrentConnectionConfig.DbType == DbType.SqlServer ? "1 = 1" : "TABLE_SCHEMA = DATABASE()";
+
     public bool IsAnyTable(string tableName, bool isCache = true) =>
-        scope.Ado.GetInt("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND LOWER(TABLE_NAME) = LOWER(@t)",
+        scope.Ado.GetInt($"SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE {InDb} AND LOWER(TABLE_NAME) = LOWER(@t)",
             new { t = tableName }) > 0;
 
     public bool IsAnyColumn(string tableName, string column, bool isCache = true) =>
-        scope.Ado.GetInt("SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND LOWER(TABLE_NAME) = LOWER(@t) AND LOWER(COLUMN_NAME) = LOWER(@c)",
+        scope.Ado.GetInt($"SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE {InDb} AND LOWER(TABLE_NAME) = LOWER(@t) AND LOWER(COLUMN_NAME) = LOWER(@c)",
             new { t = tableName, c = column }) > 0;
 
     /// <summary>Drops the index; a missing index or table throws.</summary>

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using LinqToDB;
 using LinqToDB.Data;
 using LinqToDB.DataProvider.MySql;
+using LinqToDB.DataProvider.SqlServer;
 
 namespace SqlSugar;
 
@@ -59,11 +60,19 @@ public class SqlSugarScope : ISqlSugarClient
                 .UseMappingSchema(Mapping)
                 .UseCompareNulls(CompareNulls.LikeSql);
         }
+        else if (c.DbType == DbType.SqlServer)
+        {
+            // The old system's database, read by the data migration.
+            _options = new DataOptions()
+                .UseSqlServer(c.ConnectionString, SqlServerVersion.AutoDetect, SqlServerProvider.MicrosoftDataSqlClient)
+                .UseMappingSchema(Mapping)
+                .UseCompareNulls(CompareNulls.LikeSql);
+        }
         else
         {
-            // The old-data sources (SQL Server, Access over Jet OLE DB) have no provider here: the client is made,
-            // and its first use throws, as a failed connection does.
-            _unavailable = $"SqlSugar stand-in: DbType.{c.DbType} is not available on this machine (only MySql/MariaDB).";
+            // Access (Jet OLE DB) and the rest have no provider here: the client is made, and its first use
+            // throws, as a failed connection does.
+            _unavailable = $"SqlSugar stand-in: DbType.{c.DbType} is not available on this machine (MySql/MariaDB and SqlServer only).";
         }
         Ado = new AdoProvider(this);
         DbMaintenance = new DbMaintenanceProvider(this);

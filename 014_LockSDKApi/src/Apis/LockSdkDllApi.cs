@@ -155,12 +155,12 @@ namespace LockSDK.Api.Apis
         //编码器解析请求码
         [DllImport(@"Dlls\LockSDK.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int LSN_EncoderAnalysisRequestCode(uint psw, int operateType,
-            ref Models.REQUEST_CODE_T encryptedRequestCode, out Models.REQUEST_CODE_T plainRequestCode);
+            ref Models.REQUEST_CODE_T encryptedRequestCode, ref Models.REQUEST_CODE_T plainRequestCode);
         //加密设置码－带上限码修改权限&&修改当前数量限制
         [DllImport(@"Dlls\LockSDK.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
         public static extern int LSN_EncoderGetAllowedCntSettingCode(uint psw, string operatorPsw,
             ref Models.ENCRYPT_CNT_SETTING_CODE plainSettingCode,
-            out Models.ENCRYPT_CNT_SETTING_CODE_T encryptCntSettingCodeT);
+            ref Models.ENCRYPT_CNT_SETTING_CODE_T encryptCntSettingCodeT);
         //读写器操作请求原始数据
         [DllImport(@"Dlls\LockSDK.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int LSN_GetRequestCode(uint psw, ref Models.GET_REQUEST reqInfo, byte[] requestCode);

@@ -65,7 +65,7 @@ namespace Furion
                 : [];
             var added = files
                 .Where(f => !SkippedSuffixes.Any(s => f.EndsWith(s, StringComparison.OrdinalIgnoreCase)))
-                .Where(f => !Path.GetFileName(f).StartsWith("appsettings", StringComparison.OrdinalIgnoreCase))
+                .Where(f => !Path.GetFileName(f).StartsWith("appsettings.", StringComparison.OrdinalIgnoreCase))
                 .OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
                 .Select(f => new JsonConfigurationSource { Path = Path.GetFileName(f), Optional = true, ReloadOnChange = false, FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(AppContext.BaseDirectory) })
                 .ToList();

@@ -5,6 +5,14 @@ namespace Infrastructure.Shared.Extensions
 {
     public static class ExtendEnum
     {
+        /// <summary>
+        /// 卡类型编码（与 CARD_INFO.CardType 相同）
+        /// </summary>
+        public enum CardTypeCode
+        {
+            AuthorCard = 0,
+        }
+
         public static int ToInt(this Enum e)
         {
             // Null gives -1.

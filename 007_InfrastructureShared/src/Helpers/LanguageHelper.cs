@@ -1,6 +1,7 @@
 using Infrastructure.Shared.Models;
 using System.Collections.Concurrent;
 using System.Globalization;
+using Z.ExtensionMethods.VB;
 
 namespace Infrastructure.Shared.Helpers
 {

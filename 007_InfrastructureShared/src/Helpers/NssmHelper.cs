@@ -81,7 +81,7 @@ namespace Infrastructure.Shared.Helpers
         /// <param name="param">参数：e.g client -b=127.0.0.1:60000 -s=127.0.0.1:22</param>
         /// <param name="nssmExeFile"></param>
         /// <returns></returns>
-        public static (bool, string) InstallService(string serviceName, string exeFile, string param = "", string? nssmExeFile = null)
+        public static (bool Succeed, string msg) InstallService(string serviceName, string exeFile, string param = "", string? nssmExeFile = null)
         {
             // Success depends only on whether anything reached standard output; the exit code is
             // not read. exeFile is quoted as given, but param is appended verbatim, so any part of
@@ -419,7 +419,7 @@ namespace Infrastructure.Shared.Helpers
         /// <param name="serviceName"></param>
         /// <param name="parmas">需要获取的参数 Application AppParameters</param>
         /// <returns></returns>
-        public static (bool, string?, string?) GetServiceParam(string serviceName, string parmas, string? nssmExeFile = null)
+        public static (bool, string?, string?) GetServiceParam(string serviceName, string parmas = "Application", string? nssmExeFile = null)
         {
             // Returns (found, value, error). Output is trimmed and its line breaks become spaces,
             // so a multi-line value comes back on one line.

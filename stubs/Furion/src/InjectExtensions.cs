@@ -2,6 +2,8 @@
 // Inject(): adds the top-level *.json files beside the program to configuration (after appsettings*.json, so
 // environment variables and the command line still win), keeps the container for App, runs the AppStartup classes,
 // registers the marker services (ITransient/IScoped/ISingleton) of the scanned assemblies and IHttpContextAccessor.
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Furion;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
@@ -13,8 +15,10 @@ namespace Microsoft.AspNetCore.Builder
 {
     public static class FurionWebInjectExtensions
     {
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static WebApplicationBuilder Inject(this WebApplicationBuilder builder, Action<WebApplicationBuilder, InjectOptions>? configure = null)
         {
+            Scanner.Root ??= Assembly.GetCallingAssembly();
             var options = new InjectOptions();
             configure?.Invoke(builder, options);
             FurionHost.AddJsonFiles(builder.Configuration);
@@ -36,8 +40,10 @@ namespace Microsoft.Extensions.Hosting
 {
     public static class FurionHostInjectExtensions
     {
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IHostBuilder Inject(this IHostBuilder builder, Action<IHostBuilder, InjectOptions>? configure = null)
         {
+            Scanner.Root ??= Assembly.GetCallingAssembly();
             var options = new InjectOptions();
             configure?.Invoke(builder, options);
             builder.ConfigureAppConfiguration((_, config) => FurionHost.AddJsonFiles(config));

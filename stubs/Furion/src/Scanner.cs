@@ -11,9 +11,12 @@ internal static class Scanner
 {
     private static Assembly[]? _assemblies;
 
+    /// <summary>The assembly that called Inject() (the program, also when a test host runs it); else the entry assembly.</summary>
+    public static Assembly? Root { get; set; }
+
     /// <summary>
-    /// The entry assembly plus the assemblies its ISingleFilePublish names (names that don't load are skipped);
-    /// without an ISingleFilePublish, the entry assembly and every assembly it references (transitively) that references Furion.
+    /// The program's assembly plus the assemblies its ISingleFilePublish names (names that don't load are skipped);
+    /// without an ISingleFilePublish, the program's assembly and every assembly it references (transitively) that references Furion.
     /// </summary>
     public static Assembly[] Assemblies => _assemblies ??= Find();
 
@@ -21,7 +24,7 @@ internal static class Scanner
 
     private static Assembly[] Find()
     {
-        var entry = Assembly.GetEntryAssembly();
+        var entry = Root ?? Assembly.GetEntryAssembly();
         var result = new List<Assembly>();
         if (entry == null)
         {

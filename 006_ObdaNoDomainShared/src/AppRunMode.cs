@@ -10,5 +10,18 @@ public enum AppRunMode
     /// </summary>
     Hotel,
     School,
-    Office
+    Office,
+    Apartment,
+    DBLock,
+    WirelessLock,
+    Dev,
+    Release,
+    DMO,
+    Measure,
+    Lift,
+    Menjin,
+    Whole,
+    // Client names of the modes above.
+    HotelMode = Hotel,
+    HotelLongRentHouse = Apartment
 }

@@ -12,5 +12,21 @@ public enum BillOperate
     IssueDuplicateCard,
     ChangeTime,
     ReturnCard,
-    ViewReadOnly
+    ViewReadOnly,
+    RECOVERY_CARD,
+    // Client (012) names of the operations above.
+    NONE = None,
+    ADD_ROOM = AddRoom,
+    CHANGE_ROOM = ChangeRoom,
+    更换房间 = ChangeRoom,
+    REISSUE_CARD = ReIssue,
+    补卡 = ReIssue,
+    ISSUE_DUPLICATE_CARD = IssueDuplicateCard,
+    补领副卡 = IssueDuplicateCard,
+    CHANGE_TIME = ChangeTime,
+    ChangeValidTime = ChangeTime,
+    TimeChange = ChangeTime,
+    续住 = ChangeTime,
+    CHECK_OUT = ReturnCard,
+    退房 = ReturnCard
 }

@@ -12,6 +12,12 @@ namespace ObdaNo.Domain.Shared
     /// </summary>
     public class CalcPriceType : ISingleton
     {
+        /// <summary>
+        /// 钟点房 / 午夜房 as stored in RoomInfo.CalcPriceType
+        /// </summary>
+        public const int Hour = (int)EnumCalcPriceType.Hour_Room;
+        public const int Day = (int)EnumCalcPriceType.Midnight_Room;
+
         private SysType _wholeDayRoom;
 
         /// <summary>

@@ -23,5 +23,22 @@ public enum IssueGuestCardMode
     /// <summary>
     ///     补发
     /// </summary>
-    ReIssue = 3
+    ReIssue = 3,
+
+    // The names the server (003) and the client (012) use, paired with the act above: the client
+    // sends its value as a number, so the same act is one value on both sides.
+    Bill = NewCard,
+    IssueGuestCardNew = NewCard,
+    IssueGuestCard = NewCard,
+    MakeCard = NewCard,
+    Normal = NewCard,
+    IssueGuestCardReNew = ChangeValidTime,
+    SwitchGuestCard = ChangeValidTime,
+    CHANGE_TIME = ChangeValidTime,
+    IssueGuestCardChangeRoom = ChangeRoom,
+    NoIssueGuestCardChangeRoom = ChangeRoom,
+    TransferGuestCard = ChangeRoom,
+    CHANGE_ROOM = ChangeRoom,
+    ReissueGuestCard = ReIssue,
+    REISSUE_CARD = ReIssue
 }

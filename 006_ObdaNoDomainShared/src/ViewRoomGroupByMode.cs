@@ -9,5 +9,8 @@ public enum ViewRoomGroupByMode
     /// Implicit values 0 and 1; keep the order if the values are persisted.
     /// </summary>
     BuildingLayer,
-    Building
+    Building,
+    // Client names: both group the rooms by building and floor.
+    房间位置 = BuildingLayer,
+    按楼栋_按楼层分组 = BuildingLayer
 }

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Domain.Model.Enums;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 

@@ -1,4 +1,3 @@
-using ObdaNo.Domain.Model.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;
 

@@ -458,6 +458,19 @@ public class RoomStatusPagerDto
 
     public RoomStatusSummaryDto Summary { get; set; }
     public PagerDto<RoomStatusDto> Pager { get; set; }
+
+    /// <summary>
+    /// The flat form the repository (GetRoomStatusDataPager) fills.
+    /// </summary>
+    public RoomStatusPagerDto()
+    {
+    }
+
+    public List<RoomStatusDto> List { get; set; }
+    public int AllPageIndex { get; set; }
+    public int AllPageSize { get; set; }
+    public int AllTotalRecords { get; set; }
+    public int AllTotalPages { get; set; }
 }
 
 /// <summary>
@@ -466,6 +479,12 @@ public class RoomStatusPagerDto
 public class RoomStatusSummaryDto
 {
     public int AllStatusCount { get; set; }
+
+    /// <summary>
+    /// The total under the name the repository sets.
+    /// </summary>
+    [JsonIgnore]
+    public int TotalCount { get => AllStatusCount; set => AllStatusCount = value; }
 
     public int VacantCleanCount { get; set; }
 

@@ -19,4 +19,31 @@ public class RoomStatusQueryModel
     /// Null means no status code is chosen.
     /// </summary>
     public int? CurrentSelectedRoomStatusCode { get; set; }
+
+    // The filters the repository (GetRoomStatusDataPager) reads, as in GetRoomStatusDto.
+    public int? RoomTypeId { get; set; }
+
+    public string BuildingCode { get; set; }
+
+    public string LayerCode { get; set; }
+
+    public int? RoomStatusCode { get; set; }
+
+    public string RoomName { get; set; }
+
+    public bool LikeSearchRoomName { get; set; }
+
+    public string Remark { get; set; }
+
+    public bool IndividualGuestRoomIsChecked { get; set; }
+
+    public bool GroupGuestRoomIsChecked { get; set; }
+
+    public bool HourRoomIsChecked { get; set; }
+
+    public bool MidnightRoomIsChecked { get; set; }
+
+    public bool OutTodayRoomIsChecked { get; set; }
+
+    public bool OutTomorrowRoomIsChecked { get; set; }
 }

@@ -614,7 +614,8 @@ INSERT INTO SysFunctionsGroup(Id,GroupID,GroupName,SortID) VALUES
 
 -- Functions from ObdaNo.Domain.Shared.SysFunctionsConsts, Id = FuncID (SystemConfigServices reads
 -- QueryById(55)/(36)). The repo holds no group of each function except 79 -> 8 (DbServices), so the
--- groups are assigned by name; SortID = FuncID (79 keeps DbServices' 4).
+-- groups are assigned by name; SortID = FuncID (79 keeps DbServices' 4, 60 sorts first in its group).
+-- FuncName = the const name, as DbServices writes it for 79 (EmployeesServices.GetAccess localizes it as a key).
 INSERT INTO SysFunctions(Id,FuncID,FuncName,Enabled,GroupID,SortID) VALUES
 (1,1,'更改登陆密码',1,3,1),
 (2,2,'部门设置',1,3,2),
@@ -622,7 +623,7 @@ INSERT INTO SysFunctions(Id,FuncID,FuncName,Enabled,GroupID,SortID) VALUES
 (4,4,'系统设置',1,3,4),
 (5,5,'数据备份',1,7,5),
 (6,6,'数据还原',1,7,6),
-(7,7,'更改数据库密码(网络版可用)',1,3,7),
+(7,7,'更改数据库密码_网络版可用_',1,3,7),
 (8,8,'客房类别',1,2,8),
 (9,9,'楼栋信息',1,2,9),
 (10,10,'区域信息',1,2,10),
@@ -654,7 +655,7 @@ INSERT INTO SysFunctions(Id,FuncID,FuncName,Enabled,GroupID,SortID) VALUES
 (36,36,'后备宾客卡',1,0,36),
 (37,37,'退房卡',1,0,37),
 (38,38,'多门卡',1,0,38),
-(39,39,'退房(回收卡片)',1,4,39),
+(39,39,'退房_回收卡片',1,4,39),
 (40,40,'更改房态',1,4,40),
 (41,41,'预订入住',1,4,41),
 (42,42,'补卡',1,4,42),

@@ -4,7 +4,6 @@ using ObdaNo.Domain.Model.QueryModels.QueryReports;
 using Furion.DynamicApiController;
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Enums;
 using Domain.Model;
 using ObdaNo.Domain.Model.Entities;
 using Furion.DependencyInjection;

@@ -1,9 +1,7 @@
 using Furion.DynamicApiController;
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Enums;
 using Domain.Model;
-using ObdaNo.Domain.Model.Dtos.PaperType;
 using ObdaNo.Domain.Model.Entities;
 using Furion.DependencyInjection;
 

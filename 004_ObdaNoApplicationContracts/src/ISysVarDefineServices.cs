@@ -1,7 +1,6 @@
 using Furion.DynamicApiController;
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Enums;
 using Domain.Model;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;

@@ -3,7 +3,6 @@ using ObdaNo.Domain.Shared;
 using Furion.DynamicApiController;
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Enums;
 using Domain.Model;
 using Furion.DependencyInjection;
 

@@ -2,7 +2,6 @@ using ObdaNo.Application.Contracts.Dtos.SystemRegister;
 using Furion.DynamicApiController;
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Enums;
 using Domain.Model;
 using ObdaNo.Domain.Model.Entities;
 using Furion.DependencyInjection;

@@ -3,6 +3,7 @@ using Infrastructure.Shared.Extensions;
 using System.Text;
 using LockSDK.Api.Models;
 using Infrastructure.Shared.Models;
+using Infrastructure.Shared.LockApi;
 
 namespace LockSDK.Service;
 /// <summary>

@@ -7,6 +7,9 @@ namespace Application
     {
         Manu = 0,
         Auto = 1,
-        AutoSilent = 2
+        AutoSilent = 2,
+        Normal = Manu,
+        client = Auto,
+        Silent = AutoSilent
     }
 }

@@ -1,7 +1,5 @@
 using Application.Contracts;
 using Application.Contracts.Dtos;
-using Application.Contracts.Extensions;
-using Application.Contracts.Models;
 using Domain.IRepository;
 using Domain.Model;
 using Domain.Model.Entities;
@@ -16,6 +14,12 @@ namespace Application
     {
         IWorkStationRepository rep;
         ICommonService app;
+
+        public WorkStationServices(IWorkStationRepository rep, ICommonService app) : base(rep)
+        {
+            this.rep = rep;
+            this.app = app;
+        }
 
         /// <summary>
         /// Returns one page of all workstations with no filter; pageSize defaults to 500.

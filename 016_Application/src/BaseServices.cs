@@ -111,7 +111,7 @@ public class BaseServices<T> : IBaseServices<T> where T : class, new()
     public ResultDto Success() => Result<ResultDto, string>(true, null, null);
 
     [NonAction]
-    public ResultDto Success(string? data, string? msg) => Result<ResultDto, string>(true, data, msg);
+    public ResultDto Success(string? data, string? msg = null) => Result<ResultDto, string>(true, data, msg);
 
     [NonAction]
     public ResultDto<TData> Success<TData>(TData data, string? msg = null) => Result<ResultDto<TData>, TData>(true, data, msg);

@@ -19,7 +19,7 @@ namespace Infrastructure.Shared.Helpers
 
             // Sharing ReadWrite lets the read succeed while another process holds the file open
             // for writing. A byte order mark overrides the given encoding. A missing file throws.
-            var fileStreamWithReadWriteAccess = new StreamReader(path, encoding, true, new FileStreamOptions { Mode = FileMode.Open, Access = FileAccess.Read, Share = FileShare.ReadWrite });
+            var fileStreamWithReadWriteAccess = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encoding, true);
             string txt = fileStreamWithReadWriteAccess.ReadToEnd();
             fileStreamWithReadWriteAccess.Close();
             fileStreamWithReadWriteAccess.Dispose();

@@ -18,6 +18,17 @@ namespace ObdaNo.Infrastructure.SqlSugar
                 port = 3366; // fallback
             }
 
+            // A connection string set for this machine (ConnectionStrings:Default, or the
+            // environment variable ConnectionStrings__Default) is used before the hidden one.
+            var connStr = configuration.GetConnectionString("Default");
+            if (string.IsNullOrEmpty(connStr))
+                connStr = Environment.GetEnvironmentVariable("ConnectionStrings__Default");
+            if (!string.IsNullOrEmpty(connStr))
+            {
+                connStr = connStr.Replace("{Port}", port.ToString(CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
+                return global::Infrastructure.SqlSugar.SqlSugarConfig.AddSqlSugar(services, connStr, global::SqlSugar.DbType.MySql);
+            }
+
             const string encryptedConnStr = "ENCRYPTED_CONNECTION_STRING_PLACEHOLDER";
 
             var decryptedConnStr = AESHelper.DecryptAES(

@@ -93,5 +93,14 @@ namespace ObdaNo.Infrastructure.Repository
             };
         }
 
+        /// <summary>
+        /// 开锁记录统计。OpenRecordDto has no count field, so the summary route returns the same
+        /// rows as the detail.
+        /// </summary>
+        public Task<PagerDto<OpenRecordDto>> GetOpenRecord(OpenRecordQueryModel queryModel, PaginationModel paginationModel)
+        {
+            return GetOpenRecordDetail(queryModel, paginationModel);
+        }
+
     }
 }

@@ -42,7 +42,7 @@ and RoomCode=@RoomCode and SubRoomCode=@SubRoomCode";
                     sql += @"  and CardCode in (Select CardCode from CardState where State=1) ";
                     break;
                 case 1:
-                    sql += @"and CardCode in (Select CardCode from CardState where State=1)
+                    sql += @" and CardCode in (Select CardCode from CardState where State=1)
 and CardCode in (
       Select C.CardCode
       from CardState as C
@@ -51,7 +51,7 @@ and CardCode in (
 )";
                     break;
                 default:
-                    sql += @"and CardCode in (Select CardCode from CardState where State=1)
+                    sql += @" and CardCode in (Select CardCode from CardState where State=1)
 and CardCode in (
       Select C.CardCode
       from CardState as C

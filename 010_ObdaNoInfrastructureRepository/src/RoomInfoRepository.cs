@@ -10,10 +10,8 @@ using ObdaNo.Domain.Model.Models.RoomInfo;
 using Domain.IRepository.UnitOfWorks;
 using Domain.Shared.Const;
 using Domain.Shared.Enums;
-using Domain.Shared.Extensions;
 using Infrastructure.Repository;
 using Infrastructure.Shared.Extensions;
-using Infrastructure.Shared.Utilities;
 using Mapster;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -310,11 +308,11 @@ public class RoomInfoRepository : BaseRepository<RoomInfo>, IRoomInfoRepository
         // ToPageListAsync fills this with the total row count before paging, so it must be read
         // after the await.
         RefAsync<int> totalRecords = 0;
-        var listData = await listQuery.ToPageListAsync(paginationModel.PageIndex, paginationModel.PageSize, totalRecords);
+        var listData = await listQuery.ToPageListAsync(paginationModel.PageNumber, paginationModel.PageSize, totalRecords);
         return new RoomStatusPagerDto
         {
             List= listData,
-            AllPageIndex=paginationModel.PageIndex,
+            AllPageIndex=paginationModel.PageNumber,
             AllPageSize=paginationModel.PageSize,
             AllTotalRecords=totalRecords.Value,
             AllTotalPages=paginationModel.PageSize > 0 ? (totalRecords.Value + paginationModel.PageSize - 1) / paginationModel.PageSize : 0,

@@ -1,0 +1,8 @@
+using Domain.IRepository;
+using ObdaNo.Domain.Model.Entities;
+
+namespace ObdaNo.Domain.IRepository;
+
+public interface ICustomerTypeRepository : IBaseRepository<CustomerType>
+{
+}

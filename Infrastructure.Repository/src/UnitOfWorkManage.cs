@@ -32,17 +32,17 @@ public class UnitOfWorkManage : IUnitOfWorkManage, ITransient
         if (!useTran)
             return new Tran(null);
         var depth = _depth.Value ??= new Depth();
-        if (depth.Count++ == 0)
+        if (depth.Count == 0)
         {
             depth.RollbackOnly = false;
             _sqlSugarClient.Ado.BeginTran();
         }
-        return new Tran(this);
+        depth.Count++;
+        return new Tran(this, depth);
     }
 
-    private void End(bool commit)
+    private void End(Depth depth, bool commit)
     {
-        var depth = _depth.Value;
         if (!commit)
             depth.RollbackOnly = true;
         if (--depth.Count > 0)
@@ -53,7 +53,7 @@ public class UnitOfWorkManage : IUnitOfWorkManage, ITransient
             _sqlSugarClient.Ado.CommitTran();
     }
 
-    private sealed class Tran(UnitOfWorkManage manage) : ITran
+    private sealed class Tran(UnitOfWorkManage manage, Depth depth = null) : ITran
     {
         private bool _done = manage == null;
 
@@ -68,7 +68,7 @@ public class UnitOfWorkManage : IUnitOfWorkManage, ITransient
             if (!useTran || _done)
                 return;
             _done = true;
-            manage.End(commit);
+            manage.End(depth, commit);
         }
     }
 }

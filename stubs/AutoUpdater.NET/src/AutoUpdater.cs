@@ -87,8 +87,8 @@ public static class AutoUpdater
         {
             Directory.CreateDirectory(DownloadPath);
             var file = Path.Combine(DownloadPath, Path.GetFileName(new Uri(args.DownloadURL).LocalPath));
-            await using (var source = await Http.GetStreamAsync(args.DownloadURL))
-            await using (var target = File.Create(file))
+            using (var source = await Http.GetStreamAsync(args.DownloadURL))
+            using (var target = File.Create(file))
             {
                 await source.CopyToAsync(target);
             }

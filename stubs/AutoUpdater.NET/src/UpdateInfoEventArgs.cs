@@ -15,3 +15,16 @@ public class UpdateInfoEventArgs : EventArgs
     /// <summary>Whether the installer starts the service's UI after the update.</summary>
     public bool IsStartServiceUI { get; set; }
 }
+
+/// <summary>App-cast text handed to a custom parser (002 lists it for JSON source generation).</summary>
+public class ParseUpdateInfoEventArgs : EventArgs
+{
+    public ParseUpdateInfoEventArgs(string remoteData)
+    {
+        RemoteData = remoteData;
+    }
+
+    public string RemoteData { get; }
+
+    public UpdateInfoEventArgs? UpdateInfo { get; set; }
+}

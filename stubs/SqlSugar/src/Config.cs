@@ -4,15 +4,15 @@ using System.Reflection;
 
 namespace SqlSugar;
 
-public enum DbType { MySql, SqlServer, Sqlite, Oracle, PostgreSQL, Access }
+public enum DbType { MySql, SqlServer, Access }
 
-public enum LanguageType { Default, Chinese, English }
+public enum LanguageType { English }
 
 public enum OrderByType { Asc, Desc }
 
-public enum JoinType { Inner, Left, Right, Full }
+public enum JoinType { Inner, Left }
 
-public enum DateType { Year, Month, Day, Hour, Minute, Second, Millisecond, Weekday, Quarter }
+public enum DateType { Year, Month, Day, Hour, Minute, Second }
 
 public class ConnMoreSettings
 {

@@ -128,21 +128,6 @@ internal sealed class QueryPlan(SqlSugarScope scope, Type carrier, int tables, F
     public Task<int> CountAsync<T>(Func<DataConnection, IQueryable<T>> query) => Scope.RunAsync(dc => query(dc).CountAsync());
 
     public Task<bool> AnyAsync<T>(Func<DataConnection, IQueryable<T>> query) => Scope.RunAsync(dc => query(dc).AnyAsync());
-
-    /// <summary>x => x.Key == id (or ids.Contains(x.Key)) on the primary key of T.</summary>
-    public static Expression<Func<T, bool>> KeyIn<T>(LinqToDB.Mapping.MappingSchema ms, object[] ids)
-    {
-        if (ids is [System.Collections.IEnumerable many and not string]) ids = many.Cast<object>().ToArray();
-        var key = ms.GetEntityDescriptor(typeof(T)).Columns.FirstOrDefault(c => c.IsPrimaryKey)
-                  ?? throw new InvalidOperationException($"{typeof(T).Name} has no primary key.");
-        var x = Expression.Parameter(typeof(T), "x");
-        var member = Expression.MakeMemberAccess(x, key.MemberInfo);
-        var values = ids.Select(v => SugarMapping.To(v, member.Type)).ToArray();
-        var array = Array.CreateInstance(member.Type, values.Length);
-        for (var i = 0; i < values.Length; i++) array.SetValue(values[i], i);
-        var contains = Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), [member.Type], Expression.Constant(array), member);
-        return Expression.Lambda<Func<T, bool>>(contains, x);
-    }
 }
 
 /// <summary>Replaces parameters, and SqlFunc.DateDiff with linq2db's Sql.DateDiff.</summary>
@@ -155,7 +140,7 @@ internal sealed class Rewriter(Dictionary<ParameterExpression, Expression> map) 
         if (node.Method.DeclaringType == typeof(SqlFunc) && node.Method.Name == nameof(SqlFunc.DateDiff))
         {
             var part = Expression.Lambda<Func<DateType>>(node.Arguments[0]).Compile()();
-            var sqlPart = Enum.Parse<Sql.DateParts>(part == DateType.Weekday ? "WeekDay" : part.ToString());
+            var sqlPart = Enum.Parse<Sql.DateParts>(part.ToString());
             var a = Expression.Convert(Visit(node.Arguments[1]), typeof(DateTime?));
             var b = Expression.Convert(Visit(node.Arguments[2]), typeof(DateTime?));
             var call = Expression.Call(typeof(Sql).GetMethod(nameof(Sql.DateDiff), [typeof(Sql.DateParts), typeof(DateTime?), typeof(DateTime?)])!,

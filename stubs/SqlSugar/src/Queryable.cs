@@ -12,8 +12,6 @@ public interface ISugarQueryable<T>
     ISugarQueryable<T> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T> OrderBy(string orderByFields);
     ISugarQueryable<T> OrderByDescending(Expression<Func<T, object>> expression);
-    ISugarQueryable<T> GroupBy(Expression<Func<T, object>> expression);
-    ISugarQueryable<T> In(params object[] pkValues);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression);
     ISugarQueryable<T, T2> InnerJoin<T2>(Expression<Func<T, T2, bool>> joinExpression);
     ISugarQueryable<T, T2> LeftJoin<T2>(Expression<Func<T, T2, bool>> joinExpression);
@@ -22,7 +20,6 @@ public interface ISugarQueryable<T>
     Task<List<T>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T> FirstAsync();
     Task<T> SingleAsync();
-    Task<T> InSingleAsync(object pkValue);
     Task<int> CountAsync();
     Task<bool> AnyAsync();
 }
@@ -34,8 +31,6 @@ internal sealed class SugarQueryable<T>(QueryPlan plan) : ISugarQueryable<T>
     public ISugarQueryable<T> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T> OrderBy(string orderByFields) { plan.OrderBy(orderByFields); return this; }
     public ISugarQueryable<T> OrderByDescending(Expression<Func<T, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T> GroupBy(Expression<Func<T, object>> expression) { var c = new SugarQueryable<T>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<T> In(params object[] pkValues) { plan.Where(QueryPlan.KeyIn<T>(plan.Scope.Mapping, pkValues)); return this; }
 
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, TResult>> expression)
     {
@@ -55,7 +50,6 @@ internal sealed class SugarQueryable<T>(QueryPlan plan) : ISugarQueryable<T>
     public Task<List<T>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T> FirstAsync() => plan.FirstAsync(Rows);
     public Task<T> SingleAsync() => plan.SingleAsync(Rows);
-    public Task<T> InSingleAsync(object pkValue) => plan.SingleAsync(dc => Rows(dc).Where(QueryPlan.KeyIn<T>(plan.Scope.Mapping, [pkValue])));
     public Task<int> CountAsync() => plan.CountAsync(Rows);
     public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
@@ -98,7 +92,6 @@ public interface ISugarQueryable<T1, T2>
     ISugarQueryable<T1, T2> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2> OrderByDescending(Expression<Func<T1, T2, object>> expression);
     ISugarQueryable<T1, T2> GroupBy(Expression<Func<T1, T2, object>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression);
     ISugarQueryable<T1, T2, T3> InnerJoin<T3>(Expression<Func<T1, T2, T3, bool>> joinExpression);
     ISugarQueryable<T1, T2, T3> LeftJoin<T3>(Expression<Func<T1, T2, T3, bool>> joinExpression);
@@ -106,8 +99,6 @@ public interface ISugarQueryable<T1, T2>
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize);
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T1> FirstAsync();
-    Task<int> CountAsync();
-    Task<bool> AnyAsync();
 }
 
 /// <summary>A query over 2 joined tables; run without Select it returns the rows of the first table.</summary>
@@ -122,11 +113,6 @@ internal sealed class SugarQueryable<T1, T2>(QueryPlan plan) : ISugarQueryable<T
     public ISugarQueryable<T1, T2> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2> OrderByDescending(Expression<Func<T1, T2, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2> GroupBy(Expression<Func<T1, T2, object>> expression) { var c = new SugarQueryable<T1, T2>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression)
     {
         var p = plan.Clone();
@@ -140,8 +126,6 @@ internal sealed class SugarQueryable<T1, T2>(QueryPlan plan) : ISugarQueryable<T
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize) => plan.ToPageListAsync(Rows, pageNumber, pageSize, null);
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T1> FirstAsync() => plan.FirstAsync(Rows);
-    public Task<int> CountAsync() => plan.CountAsync(Rows);
-    public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
 
 internal sealed class J3<T1, T2, T3> : IJoinRow
@@ -158,13 +142,9 @@ public interface ISugarQueryable<T1, T2, T3>
     ISugarQueryable<T1, T2, T3> Where(Expression<Func<T1, T2, T3, bool>> expression);
     ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, object>> expression);
-    ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, T2, object>> expression);
     ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression);
     ISugarQueryable<T1, T2, T3> GroupBy(Expression<Func<T1, T2, T3, object>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression);
     ISugarQueryable<T1, T2, T3, T4> InnerJoin<T4>(Expression<Func<T1, T2, T3, T4, bool>> joinExpression);
     ISugarQueryable<T1, T2, T3, T4> LeftJoin<T4>(Expression<Func<T1, T2, T3, T4, bool>> joinExpression);
@@ -172,8 +152,6 @@ public interface ISugarQueryable<T1, T2, T3>
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize);
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T1> FirstAsync();
-    Task<int> CountAsync();
-    Task<bool> AnyAsync();
 }
 
 /// <summary>A query over 3 joined tables; run without Select it returns the rows of the first table.</summary>
@@ -186,21 +164,9 @@ internal sealed class SugarQueryable<T1, T2, T3>(QueryPlan plan) : ISugarQueryab
     public ISugarQueryable<T1, T2, T3> Where(Expression<Func<T1, T2, T3, bool>> expression) { plan.Where(expression); return this; }
     public ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, T2, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3> GroupBy(Expression<Func<T1, T2, T3, object>> expression) { var c = new SugarQueryable<T1, T2, T3>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression)
     {
         var p = plan.Clone();
@@ -214,8 +180,6 @@ internal sealed class SugarQueryable<T1, T2, T3>(QueryPlan plan) : ISugarQueryab
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize) => plan.ToPageListAsync(Rows, pageNumber, pageSize, null);
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T1> FirstAsync() => plan.FirstAsync(Rows);
-    public Task<int> CountAsync() => plan.CountAsync(Rows);
-    public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
 
 internal sealed class J4<T1, T2, T3, T4> : IJoinRow
@@ -234,16 +198,9 @@ public interface ISugarQueryable<T1, T2, T3, T4>
     ISugarQueryable<T1, T2, T3, T4> Where(Expression<Func<T1, T2, T3, T4, bool>> expression);
     ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression);
     ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression);
     ISugarQueryable<T1, T2, T3, T4> GroupBy(Expression<Func<T1, T2, T3, T4, object>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5> InnerJoin<T5>(Expression<Func<T1, T2, T3, T4, T5, bool>> joinExpression);
     ISugarQueryable<T1, T2, T3, T4, T5> LeftJoin<T5>(Expression<Func<T1, T2, T3, T4, T5, bool>> joinExpression);
@@ -251,8 +208,6 @@ public interface ISugarQueryable<T1, T2, T3, T4>
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize);
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T1> FirstAsync();
-    Task<int> CountAsync();
-    Task<bool> AnyAsync();
 }
 
 /// <summary>A query over 4 joined tables; run without Select it returns the rows of the first table.</summary>
@@ -266,28 +221,9 @@ internal sealed class SugarQueryable<T1, T2, T3, T4>(QueryPlan plan) : ISugarQue
     public ISugarQueryable<T1, T2, T3, T4> Where(Expression<Func<T1, T2, T3, T4, bool>> expression) { plan.Where(expression); return this; }
     public ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4> GroupBy(Expression<Func<T1, T2, T3, T4, object>> expression) { var c = new SugarQueryable<T1, T2, T3, T4>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression)
     {
         var p = plan.Clone();
@@ -301,8 +237,6 @@ internal sealed class SugarQueryable<T1, T2, T3, T4>(QueryPlan plan) : ISugarQue
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize) => plan.ToPageListAsync(Rows, pageNumber, pageSize, null);
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T1> FirstAsync() => plan.FirstAsync(Rows);
-    public Task<int> CountAsync() => plan.CountAsync(Rows);
-    public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
 
 internal sealed class J5<T1, T2, T3, T4, T5> : IJoinRow
@@ -323,19 +257,9 @@ public interface ISugarQueryable<T1, T2, T3, T4, T5>
     ISugarQueryable<T1, T2, T3, T4, T5> Where(Expression<Func<T1, T2, T3, T4, T5, bool>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, object>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5> GroupBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, TResult>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> InnerJoin<T6>(Expression<Func<T1, T2, T3, T4, T5, T6, bool>> joinExpression);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> LeftJoin<T6>(Expression<Func<T1, T2, T3, T4, T5, T6, bool>> joinExpression);
@@ -343,8 +267,6 @@ public interface ISugarQueryable<T1, T2, T3, T4, T5>
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize);
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T1> FirstAsync();
-    Task<int> CountAsync();
-    Task<bool> AnyAsync();
 }
 
 /// <summary>A query over 5 joined tables; run without Select it returns the rows of the first table.</summary>
@@ -359,35 +281,9 @@ internal sealed class SugarQueryable<T1, T2, T3, T4, T5>(QueryPlan plan) : ISuga
     public ISugarQueryable<T1, T2, T3, T4, T5> Where(Expression<Func<T1, T2, T3, T4, T5, bool>> expression) { plan.Where(expression); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5> OrderBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5> GroupBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression) { var c = new SugarQueryable<T1, T2, T3, T4, T5>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, TResult>> expression)
     {
         var p = plan.Clone();
@@ -401,8 +297,6 @@ internal sealed class SugarQueryable<T1, T2, T3, T4, T5>(QueryPlan plan) : ISuga
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize) => plan.ToPageListAsync(Rows, pageNumber, pageSize, null);
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T1> FirstAsync() => plan.FirstAsync(Rows);
-    public Task<int> CountAsync() => plan.CountAsync(Rows);
-    public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
 
 internal sealed class J6<T1, T2, T3, T4, T5, T6> : IJoinRow
@@ -425,29 +319,14 @@ public interface ISugarQueryable<T1, T2, T3, T4, T5, T6>
     ISugarQueryable<T1, T2, T3, T4, T5, T6> Where(Expression<Func<T1, T2, T3, T4, T5, T6, bool>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression, OrderByType type = OrderByType.Asc);
-    ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, object>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression, OrderByType type = OrderByType.Asc);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression);
     ISugarQueryable<T1, T2, T3, T4, T5, T6> GroupBy(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression);
-    ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, TResult>> expression);
     ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, T6, TResult>> expression);
     Task<List<T1>> ToListAsync();
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize);
     Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber);
     Task<T1> FirstAsync();
-    Task<int> CountAsync();
-    Task<bool> AnyAsync();
 }
 
 /// <summary>A query over 6 joined tables; run without Select it returns the rows of the first table.</summary>
@@ -463,42 +342,9 @@ internal sealed class SugarQueryable<T1, T2, T3, T4, T5, T6>(QueryPlan plan) : I
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> Where(Expression<Func<T1, T2, T3, T4, T5, T6, bool>> expression) { plan.Where(expression); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, object>> expression) { plan.OrderBy(expression, true); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, T5, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
-    public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression, OrderByType type = OrderByType.Asc) { plan.OrderBy(expression, type == OrderByType.Desc); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> OrderByDescending(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression) { plan.OrderBy(expression, true); return this; }
     public ISugarQueryable<T1, T2, T3, T4, T5, T6> GroupBy(Expression<Func<T1, T2, T3, T4, T5, T6, object>> expression) { var c = new SugarQueryable<T1, T2, T3, T4, T5, T6>(plan.Clone()); c.plan.GroupBy(expression); return c; }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
-    public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, TResult>> expression)
-    {
-        var p = plan.Clone();
-        return new SugarQueryable<TResult>(new QueryPlan(p.Scope, typeof(TResult), 1, dc => p.BuildSelect(dc, expression)));
-    }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T1, T2, T3, T4, T5, T6, TResult>> expression)
     {
         var p = plan.Clone();
@@ -508,8 +354,6 @@ internal sealed class SugarQueryable<T1, T2, T3, T4, T5, T6>(QueryPlan plan) : I
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize) => plan.ToPageListAsync(Rows, pageNumber, pageSize, null);
     public Task<List<T1>> ToPageListAsync(int pageNumber, int pageSize, RefAsync<int> totalNumber) => plan.ToPageListAsync(Rows, pageNumber, pageSize, totalNumber);
     public Task<T1> FirstAsync() => plan.FirstAsync(Rows);
-    public Task<int> CountAsync() => plan.CountAsync(Rows);
-    public Task<bool> AnyAsync() => plan.AnyAsync(Rows);
 }
 
 internal interface IJoinRow

@@ -22,12 +22,9 @@ public interface ISqlSugarClient : IDisposable
     IInsertable<T> Insertable<T>(T insertObj) where T : class, new();
     IInsertable<T> Insertable<T>(List<T> insertObjs) where T : class, new();
     IUpdateable<T> Updateable<T>(T updateObj) where T : class, new();
-    IUpdateable<T> Updateable<T>(List<T> updateObjs) where T : class, new();
     IUpdateable<T> Updateable<T>() where T : class, new();
     IDeleteable<T> Deleteable<T>() where T : class, new();
-    IDeleteable<T> Deleteable<T>(T deleteObj) where T : class, new();
     void Tracking<T>(T data) where T : class, new();
-    void Tracking<T>(List<T> datas) where T : class, new();
     void Close();
 }
 
@@ -99,21 +96,14 @@ public class SqlSugarScope : ISqlSugarClient
     public IInsertable<T> Insertable<T>(T insertObj) where T : class, new() => new InsertableProvider<T>(this, [insertObj]);
     public IInsertable<T> Insertable<T>(List<T> insertObjs) where T : class, new() => new InsertableProvider<T>(this, insertObjs);
     public IUpdateable<T> Updateable<T>(T updateObj) where T : class, new() => new UpdateableProvider<T>(this, [updateObj]);
-    public IUpdateable<T> Updateable<T>(List<T> updateObjs) where T : class, new() => new UpdateableProvider<T>(this, updateObjs);
     public IUpdateable<T> Updateable<T>() where T : class, new() => new UpdateableProvider<T>(this, []);
-    public IDeleteable<T> Deleteable<T>() where T : class, new() => new DeleteableProvider<T>(this, []);
-    public IDeleteable<T> Deleteable<T>(T deleteObj) where T : class, new() => new DeleteableProvider<T>(this, [deleteObj]);
+    public IDeleteable<T> Deleteable<T>() where T : class, new() => new DeleteableProvider<T>(this);
 
     /// <summary>Remembers the entity's current values; a later Updateable of it writes only the columns that changed.</summary>
     public void Tracking<T>(T data) where T : class, new()
     {
         _tracked.AddOrUpdate(data, typeof(T).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
             .ToDictionary(p => p.Name, p => p.GetValue(data)));
-    }
-
-    public void Tracking<T>(List<T> datas) where T : class, new()
-    {
-        foreach (var d in datas) Tracking(d);
     }
 
     internal Dictionary<string, object?>? TakeTracked(object data) =>

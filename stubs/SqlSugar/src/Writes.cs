@@ -1,5 +1,5 @@
 // Stand-in for SqlSugarCore's IInsertable / IUpdateable / IDeleteable: inserts, updates by primary key (only
-// the changed columns of a tracked entity, or the listed ones), SetColumns/Where updates and deletes,
+// only the changed columns of a tracked entity), SetColumns/Where updates and deletes,
 // run through linq2db on the current flow's connection.
 using System.Linq.Expressions;
 using System.Reflection;
@@ -17,7 +17,6 @@ public interface IUpdateable<T>
 {
     IUpdateable<T> SetColumns(Expression<Func<T, bool>> columns);
     IUpdateable<T> SetColumns(Expression<Func<T, T>> columns);
-    IUpdateable<T> UpdateColumns(Expression<Func<T, object>> columns);
     IUpdateable<T> Where(Expression<Func<T, bool>> expression);
     Task<int> ExecuteCommandAsync();
 }
@@ -25,7 +24,6 @@ public interface IUpdateable<T>
 public interface IDeleteable<T>
 {
     IDeleteable<T> Where(Expression<Func<T, bool>> expression);
-    IDeleteable<T> In(params object[] pkValues);
     Task<int> ExecuteCommandAsync();
 }
 
@@ -48,7 +46,6 @@ internal sealed class UpdateableProvider<T>(SqlSugarScope scope, List<T> rows) :
     private readonly ParameterExpression _x = Expression.Parameter(typeof(T), "x");
     private readonly List<MemberBinding> _sets = [];
     private readonly List<Expression<Func<T, bool>>> _wheres = [];
-    private HashSet<string>? _columns;
 
     /// <summary><c>k =&gt; k.A == value</c>: sets column A.</summary>
     public IUpdateable<T> SetColumns(Expression<Func<T, bool>> columns)
@@ -65,16 +62,6 @@ internal sealed class UpdateableProvider<T>(SqlSugarScope scope, List<T> rows) :
     {
         foreach (var b in ((MemberInitExpression)columns.Body).Bindings.Cast<MemberAssignment>())
             _sets.Add(Expression.Bind(b.Member, Rebind(columns.Parameters[0], b.Expression)));
-        return this;
-    }
-
-    /// <summary><c>x =&gt; new { x.A, x.B }</c> or <c>x =&gt; x.A</c>: only these columns are written.</summary>
-    public IUpdateable<T> UpdateColumns(Expression<Func<T, object>> columns)
-    {
-        var body = StripConvert(columns.Body);
-        _columns = body is NewExpression n
-            ? n.Arguments.Select(a => ((MemberExpression)StripConvert(a)).Member.Name).ToHashSet()
-            : [((MemberExpression)body).Member.Name];
         return this;
     }
 
@@ -96,7 +83,7 @@ internal sealed class UpdateableProvider<T>(SqlSugarScope scope, List<T> rows) :
         var n = 0;
         foreach (var r in rows)
         {
-            var columns = _columns ?? Changed(r);
+            var columns = Changed(r);
             n += columns == null
                 ? await dc.UpdateAsync(r)
                 : await dc.UpdateAsync(r, (_, c) => columns.Contains(c.MemberName));
@@ -120,7 +107,7 @@ internal sealed class UpdateableProvider<T>(SqlSugarScope scope, List<T> rows) :
     private static Type Type(MemberInfo m) => m is PropertyInfo p ? p.PropertyType : ((FieldInfo)m).FieldType;
 }
 
-internal sealed class DeleteableProvider<T>(SqlSugarScope scope, List<T> rows) : IDeleteable<T> where T : class, new()
+internal sealed class DeleteableProvider<T>(SqlSugarScope scope) : IDeleteable<T> where T : class, new()
 {
     private readonly List<Expression<Func<T, bool>>> _wheres = [];
 
@@ -130,17 +117,9 @@ internal sealed class DeleteableProvider<T>(SqlSugarScope scope, List<T> rows) :
         return this;
     }
 
-    public IDeleteable<T> In(params object[] pkValues) => Where(QueryPlan.KeyIn<T>(scope.Mapping, pkValues));
-
-    /// <summary>Deletes the given rows by primary key, else the rows matching every Where.</summary>
+    /// <summary>Deletes the rows matching every Where.</summary>
     public Task<int> ExecuteCommandAsync() => scope.RunAsync(async dc =>
     {
-        if (rows.Count > 0)
-        {
-            var n = 0;
-            foreach (var r in rows) n += await dc.DeleteAsync(r);
-            return n;
-        }
         IQueryable<T> q = dc.GetTable<T>();
         foreach (var w in _wheres) q = q.Where(w);
         return await q.DeleteAsync();

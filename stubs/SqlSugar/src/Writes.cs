@@ -1,6 +1,6 @@
 // Stand-in for SqlSugarCore's IInsertable / IUpdateable / IDeleteable: inserts, updates by primary key (only
-// only the changed columns of a tracked entity), SetColumns/Where updates and deletes,
-// run through linq2db on the current flow's connection.
+// the changed columns of a tracked entity), SetColumns/Where updates and Where deletes, run through linq2db
+// on the current flow's connection.
 using System.Linq.Expressions;
 using System.Reflection;
 using LinqToDB;

@@ -11,6 +11,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Z.ExtensionMethods.VB;
 
 namespace ObdaNo.Web.Services
 {

@@ -388,9 +388,9 @@ namespace ObdaNo.Web.Setups
                     );
                 // Any text on the error stream counts as failure and is logged; empty error output
                 // counts as success.
-                if (string.IsNullOrWhiteSpace(emptyDatabasedResult.ErrorMessage) == false)
+                if (string.IsNullOrWhiteSpace(emptyDatabasedResult.error) == false)
                 {
-                    DotnetRuntimeHelper.RuntimeLog.AppendLine("empty database datas result:" + emptyDatabasedResult.ErrorMessage);
+                    DotnetRuntimeHelper.RuntimeLog.AppendLine("empty database datas result:" + emptyDatabasedResult.error);
                 }
                 else
                 {

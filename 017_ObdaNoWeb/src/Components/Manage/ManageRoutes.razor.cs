@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using System.Reflection;
+using RouteData = Microsoft.AspNetCore.Components.RouteData;
 
 namespace ObdaNo.Web.Components.Manage;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Infrastructure.Shared.Helpers;
+using Infrastructure.Shared.Models;
 
 namespace ObdaNo.Web.Components.Manage.Models;
 

@@ -1,4 +1,5 @@
 using Infrastructure.Shared.Helpers;
+using Infrastructure.Shared.Models;
 using ObdaNo.Web.Components.Manage.Models;
 using ObdaNo.Web.Components.Manage.Services;
 using ObdaNo.Web.Components.Manage.Shared;
@@ -420,6 +421,19 @@ public partial class Manage : ManageComponentBase, IAsyncDisposable
         ServiceStatusEnum.Starting => L.Text["正在启动"],
         _ => L.Text["未知状态"]
     };
+
+    /// <summary>
+    /// 汇总 Web、守护和数据库服务的状态：(文字, 标签样式, 图标)。有任一服务既未运行也不在启动/停止中即为异常。
+    /// </summary>
+    private static (string, string, string) GetSystemStatus(ManagerDashboardSnapshot snapshot)
+    {
+        ServiceStatusEnum[] states = [snapshot.WebService, snapshot.DaemonService, snapshot.DatabaseService];
+        var state = states.Any(s => s is not (ServiceStatusEnum.Running or ServiceStatusEnum.Starting or ServiceStatusEnum.Stopping))
+            ? ServiceStatusEnum.UnknownError
+            : states.FirstOrDefault(s => s != ServiceStatusEnum.Running, ServiceStatusEnum.Running);
+        var text = state is ServiceStatusEnum.Starting or ServiceStatusEnum.Stopping ? GetStatusText(state) : GetHealthText(state);
+        return (text, GetStatusChipClass(state), GetStatusIcon(state));
+    }
 
     private string FormatUptime(TimeSpan? uptime)
     {

@@ -1,7 +1,5 @@
 using System.Linq.Expressions;
 
-using BlazorPageScript;
-
 using ObdaNo.Application.Contracts.Dtos.Others;
 using ObdaNo.Web.Components.Manage.Layout;
 using ObdaNo.Web.Components.Manage.Models;

@@ -4,6 +4,7 @@ using ObdaNo.Web.Components.Manage.Models;
 using ObdaNo.Web.Components.Manage.Shared;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
+using Infrastructure.Shared.Models;
 using Serilog;
 using System;
 using System.IO;

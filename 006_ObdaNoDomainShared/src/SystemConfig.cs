@@ -86,6 +86,20 @@ public class SystemConfig : Config {
 	public DateTime? DB_LastBackupTime { get => _DB_LastBackupTime; set => SetProperty(ref _DB_LastBackupTime, value); }
 	private bool? _DB_ShowBakDlgOnClose;
 	public bool? DB_ShowBakDlgOnClose { get => _DB_ShowBakDlgOnClose ?? false; set => SetProperty(ref _DB_ShowBakDlgOnClose, value); }
+	private string? _LocalIp;
+
+	/// <summary>
+	/// 服务器本机IP（下发给客户端）
+	/// </summary>
+	public string? LocalIp { get => _LocalIp; set => SetProperty(ref _LocalIp, value); }
+
+	private int? _LocalPort;
+
+	/// <summary>
+	/// 服务器端口（下发给客户端）
+	/// </summary>
+	public int? LocalPort { get => _LocalPort; set => SetProperty(ref _LocalPort, value); }
+
 	private int? _HSJCloud_RefreshDelay;
 	public int? HSJCloud_RefreshDelay { get => _HSJCloud_RefreshDelay ?? 5; set => SetProperty(ref _HSJCloud_RefreshDelay, value); }
 	private int? _RoomStatus_CheckinedRoomColor;

@@ -25,7 +25,7 @@ namespace Infrastructure.Shared.Helpers
         {
             if (Langs.TryGetValue(langCode, out Dictionary<string, string>? value))
                 return value;
-            var langFile = AppContext.BaseDirectory + $"\\Resources\\Lang.{langCode}.json";
+            var langFile = Path.Combine(AppContext.BaseDirectory, "Resources", $"Lang.{langCode}.json");
             if (!File.Exists(langFile))
                 return [];
 
@@ -109,7 +109,7 @@ namespace Infrastructure.Shared.Helpers
             // 定义集合
             List<LanguageModel> results = [];
             // 定义资源文件所在文件夹
-            string resDirectory = AppContext.BaseDirectory + @"\Resources";
+            string resDirectory = Path.Combine(AppContext.BaseDirectory, "Resources");
             // 判断文件夹不存在直接返回
             if (!Directory.Exists(resDirectory))
                 return results;

@@ -34,7 +34,7 @@ namespace Infrastructure.Shared.Helpers
             else
                 config(loggerConfiguration);
             // 设置文件储存根目录
-            LoggerPath = path ?? AppContext.BaseDirectory + @"\logs\";
+            LoggerPath = path ?? Path.Combine(AppContext.BaseDirectory, "logs") + Path.DirectorySeparatorChar;
             // Each sub-logger keeps exactly one level, so every event lands in one file only.
             // LoggerPath is concatenated without a separator, so a custom path needs a trailing
             // slash: "D:\logs" gives "D:\logsDebug.txt". Files roll daily and at 1,024,000 bytes.

@@ -1,4 +1,3 @@
-using AutoUpdaterDotNET;
 using Infrastructure.Shared;
 using Infrastructure.Shared.Configs;
 using Winform.Base.Shared.Config;

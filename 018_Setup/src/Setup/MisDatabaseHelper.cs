@@ -127,7 +127,7 @@ namespace Setup
                 }
                 var view = MisDatabase.OpenView("SELECT Value FROM Property WHERE Property = ?");
                 var parameters = _installer!.CreateRecord(1);
-                parameters.set_StringData(1, propertyName);
+                parameters[1] = propertyName;
                 view.Execute(parameters);
                 var record = view.Fetch();
                 // Fetch returns null when the property is absent; the exception this causes is

@@ -1,11 +1,9 @@
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using CommunityToolkit.Mvvm.Messaging;
-using Infrastructure.Shared.NumExtensions;
 using System.Collections;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Forms;
-using Infrastructure.Shared.Attributes;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
 using Winform.Base.Shared.Helpers;
@@ -1023,7 +1021,7 @@ public class ViewModelBase
         // throws when the null result is used.
         if (GetControl(controlName).InvokeRequired)
         {
-            return GetControl(controlName).Invoke(GetControl(controlName).Focus);
+            return (bool)GetControl(controlName).Invoke(GetControl(controlName).Focus);
         }
         else
         {

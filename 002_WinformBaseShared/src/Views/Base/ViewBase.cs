@@ -38,7 +38,7 @@ public partial class ViewBase : Form
         // When called off the owner's thread, the dialog is shown on the owner's UI thread and its
         // result returned.
         if (owner.InvokeRequired)
-            return owner.Invoke(() =>
+            return (DialogResult)owner.Invoke(() =>
             {
                 return this.ShowDialog(owner);
             });

@@ -118,22 +118,22 @@ namespace ObdaNo.Web.Setups
             }
             // Copying with overwrite would fail on read-only sources, so their read-only flag is
             // cleared first.
-            FileHelper.RemoveFolderReadonly(sourdir + "\\Pack\\");
-            if (File.Exists(sourdir + "\\Pack\\SetupConfig.json"))
+            FileHelper.RemoveFolderReadonly(Path.Combine(sourdir, "Pack"));
+            if (File.Exists(Path.Combine(sourdir, "Pack", "SetupConfig.json")))
             {
-                File.Copy(sourdir + "\\Pack\\SetupConfig.json", AppContext.BaseDirectory + "\\SetupConfig.json", true);
+                File.Copy(Path.Combine(sourdir, "Pack", "SetupConfig.json"), Path.Combine(AppContext.BaseDirectory, "SetupConfig.json"), true);
             }
-            if (Directory.Exists(sourdir + "\\Pack\\Resources"))
+            if (Directory.Exists(Path.Combine(sourdir, "Pack", "Resources")))
             {
-                if (!Directory.Exists(AppContext.BaseDirectory + "\\Resources"))
+                if (!Directory.Exists(Path.Combine(AppContext.BaseDirectory, "Resources")))
                 {
-                    Directory.CreateDirectory(AppContext.BaseDirectory + "\\Resources");
+                    Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Resources"));
                 }
-                foreach (var item in Directory.GetFiles(sourdir + "\\Pack\\Resources"))
+                foreach (var item in Directory.GetFiles(Path.Combine(sourdir, "Pack", "Resources")))
                 {
                     // Only top-level files are copied; subfolders of Pack\Resources are skipped.
                     // Existing files are overwritten.
-                    File.Copy(item, AppContext.BaseDirectory + "\\Resources\\" + Path.GetFileName(item), true);
+                    File.Copy(item, Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetFileName(item)), true);
                 }
             }
             // Runs after the copies so the access rules also cover the newly added files.

@@ -18,6 +18,11 @@ namespace ObdaNo.Application {
         private IBillInfoRepository _billInfoRepository;
         private SystemConfig _systemConfig;
 
+        public BillInfoServices(IBillInfoRepository billInfoRepository, SystemConfig systemConfig) : base(billInfoRepository) {
+            _billInfoRepository = billInfoRepository;
+            _systemConfig = systemConfig;
+        }
+
         /// <summary>
         /// SyncData
         /// </summary>
@@ -43,6 +48,17 @@ namespace ObdaNo.Application {
             if (result == null) {
                 return Fail<BillInfo>(L.Text["入住单号不存在"]);
             }
+            return Success(result);
+        }
+
+        /// <summary>
+        /// 根据楼栋号、楼层号、房间号、复式房间号、房间名称查询订单 (the latest line of that room)
+        /// </summary>
+        public async Task<ResultDto<BillRooms?>> ReadByRoomKey(BillRoomDto billRoomDto) {
+            var result = await this.Db.Queryable<BillRooms>()
+                .Where(b => b.BuildingCode == billRoomDto.BuildingCode && b.LayerCode == billRoomDto.LayerCode && b.RoomCode == billRoomDto.RoomCode
+                    && b.SubRoomCode == billRoomDto.SubRoomCode && b.RoomName == billRoomDto.RoomName)
+                .OrderByDescending(b => b.Id).FirstAsync();
             return Success(result);
         }
 

@@ -31,6 +31,19 @@ namespace ObdaNo.Application
         private IRoomInfoServices roomInfoServices;
         private ICommonServices commonServices;
         private SystemConfig systemConfig;
+
+        public BillRoomsServices(IBillRoomsRepository billRoomsRepository, IMakeCardRecordRepository makeCardRecordRepository,
+            IBillInfoServices billInfoServices, INeedForIssueCardServices needForIssueCardServices, IRoomInfoServices roomInfoServices,
+            ICommonServices commonServices, SystemConfig systemConfig) : base(billRoomsRepository)
+        {
+            this.billRoomsRepository = billRoomsRepository;
+            this.makeCardRecordRepository = makeCardRecordRepository;
+            this.billInfoServices = billInfoServices;
+            this.needForIssueCardServices = needForIssueCardServices;
+            this.roomInfoServices = roomInfoServices;
+            this.commonServices = commonServices;
+            this.systemConfig = systemConfig;
+        }
         
         public async Task<ResultDto<PageModel<BillRooms>>> SyncData(int pageIndex, int pageSize = 500)
         {

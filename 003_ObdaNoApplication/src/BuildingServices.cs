@@ -1,5 +1,4 @@
 using ObdaNo.Application.Contracts;
-using ObdaNo.Application.Rooms;
 using ObdaNo.Application.SignalRs.Server;
 using ObdaNo.Domain.Model.Dtos.Buildings;
 using ObdaNo.Domain.Model.Dtos.Customers;

@@ -10,7 +10,6 @@ using ObdaNo.Domain.IRepository;
 using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Domain.Model.Models.Generators;
 using ObdaNo.Domain.Model.Models.QueryReports;
 using ObdaNo.Domain.Model.QueryModels.ConsumeServices;
 using ObdaNo.Domain.Shared;
@@ -34,6 +33,16 @@ namespace ObdaNo.Application
         private ISysOperatorPowerServices _sysOperatorPowerServices;
         private CommonService _commonService;
         private ISysLogServices _sysLogServices;
+
+        public CardConsumeOrdersServices(ICardConsumeOrdersRepository cardConsumeOrdersRepository, ICardConsumeRecordsRepository cardConsumeRecordsRepository,
+            ISysOperatorPowerServices sysOperatorPowerServices, CommonService commonService, ISysLogServices sysLogServices) : base(cardConsumeOrdersRepository)
+        {
+            _cardConsumeOrdersRepository = cardConsumeOrdersRepository;
+            _cardConsumeRecordsRepository = cardConsumeRecordsRepository;
+            _sysOperatorPowerServices = sysOperatorPowerServices;
+            _commonService = commonService;
+            _sysLogServices = sysLogServices;
+        }
 
         /// <summary>
         /// 数据同步，分页

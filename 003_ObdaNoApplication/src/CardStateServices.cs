@@ -21,6 +21,14 @@ public class CardStateServices : BaseServices<CardState>, ICardStateServices
     private readonly IMakeCardRecordRepository makeCardRecordRepository;
     private readonly ICommonServices commonServices;
 
+    public CardStateServices(ICardStateRepository cardStateRepository, IMakeCardRecordRepository makeCardRecordRepository, ICommonServices commonServices)
+        : base(cardStateRepository)
+    {
+        this.cardStateRepository = cardStateRepository;
+        this.makeCardRecordRepository = makeCardRecordRepository;
+        this.commonServices = commonServices;
+    }
+
     /// <summary>
     /// Pages are ordered by Id, so repeated calls with increasing pageIndex walk every row once as
     /// long as rows are not inserted in between.

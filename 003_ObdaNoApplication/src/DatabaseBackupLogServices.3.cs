@@ -23,7 +23,7 @@ public partial class DatabaseBackupLogServices : global::Application.BaseService
     /// <summary>
     /// 导入旧系统数据库数据
     /// </summary>
-    public async Task<ResultDto> MigrateOldData(MigrateOldDataDto migrateOldDataDto)
+    private async Task<ResultDto> RestoreOldDatabaseCore(MigrateOldDataDto migrateOldDataDto)
     {
         if (migrateOldDataDto.DbType == "SqlServer")
         {
@@ -591,7 +591,7 @@ public partial class DatabaseBackupLogServices : global::Application.BaseService
                     await Db.Ado.CommitTranAsync();
 
                     //通知客户端数据库已恢复
-                    await _context.Clients.All.SendAsync("OnDatabasesRestored");
+                    await _hubContext.Clients.All.SendAsync("OnDatabasesRestored");
                 }
                 catch (Exception)
                 {
@@ -1152,7 +1152,7 @@ public partial class DatabaseBackupLogServices : global::Application.BaseService
                     await Db.Ado.CommitTranAsync();
 
                     //通知客户端数据库已恢复
-                    await _context.Clients.All.SendAsync("OnDatabasesRestored");
+                    await _hubContext.Clients.All.SendAsync("OnDatabasesRestored");
                 }
                 catch (Exception)
                 {

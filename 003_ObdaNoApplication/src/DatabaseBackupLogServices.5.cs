@@ -2,6 +2,7 @@ using Application.Contracts.Dtos;
 using ObdaNo.Application.CommonServices.Databases;
 using ObdaNo.Application.SignalRs.Server;
 using Furion.Schedule;
+using ObdaNo.Domain.Shared;
 using Furion.TimeCrontab;
 using Microsoft.AspNetCore.SignalR;
 
@@ -25,6 +26,29 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
     private DatabaseBackupStatus DatabaseBackupStatus;
     private DatabaseBackupType DatabaseBackupType;
     private ISchedulerFactory _ISchedulerFactory;
+
+    public DatabaseBackupLogServices(IDatabaseBackupLogRepository databaseBackupLogRepository, ISysOperatorPowerServices sysOperatorPowerServices,
+        ISysLogServices sysLogServices, ICommonServices commonServices, ISystemConfigServices systemConfigServices, IHubContext<ServerHub> hubContext,
+        ApplicationConfigService applicationConfigService, MySqlService mySqlService, DbServices dbServices, SystemConfig systemConfig,
+        DatabaseBackupStatus databaseBackupStatus, DatabaseBackupType databaseBackupType, ISchedulerFactory schedulerFactory)
+        : base(databaseBackupLogRepository)
+    {
+        _IDatabaseBackupLogRepository = databaseBackupLogRepository;
+        _ISysOperatorPowerServices = sysOperatorPowerServices;
+        _ISysLogServices = sysLogServices;
+        _ICommonServices = commonServices;
+        _ISystemConfigServices = systemConfigServices;
+        _hubContext = hubContext;
+        _ApplicationConfigService = applicationConfigService;
+        _MySqlService = mySqlService;
+        _IDbServices = dbServices;
+        _SystemConfig = systemConfig;
+        DatabaseBackupStatus = databaseBackupStatus;
+        DatabaseBackupType = databaseBackupType;
+        _ISchedulerFactory = schedulerFactory;
+    }
+
+    private ICommonServices CommonService => _ICommonServices;
 
     /// <summary>
     /// 是否正在备份数据库
@@ -90,7 +114,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             await Db.Insertable(databaseBackupLog).ExecuteCommandAsync();
 
 
-            var (backupFilePath, errorMsg) = await StartBackup();
+            var (backupFilePath, errorMsg) = await BackupToFile();
             if (!File.Exists(backupFilePath) || errorMsg.IsNotNullOrEmpty())
             {
                 databaseBackupLog.BackupStatus = DatabaseBackupStatus.Failed.TypeCode;
@@ -137,6 +161,8 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
     [NonAction]
     public async Task<ResultDto<bool>> AutoBackup()
     {
+        // Fails without touching the log when auto backup is off; a null setting counts as off.
+        if (!_SystemConfig.DB_AutoBackupDB.GetValueOrDefault()) return Fail<bool>(L.Text["系统未启用自动备份数据库功能"]);
         if (IsRunningBackup)
         {
             return Fail(L.Text["系统正在备份数据库,请稍后重试"], false);
@@ -163,7 +189,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             await Db.Insertable(databaseBackupLog).ExecuteCommandAsync();
 
 
-            var (backupFilePath, errorMsg) = await StartBackup();
+            var (backupFilePath, errorMsg) = await BackupToFile();
             if (!File.Exists(backupFilePath) || errorMsg.IsNotNullOrEmpty())
             {
                 databaseBackupLog.BackupStatus = DatabaseBackupStatus.Failed.TypeCode;
@@ -199,7 +225,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
         }
         finally
         {
-            await _ISysLogServices.AuditAdd(nameof(DatabaseBackupLogServices), databaseBackupLog, "ManuBackup");
+            await _ISysLogServices.AuditAdd(nameof(DatabaseBackupLogServices), databaseBackupLog, "AutoBackup");
             IsRunningBackup = false;
         }
     }
@@ -400,7 +426,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
     private static readonly SemaphoreSlim Semaphore = new SemaphoreSlim(1, 1);
 
 
-    private async Task<(string backupFilePath, string errorMsg)> StartBackup()
+    private async Task<(string backupFilePath, string errorMsg)> BackupToFile()
     {
         var mysqlPath = _MySqlService.GetMysqlDumpPath();
         if (!File.Exists(mysqlPath))
@@ -509,38 +535,6 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
         }
         await Task.Delay(5000);
         return (true, result.output);
-    }
-
-    /// <summary>
-    /// 还原旧数据库数据
-    /// </summary>
-    public async Task<ResultDto> RestoreOldDatabase(MigrateOldDataDto migrateOldDataDto)
-    {
-        if (IsRunningRestore)
-        {
-            return Fail(L.Text["系统正在还原数据库,请稍后重试"]);
-        }
-        
-        //启动一个线程执行迁移旧数据
-        _ = Task.Run(async () =>
-        {
-            try
-            {
-                //进入函数就设置为true,避免重入
-                IsRunningRestore = true;
-                await RestoreOldDatabaseCore(migrateOldDataDto);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e.ToString());
-            }
-            finally
-            {
-                IsRunningRestore = false;
-            }
-        });
-
-        return Success();
     }
 
     /// <summary>

@@ -33,10 +33,10 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             await Semaphore . WaitAsync () ;
 
             if ( IsRunningRestore )
-                return Fail ( L . Text [ "系统正在还原数据库,请稍后重试" ] ) ;
+                return Fail<bool> ( L . Text [ "系统正在还原数据库,请稍后重试" ] ) ;
 
             if ( IsRunningBackup )
-                return Fail ( L . Text [ "系统正在备份数据库,请稍后重试" ] ) ;
+                return Fail<bool> ( L . Text [ "系统正在备份数据库,请稍后重试" ] ) ;
 
             // Set before the semaphore is released so a second caller is refused even though the
             // backup itself outlives this request.
@@ -72,7 +72,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
         catch ( Exception ex )
         {
             Serilog . Log . Error ( ex . ToString ( ) ) ;
-            return Fail ( ex . Message ) ;
+            return Fail<bool> ( ex . Message ) ;
         }
         finally
         {
@@ -82,8 +82,15 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
 
     public async Task<ResultDto> RestoreOldDatabase ( MigrateOldDataDto migrateOldDataDto )
     {
+        if ( IsRunningRestore )
+            return Fail ( L . Text [ "系统正在还原数据库,请稍后重试" ] ) ;
         try
         {
+            //进入函数就设置为true,避免重入
+            IsRunningRestore = true ;
+            // Impersonation exists only on Windows; elsewhere the import runs as the service's own user.
+            if ( ! OperatingSystem . IsWindows () )
+                return await RestoreOldDatabaseCore ( migrateOldDataDto ) ;
             using ( var currentIdentity = WindowsIdentity . GetCurrent () )
             {
                 var sessionid = migrateOldDataDto . WindowsSessionId;
@@ -103,7 +110,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
                         Serilog.Log.Information("RestoreOldDatabase: 模拟当前登陆用户身份执行导入");
                         return await WindowsIdentity . RunImpersonatedAsync ( userToken , async ( ) =>
                         {
-                                return await RestoreDatabase ( migrateOldDataDto ) ;
+                                return await RestoreOldDatabaseCore ( migrateOldDataDto ) ;
                         } ) ;
                     }
                 }
@@ -116,6 +123,48 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
         {
             Serilog.Log.Error($"RestoreOldDatabase: {ex}");
             return Fail( ex.Message );
+        }
+        finally
+        {
+            IsRunningRestore = false ;
+        }
+    }
+
+    /// <summary>
+    /// Runs the dump for a log row already written by StartBackup and records the outcome on it.
+    /// </summary>
+    private async Task ExecuteBackup ( DatabaseBackupLog databaseBackupLog )
+    {
+        try
+        {
+            var ( backupFilePath , errorMsg ) = await BackupToFile () ;
+            if ( ! File . Exists ( backupFilePath ) || errorMsg . IsNotNullOrEmpty () )
+            {
+                databaseBackupLog . BackupStatus = DatabaseBackupStatus . Failed . TypeCode ;
+                databaseBackupLog . Remark = errorMsg ;
+            }
+            else
+            {
+                var fileInfo = new FileInfo ( backupFilePath ) ;
+                databaseBackupLog . BackupFileName = fileInfo . Name ;
+                databaseBackupLog . BackupFilePath = backupFilePath ;
+                databaseBackupLog . BackupFileSize = fileInfo . Length ;
+                databaseBackupLog . BackupStatus = fileInfo . Length == 0 ? DatabaseBackupStatus . Failed . TypeCode : DatabaseBackupStatus . Success . TypeCode ;
+                databaseBackupLog . Remark = fileInfo . Length == 0 ? L . Text [ "备份失败" ] : L . Text [ "备份成功" ] ;
+                DeleteOldBackup ( fileInfo . DirectoryName ) ;
+            }
+        }
+        catch ( Exception ex )
+        {
+            Serilog . Log . Error ( ex . ToString ( ) ) ;
+            databaseBackupLog . BackupStatus = DatabaseBackupStatus . Failed . TypeCode ;
+            databaseBackupLog . Remark = ex . Message ;
+        }
+        finally
+        {
+            await Db . Updateable ( databaseBackupLog ) . ExecuteCommandAsync () ;
+            await _ISysLogServices . AuditAdd ( nameof ( DatabaseBackupLogServices ) , databaseBackupLog , "StartBackup" ) ;
+            IsRunningBackup = false ;
         }
     }
 }

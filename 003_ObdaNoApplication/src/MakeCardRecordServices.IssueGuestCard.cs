@@ -11,8 +11,6 @@ using System.Threading.Tasks;
 using Z.ExtensionMethods.VB;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
-using ObdaNo.Domain.Model.Models.CardInfos;
-using ObdaNo.Domain.Model.Models.Room;
 
 namespace ObdaNo.Application;
 
@@ -217,7 +215,7 @@ public partial class MakeCardRecordServices
             switch (issueGuestCardDto.IssueGuestCardMode)
             {
                 case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
-                    roomInfo.StatusCode = (byte)RoomStatus.Reserved;
+                    roomInfo.StatusCode = (byte)RoomStatusEnum.Reserved;
                     roomInfo.CurrCardCount ??= 0;
                     // The count must match the number of open guest cards; ReturnCardInternal
                     // subtracts one per return.
@@ -494,7 +492,7 @@ public partial class MakeCardRecordServices
             {
                 case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
                     // No CurrCardCount increase here, because no card exists.
-                    roomInfo.StatusCode = (byte)RoomStatus.Reserved;
+                    roomInfo.StatusCode = (byte)RoomStatusEnum.Reserved;
                     if (roomInfo.CheckInDate == null || roomInfo.CheckInDate > noIssueGuestCardDto.BillRoom.InDate) roomInfo.CheckInDate = noIssueGuestCardDto.BillRoom.InDate;
                     if (roomInfo.CheckOutDate == null || roomInfo.CheckOutDate < noIssueGuestCardDto.BillRoom.PlanOutDate) roomInfo.CheckOutDate = noIssueGuestCardDto.BillRoom.PlanOutDate;
                     roomInfo.LastCheckOutDate = null;

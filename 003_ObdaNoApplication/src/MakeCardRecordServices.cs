@@ -54,6 +54,27 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
     private SystemConfig _systemConfig;
     private ISysLogServices _sysLogServices;
 
+    public MakeCardRecordServices(IMakeCardRecordRepository makeCardRecordRepository, IRoomInfoServices roomInfoServices, ICardStateServices cardStateServices,
+        IRoomCardCodeListServices roomCardCodeListServices, ICardUsersInfoServices cardUsersInfoServices, ILastBillNoServices lastBillNoServices,
+        IBillInfoServices billInfoServices, IBillRoomsServices billRoomsServices, ICardConsumeOrdersServices cardConsumeOrdersServices,
+        IKeyCardReplaceNoServices keyCardReplaceNoServices, ICommonServices commonServices, SystemConfig systemConfig, ISysLogServices sysLogServices)
+        : base(makeCardRecordRepository)
+    {
+        _makeCardRecordRepository = makeCardRecordRepository;
+        _roomInfoServices = roomInfoServices;
+        _cardStateServices = cardStateServices;
+        _roomCardCodeListServices = roomCardCodeListServices;
+        _cardUsersInfoServices = cardUsersInfoServices;
+        _lastBillNoServices = lastBillNoServices;
+        _billInfoServices = billInfoServices;
+        _billRoomsServices = billRoomsServices;
+        _cardConsumeOrdersServices = cardConsumeOrdersServices;
+        _keyCardReplaceNoServices = keyCardReplaceNoServices;
+        _commonServices = commonServices;
+        _systemConfig = systemConfig;
+        _sysLogServices = sysLogServices;
+    }
+
     /// <summary>
     ///     查询制卡记录
     /// </summary>

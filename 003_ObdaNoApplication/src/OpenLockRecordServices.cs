@@ -13,6 +13,12 @@ public class OpenLockRecordServices : BaseServices<OpenLockRecord>, IOpenLockRec
 {
     private IOpenLockRecordRepository _openLockRecordRepository;
     private IRoomInfoRepository _roomInfoRepository;
+
+    public OpenLockRecordServices(IOpenLockRecordRepository openLockRecordRepository, IRoomInfoRepository roomInfoRepository) : base(openLockRecordRepository)
+    {
+        _openLockRecordRepository = openLockRecordRepository;
+        _roomInfoRepository = roomInfoRepository;
+    }
     /// <summary>
     /// 同步数据
     /// </summary>

@@ -19,6 +19,11 @@ namespace ObdaNo.Application
     {
         private IRoomCardCodeListRepository roomCardCodeListRepository;
 
+        public RoomCardCodeListServices(IRoomCardCodeListRepository roomCardCodeListRepository) : base(roomCardCodeListRepository)
+        {
+            this.roomCardCodeListRepository = roomCardCodeListRepository;
+        }
+
         /// <summary>
         /// 同步卡数据
         /// </summary>

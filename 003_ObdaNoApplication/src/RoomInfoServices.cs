@@ -31,6 +31,16 @@ public class RoomInfoServices : BaseServices<RoomInfo>, IRoomInfoServices, ITran
     private ICommonServices _commonServices;
     private ISysLogServices _sysLogServices;
 
+    public RoomInfoServices(IRoomInfoRepository roomInfoRepository, SystemConfig systemConfig, ISysOperatorPowerServices sysOperatorPowerServices,
+        ICommonServices commonServices, ISysLogServices sysLogServices) : base(roomInfoRepository)
+    {
+        _roomInfoRepository = roomInfoRepository;
+        _systemConfig = systemConfig;
+        _sysOperatorPowerServices = sysOperatorPowerServices;
+        _commonServices = commonServices;
+        _sysLogServices = sysLogServices;
+    }
+
     public async Task<ResultDto<PageModel<RoomInfo>>> SyncData(int pageIndex, int pageSize = 500)
     {
         var data = await this.QueryPage(null, pageIndex, pageSize);

@@ -88,7 +88,7 @@ namespace ObdaNo.Application
         {
             // The permission check runs before any field check, so an operator without rights gets
             // the permission error even for bad input.
-            var resultDto = await _OperatorPowerServices.CheckPower((int)MenuId.房间类型管理, "房间类型管理");
+            var resultDto = await _OperatorPowerServices.CheckPower((int)MenuId.房间类型管理, "");
             if (!resultDto.Succeeded)
             {
                 return Fail<int>(resultDto.Errors);
@@ -190,7 +190,7 @@ namespace ObdaNo.Application
         /// <returns></returns>
         public async Task<ResultDto<bool>> Delete(int id)
         {
-            var resultDto = await _OperatorPowerServices.CheckPower((int)MenuId.房间类型管理, "房间类型管理");
+            var resultDto = await _OperatorPowerServices.CheckPower((int)MenuId.房间类型管理, "");
             if (!resultDto.Succeeded)
             {
                 return Fail<bool>(resultDto.Errors);

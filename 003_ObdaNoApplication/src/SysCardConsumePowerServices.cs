@@ -13,6 +13,12 @@ public class SysCardConsumePowerServices : BaseServices<SysCardConsumePower>, IS
     private ISysCardConsumePowerRepository _iRepository;
     private ICommonServices _common;
 
+    public SysCardConsumePowerServices(ISysCardConsumePowerRepository repository, ICommonServices common) : base(repository)
+    {
+        _iRepository = repository;
+        _common = common;
+    }
+
     public async Task<ResultDto<global::Domain.Model.PageModel<SysCardConsumePower>>> SyncData(int pageIndex, int pageSize = 500)
     {
         var model = await QueryPage(null, pageIndex, pageSize, "Id");
@@ -57,7 +63,7 @@ public class SysCardConsumePowerServices : BaseServices<SysCardConsumePower>, IS
     /// <returns></returns>
     public async Task<ResultDto> CheckPower(int typeCode, string operatorId = "")
     {
-        return await CheckPower(new SysCardConsumePower() { OperatorID = operatorId, TypeCode = typeCode });
+        return await CheckPower(new SysCardConsumePower() { OperatorID = operatorId, TypeCode = (byte)typeCode });
     }
 
     /// <summary>

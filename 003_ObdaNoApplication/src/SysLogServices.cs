@@ -17,6 +17,12 @@ public class SysLogServices : BaseServices<SysLog>, ISysLogServices
     private ISysLogRepository _iRepository;
     private ICommonServices _commonServices;
 
+    public SysLogServices(ISysLogRepository repository, ICommonServices commonServices) : base(repository)
+    {
+        _iRepository = repository;
+        _commonServices = commonServices;
+    }
+
     /// <summary>
     /// 分页获取列表记录
     /// </summary>

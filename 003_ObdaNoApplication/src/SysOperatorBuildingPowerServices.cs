@@ -14,7 +14,7 @@ public class SysOperatorBuildingPowerServices(ISysOperatorBuildingPowerRepositor
         ICommonServices commonServices)
     : BaseServices<SysOperatorBuildingPower>, ISysOperatorBuildingPowerServices
 {
-    public async Task<ResultDto<Domain.Model.PageModel<SysOperatorBuildingPower>>> SyncData(int pageIndex,
+    public async Task<ResultDto<global::Domain.Model.PageModel<SysOperatorBuildingPower>>> SyncData(int pageIndex,
            int pageSize = 500)
     {
         var datas = await QueryPage(pageIndex: pageIndex, pageSize: pageSize);

@@ -14,7 +14,7 @@ namespace ObdaNo.Application;
 public class SysOperatorPowerServices(ISysOperatorPowerRepository repository,
 ICommonServices commonServices) : BaseServices<SysOperatorPower>, ISysOperatorPowerServices
 {
-    public async Task<ResultDto<Domain.Model.PageModel<SysOperatorPower>>> SyncData(int pageIndex,
+    public async Task<ResultDto<global::Domain.Model.PageModel<SysOperatorPower>>> SyncData(int pageIndex,
        int pageSize = 500)
     {
         var datas = await QueryPage(pageIndex: pageIndex, pageSize: pageSize);
@@ -38,7 +38,8 @@ ICommonServices commonServices) : BaseServices<SysOperatorPower>, ISysOperatorPo
         }
         var power = await repository.GetPower(sysOperatorPower.OperatorID,
             sysOperatorPower.FuncID);
-        if (power == null)
+        // The repository answers a missing or disabled right with an empty row, not null.
+        if (power == null || power.Id <= 0)
         {
             return Fail(L.Text["对不起，你无此操作权限！"]);
         }

@@ -162,7 +162,7 @@ namespace ObdaNo.Application
                     systemConfig.System_NoonNighCheckOut = sysVarDefine.VarValue.ToTimeOnly();
                     break;
                 case "MELNOLIACloud_RefreshDelay":
-                    systemConfig.MELNOLIACloud_RefreshDelay = sysVarDefine.VarValue.ToInt(0);
+                    systemConfig.HSJCloud_RefreshDelay = sysVarDefine.VarValue.ToInt(0);
                     break;
                 case "System_GuestCardCanOpenDBLock":
                     systemConfig.System_GuestCardCanOpenDBLock = sysVarDefine.VarValue.ToBool();

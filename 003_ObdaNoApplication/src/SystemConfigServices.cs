@@ -243,14 +243,14 @@ namespace ObdaNo.Application
             }
 
             // 重置部分功能为默认状态
-            await _systemsFunctionsServices.Update(func => new SysFunctions
+            await _systemsFunctionsServices.Update(func => new ObdaNo.Domain.Model.Entities.SysFunctions
             {
                 Enabled = true
             }, func => func.FuncID == (int)ESysFuncID.C33 || func.FuncID == (int)ESysFuncID.C66);
 
             // This runs on every start. The C68, C69, C70, C71 and C74 functions are on only in
             // Dev or Release mode and are switched off in every other mode.
-            await _systemsFunctionsServices.Update(func => new SysFunctions
+            await _systemsFunctionsServices.Update(func => new ObdaNo.Domain.Model.Entities.SysFunctions
             {
                 Enabled = (_systemConfig.AppRunMode == AppRunMode.Dev || _systemConfig.AppRunMode == AppRunMode.Release)
             }, func => func.FuncID == (int)ESysFuncID.C68 || func.FuncID == (int)ESysFuncID.C69 ||

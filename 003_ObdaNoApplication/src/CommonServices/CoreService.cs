@@ -82,7 +82,7 @@ namespace ObdaNo.Application.CommonServices
                     }
                     //3.启动服务
                     Log.Information($"正在启动服务[{WebServiceName}],请稍等...");
-                    if (NssmHelper.StartService(WebServiceName, ref outPut, _mySqlServices.MysqlNssm))
+                    if (NssmHelper.StartService(WebServiceName, out outPut, _mySqlServices.MysqlNssm))
                     {
                         Log.Information($"启动服务[{WebServiceName}]成功");
                         break;
@@ -159,7 +159,7 @@ namespace ObdaNo.Application.CommonServices
                     }
                     //3.启动服务
                     Log.Information($"正在启动服务[{DaemonServiceName}],请稍等...");
-                    if (NssmHelper.StartService(DaemonServiceName, ref outPut, _mySqlServices.MysqlNssm))
+                    if (NssmHelper.StartService(DaemonServiceName, out outPut, _mySqlServices.MysqlNssm))
                     {
                         Log.Information($"启动服务[{DaemonServiceName}]成功");
                         break;

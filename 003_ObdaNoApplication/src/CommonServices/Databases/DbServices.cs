@@ -1,12 +1,10 @@
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Domain.Shared.Utils;
 using Furion;
 using Furion.DependencyInjection;
 using SqlSugar;
 using Serilog;
 using System.Diagnostics.CodeAnalysis;
 using Application;
-using Application.Contracts.Databases;
 using Domain.IRepository.UnitOfWorks;
 using Infrastructure.Shared.Configs;
 using Infrastructure.Shared.Extensions;

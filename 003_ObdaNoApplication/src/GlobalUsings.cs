@@ -1,0 +1,19 @@
+// The project's global usings: several files use these namespaces' types without a using of their own.
+global using Application;
+global using Application.Contracts;
+global using Application.Contracts.Dtos;
+global using Domain.Model;
+global using Furion.DependencyInjection;
+global using Infrastructure.Shared.Extensions;
+global using Infrastructure.Shared.Helpers;
+global using Infrastructure.Shared.Models;
+global using Microsoft.AspNetCore.Mvc;
+global using ObdaNo.Application.Contracts;
+global using ObdaNo.Application.Contracts.Dtos.DataManagers;
+global using ObdaNo.Application.Contracts.Dtos.Others;
+global using ObdaNo.Domain.IRepository;
+global using ObdaNo.Domain.Model.Dtos;
+global using ObdaNo.Domain.Model.Entities;
+global using ObdaNo.Domain.Model.QueryModels.DataManagers;
+global using Serilog;
+global using Z.ExtensionMethods.VB;

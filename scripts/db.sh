@@ -45,5 +45,6 @@ GRANT ALL PRIVILEGES ON *.* TO 'obdano'@'localhost' WITH GRANT OPTION;"
 if [ -f "$SCHEMA" ] && [ "$(cli -N -e "select count(*) from information_schema.tables where table_schema='$DB_NAME'")" = "0" ]; then
   cli "$DB_NAME" < "$SCHEMA"
 fi
-export ConnectionStrings__Default="Server=127.0.0.1;Port=$DB_PORT;Database=$DB_NAME;Uid=obdano;Pwd=obdano;AllowUserVariables=true;"
+# Database, user and password stand 2nd to 4th: the backup code reads them by position.
+export ConnectionStrings__Default="Server=127.0.0.1;Database=$DB_NAME;Uid=obdano;Pwd=obdano;Port=$DB_PORT;AllowUserVariables=true;"
 echo "$ConnectionStrings__Default"

@@ -13,7 +13,10 @@ failed=$(grep -oE "Failed: +[0-9]+" "$log" | awk '{s+=$2} END {print s+0}')
 [ "$rc" -eq 0 ] || [ "$failed" -gt 0 ] || failed=$((failed+1))
 # The Setup tests run under Mono (net48 WinForms); their script prints "N passed, N failed" last.
 if [ -f tests/Setup.Tests/run.sh ]; then
-  line=$(bash tests/Setup.Tests/run.sh 2>&1 | tee /dev/stderr | tail -1)
+  mono_log=$(mktemp)
+  bash tests/Setup.Tests/run.sh > "$mono_log" 2>&1
+  cat "$mono_log"
+  line=$(tail -1 "$mono_log")
   if [[ "$line" =~ ^([0-9]+)\ passed,\ ([0-9]+)\ failed$ ]]; then
     passed=$((passed+BASH_REMATCH[1])); failed=$((failed+BASH_REMATCH[2]))
   else

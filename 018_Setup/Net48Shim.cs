@@ -1,7 +1,6 @@
 // What .NET Framework 4.8 lacks and the Setup sources (018, 002 and the linked 007 files) call:
 // the newer .NET members, written as C# 14 extension members so the sources stay as they are.
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -71,7 +70,7 @@ internal static class Net48Shim
 
     extension(ProcessStartInfo startInfo)
     {
-        /// <summary>Each added argument is appended to Arguments, quoted as .NET Core does.</summary>
+        /// <summary>Each added argument is appended to Arguments, quoted by .NET Core's rules.</summary>
         public Collection<string> ArgumentList => new ArgumentCollection(startInfo);
 
         /// <summary>.NET Framework writes standard input in Console.InputEncoding; the setting is not kept.</summary>
@@ -125,7 +124,8 @@ internal static class Net48Shim
 
         public string Replace(string oldValue, string? newValue, StringComparison comparisonType)
         {
-            var result = new System.Text.StringBuilder();
+            if (string.IsNullOrEmpty(oldValue)) throw new ArgumentException("String cannot be of zero length.", nameof(oldValue));
+            var result = new StringBuilder();
             var start = 0;
             int index;
             while ((index = s.IndexOf(oldValue, start, comparisonType)) >= 0)
@@ -142,8 +142,29 @@ internal static class Net48Shim
         protected override void InsertItem(int index, string item)
         {
             base.InsertItem(index, item);
-            var quoted = item.Length > 0 && item.IndexOfAny([' ', '\t', '"']) < 0 ? item : "\"" + item.Replace("\"", "\\\"") + "\"";
-            startInfo.Arguments = string.IsNullOrEmpty(startInfo.Arguments) ? quoted : startInfo.Arguments + " " + quoted;
+            var quoted = new StringBuilder();
+            if (item.Length > 0 && item.IndexOfAny([' ', '\t', '"']) < 0)
+            {
+                quoted.Append(item);
+            }
+            else
+            {
+                // Backslashes are doubled before a quote (which is escaped) and before the closing quote.
+                var backslashes = 0;
+                quoted.Append('"');
+                foreach (var c in item)
+                {
+                    if (c == '\\')
+                    {
+                        backslashes++;
+                        continue;
+                    }
+                    quoted.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes).Append(c);
+                    backslashes = 0;
+                }
+                quoted.Append('\\', backslashes * 2).Append('"');
+            }
+            startInfo.Arguments = string.IsNullOrEmpty(startInfo.Arguments) ? quoted.ToString() : startInfo.Arguments + " " + quoted;
         }
     }
 }

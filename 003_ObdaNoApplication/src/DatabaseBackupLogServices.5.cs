@@ -278,8 +278,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             }
 
             //.../MySql/bin/MySqlDump.exe
-            var backupFolder = mysqlPath.Replace(@"\bin\mysqldump.exe", "", StringComparison.OrdinalIgnoreCase) +
-                               @"\backup";
+            var backupFolder = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(mysqlPath))!, "backup");
             if (!Directory.Exists(backupFolder))
             {
                 Directory.CreateDirectory(backupFolder);
@@ -440,15 +439,14 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
         var password = connStrs[3].Split('=').Last();
 
         //.../MySql/bin/MySqlDump.exe
-        var backupFolder = mysqlPath.Replace(@"\bin\mysqldump.exe", "", StringComparison.OrdinalIgnoreCase) +
-                           @"\backup";
+        var backupFolder = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(mysqlPath))!, "backup");
         if (!Directory.Exists(backupFolder))
         {
             Directory.CreateDirectory(backupFolder);
         }
 
         //eg: D:\MySql\backup\db20260311175807123.sql
-        var backupFilePath = backupFolder + $@"\{dbName}{DateTime.Now:yyyyMMddHHmmssfff}.sql";
+        var backupFilePath = Path.Combine(backupFolder, $"{dbName}{DateTime.Now:yyyyMMddHHmmssfff}.sql");
         //--quick           大表分块读取，不把整个表加载到内存，只占少量内存
         //--extended-insert 多行合一条INSERT语句，体积大幅缩小
         //--max_allowed_packet=64M 允许更大的数据包
@@ -459,11 +457,11 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             $@"{mysqlPath} --quick --single-transaction --extended-insert --max_allowed_packet=67107840 --net_buffer_length=16384 --ignore-table={dbName}.{nameof(SysLog)} -u{user} -p{password} {dbName} >""{backupFilePath}""";
         var result = CmdHelper.ExecuteCmd(backupCmd);
 
-        if (result.output.Contains("[Warning]", StringComparison.OrdinalIgnoreCase))
-            result.output = string.Empty;
+        if (result.error.Contains("[Warning]", StringComparison.OrdinalIgnoreCase))
+            result.error = string.Empty;
 
         await Task.Delay(3000);
-        return (backupFilePath, result.output);
+        return (backupFilePath, result.error);
     }
 
     //删除系统設置中配置的备份文件数量之外的旧备份文件
@@ -512,7 +510,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             return (false, L.Text["MysqlDump不存在"]);
         }
 
-        var mysql = mysqlPath.Replace(@"\bin\mysqldump.exe", @"\bin\mysql.exe", StringComparison.OrdinalIgnoreCase);
+        var mysql = Path.Combine(Path.GetDirectoryName(mysqlPath)!, "mysql" + Path.GetExtension(mysqlPath));
         if (!File.Exists(mysql))
         {
             return (false, L.Text["Mysql不存在"]);
@@ -528,13 +526,13 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
             $@"{mysql} -u{user} -p{password} {dbName} <""{backupFile.BackupFilePath}""";
         var result = CmdHelper.ExecuteCmd(restoreCmd);
         
-        if (result.output.Contains("[Warning]", StringComparison.OrdinalIgnoreCase))
+        if (result.error.Contains("[Warning]", StringComparison.OrdinalIgnoreCase))
         {
-            Log.Warning("Restore sql:" + Environment.NewLine + result.output);
-            result.output = string.Empty;
+            Log.Warning("Restore sql:" + Environment.NewLine + result.error);
+            result.error = string.Empty;
         }
         await Task.Delay(5000);
-        return (true, result.output);
+        return (true, result.error);
     }
 
     /// <summary>

@@ -33,10 +33,15 @@ namespace ObdaNo.Application.HostServices
         public async Task StartAsync(CancellationToken cancellationToken)
         {
             Log.Information("****************************Starting ObdaNo.Web.Service****************************");
-            _coreService.Init();
-            _coreService.OpenServicesFirewallPort();
-            _coreService.StartDaemonService();
-            _coreService.StartMySqlService();
+            // The MySQL/NSSM/Daemon services and the firewall exist only on a Windows host; elsewhere
+            // the database is already up and the start goes straight to waiting for it.
+            if (OperatingSystem.IsWindows())
+            {
+                _coreService.Init();
+                _coreService.OpenServicesFirewallPort();
+                _coreService.StartDaemonService();
+                _coreService.StartMySqlService();
+            }
             // Must finish before UpdateDb and InitSystemConfig, which both need a reachable
             // database; if it never comes up the process exits here.
             await WaitMySqlServicesRunning();
@@ -64,7 +69,7 @@ namespace ObdaNo.Application.HostServices
             try
             {
                 var waitTimes = 100;
-                while (!_coreService.MySqlServiceIsRunning)
+                while (OperatingSystem.IsWindows() && !_coreService.MySqlServiceIsRunning)
                 {
                     await Task.Delay(3000);
                     if (--waitTimes == 0)

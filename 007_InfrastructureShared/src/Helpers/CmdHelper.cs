@@ -3,7 +3,7 @@ using System.Diagnostics;
 namespace Infrastructure.Shared.Helpers
 {
     /// <summary>
-    /// 通过 cmd.exe 执行命令（Windows）
+    /// 通过命令行执行命令：Windows 用 cmd.exe，其他系统用 /bin/sh
     /// </summary>
     public static class CmdHelper
     {
@@ -16,8 +16,8 @@ namespace Infrastructure.Shared.Helpers
             {
                 StartInfo =
                 {
-                    FileName = "cmd.exe",
-                    Arguments = "/Q",
+                    FileName = Environment.OSVersion.Platform == PlatformID.Win32NT ? "cmd.exe" : "/bin/sh",
+                    Arguments = Environment.OSVersion.Platform == PlatformID.Win32NT ? "/Q" : "",
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     RedirectStandardInput = true,

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infrastructure.Shared.Configs;
-using Setup;
 
 namespace Setup.Tests;
 

@@ -111,7 +111,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
 
         try
         {
-            await Db.Insertable(databaseBackupLog).ExecuteCommandAsync();
+            databaseBackupLog.Id = await Db.Insertable(databaseBackupLog).ExecuteReturnIdentityAsync();
 
 
             var (backupFilePath, errorMsg) = await BackupToFile();
@@ -186,7 +186,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
 
         try
         {
-            await Db.Insertable(databaseBackupLog).ExecuteCommandAsync();
+            databaseBackupLog.Id = await Db.Insertable(databaseBackupLog).ExecuteReturnIdentityAsync();
 
 
             var (backupFilePath, errorMsg) = await BackupToFile();

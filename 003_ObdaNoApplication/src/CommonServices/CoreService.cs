@@ -247,7 +247,7 @@ namespace ObdaNo.Application.CommonServices
                 }
                 // Backups sit beside the MySQL bin folder, e.g. C:\mysql\bin\mysqldump.exe gives
                 // C:\mysql\backup.
-                var backupPath = mysqldumpPath.Replace("\\bin\\mysqldump.exe", "", StringComparison.OrdinalIgnoreCase) + "\\backup";
+                var backupPath = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(mysqldumpPath))!, "backup");
                 if (!Directory.Exists(backupPath))
                 {
                     Directory.CreateDirectory(backupPath);

@@ -13,6 +13,7 @@ using Furion.Localization;
 using Furion.Schedule;
 using Furion.UnifyResult;
 using Infrastructure.Shared.Helpers;
+using Infrastructure.Shared.Models;
 using Infrastructure.Shared.UnhandledExceptions;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Localization;

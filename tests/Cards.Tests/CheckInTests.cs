@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Domain.Model;
 using ObdaNo.Application.Contracts;
+using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Dtos.RoomInfo;
 using ObdaNo.Domain.Model.QueryModels.RoomInfo;
 using ObdaNo.Domain.Shared;
@@ -82,5 +83,33 @@ public class CheckInTests
         var newRoom = await Hotel.Room(admin, rooms[1]);
         Assert.Equal(((byte?)1, (int?)1, checkIn.BillNo), (newRoom.StatusCode, newRoom.CurrCardCount, newRoom.BillNo));
         Assert.NotNull((await records.Single(m => m.AutoCode == checkIn.AutoCode)).ReturnCardDate);
+    }
+    [Fact]
+    public async Task A_pre_booked_check_in_leaves_the_rooms_vacant_until_it_is_confirmed()
+    {
+        await using var admin = Host.As("Admin");
+        var rooms = await Hotel.NewRooms(admin, 2);
+        var records = admin.Get<IMakeCardRecordServices>();
+        var billNo = "";
+        foreach (var room in rooms)
+        {
+            var plan = Hotel.CheckIn(room, Hotel.Card(), billNo: billNo);
+            plan.BillInfo.BillState = 3;
+            plan.BillRoom.IsPlanOrder = true;
+            var issued = await records.IssueGuestCard(plan);
+            Assert.True(issued.Succeeded, issued.Errors);
+            billNo = issued.Data!.BillNo;
+        }
+        var planned = await Hotel.Room(admin, rooms[0]);
+        Assert.Equal(((byte?)0, (int?)1, DateTime.Today.AddHours(12)), (planned.StatusCode, planned.PlanMakeCardCount, planned.PlanCheckInDate));
+
+        var toConfirm = rooms.Select(r => new BillRoomDto { BillNo = billNo, RoomName = r.RoomName }).ToList();
+        var confirmed = await admin.Get<IBillRoomsServices>().ConfirmCheckIn(toConfirm);
+        Assert.True(confirmed.Succeeded, confirmed.Errors);
+        var live = await Hotel.Room(admin, rooms[1]);
+        Assert.Equal(((byte?)1, (int?)1, (int?)0, billNo), (live.StatusCode, live.CurrCardCount, live.PlanMakeCardCount, live.BillNo));
+        Assert.All(await records.Query(m => m.BillNo == billNo), m => Assert.False(m.IsPlanOrder));
+        // a second confirm finds the rooms occupied
+        Assert.False((await admin.Get<IBillRoomsServices>().ConfirmCheckIn(toConfirm)).Succeeded);
     }
 }

@@ -1,4 +1,7 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using Application;
 using Furion.Schedule;
 using Furion.UnifyResult;
@@ -31,7 +34,10 @@ internal static class Host
 
     public static Task<WebApplication> Started => App.Value;
 
-    public static string Url => Started.Result.Urls.First();
+    public static readonly string Url = "http://127.0.0.1:" + FreePort();
+
+    /// <summary>File name and bytes of each upload the cloud server stand-in (on this machine) received.</summary>
+    public static readonly ConcurrentQueue<(string Name, byte[] Bytes)> Uploads = new();
 
     private static async Task<WebApplication> StartAsync()
     {
@@ -44,7 +50,9 @@ internal static class Host
         var connectionString = $"Server={server.Server};Database={DbName};Uid={server.UserID};Pwd={server.Password};Port={server.Port};AllowUserVariables=true;";
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.Configuration["ConnectionStrings:Default"] = connectionString;
-        builder.WebHost.UseUrls("http://127.0.0.1:0");
+        builder.WebHost.UseUrls(Url);
+        // The log upload's cloud server is a setting (ObdanoCloudServer); here it points at this host.
+        Environment.SetEnvironmentVariable("ObdanoCloudServer", Url);
         builder = builder.Inject((_, options) => options.AutoRegisterBackgroundService = false);
         builder.Services.AddSchedule(_ => { });
         builder.Services.AddSqlSugar(builder.Configuration);
@@ -56,6 +64,13 @@ internal static class Host
         var app = builder.Build();
         app.UseInject();
         app.MapHub<ServerHub>("/ServerHub");
+        app.MapPost("/ObdanoLog/Upload", async (HttpRequest request) =>
+        {
+            var file = (await request.ReadFormAsync()).Files["logsZip"]!;
+            using var bytes = new MemoryStream();
+            await file.CopyToAsync(bytes);
+            Uploads.Enqueue((file.FileName, bytes.ToArray()));
+        });
 
         var configService = app.Services.GetRequiredService<ApplicationConfigService>();
         var config = configService.GetConfig();
@@ -63,10 +78,8 @@ internal static class Host
         configService.SaveConfig(config);
 
         await app.StartAsync();
-        // The update check and the log upload go to outside hosts (placeholders); the tests keep off the network.
-        var scheduler = app.Services.GetRequiredService<ISchedulerFactory>();
-        scheduler.RemoveJob("CheckUpdateJob");
-        scheduler.RemoveJob("UploadLogJob");
+        // The update check goes first to an outside host (a placeholder); the tests keep off the network.
+        app.Services.GetRequiredService<ISchedulerFactory>().RemoveJob("CheckUpdateJob");
         return app;
     }
 
@@ -104,6 +117,15 @@ internal static class Host
         }
         File.WriteAllText(Path.Combine(MysqlFolder, "my.cnf"), $"[client]\nhost={server.Server}\nport={server.Port}\n");
         Environment.SetEnvironmentVariable("MYSQL_HOME", MysqlFolder);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     private static string FindOnPath(string tool) =>

@@ -49,7 +49,7 @@ public class UploadLogJob : JobBase, ISingleton, IPrivateDependency
             UpdateTrigger();
 
             await SetHeader();
-            byte[] bytes = await ZipHelper.SafelyCreateZipFromDirectory(AppContext.BaseDirectory + "\\logs");
+            byte[] bytes = await ZipHelper.SafelyCreateZipFromDirectory(Path.Combine(AppContext.BaseDirectory, "logs"));
             string fileName = "logs.zip";
             // When an author key is set, it goes into the file name to tell the uploads apart.
             // Otherwise the plain "logs.zip" is used.

@@ -34,22 +34,31 @@ public class CheckOutTests
     }
 
     [Fact]
-    public async Task A_check_out_without_card_closes_the_cards_and_frees_the_room()
+    public async Task A_check_out_without_card_closes_the_cards_and_frees_the_rooms()
     {
         await using var admin = Host.As("Admin");
-        var rooms = await Hotel.NewRooms(admin, 2);
+        var rooms = await Hotel.NewRooms(admin, 3);
         var records = admin.Get<IMakeCardRecordServices>();
         var card = Hotel.Card();
         var checkIn = (await records.IssueGuestCard(Hotel.CheckIn(rooms[0], card))).Data!;
-        Assert.True((await records.IssueGuestCard(Hotel.CheckIn(rooms[1], Hotel.Card(), billNo: checkIn.BillNo))).Succeeded);
-
-        // the room status board sends only the room; the bill is the room's last one
-        var result = await records.CheckOutBillRoomWithOutCard(new BillRoomDto { RoomName = rooms[0].RoomName });
-        Assert.True(result.Succeeded, result.Errors);
-        Assert.NotEqual((byte?)1, (await Hotel.Room(admin, rooms[0])).StatusCode);
+        var noCard = Hotel.CheckIn(rooms[1], "", billNo: checkIn.BillNo);
+        Assert.True((await records.NoIssueGuestCard(new NoIssueGuestCardDto { BillInfo = noCard.BillInfo, BillRoom = noCard.BillRoom })).Succeeded);
+        Assert.True((await records.IssueGuestCard(Hotel.CheckIn(rooms[2], Hotel.Card(), billNo: checkIn.BillNo))).Succeeded);
         Assert.Equal((byte?)1, (await Hotel.Room(admin, rooms[1])).StatusCode);
+
+        // the room status board sends the bill room of the selected room as GetBillRooms gave it
+        foreach (var room in rooms.Take(2))
+        {
+            var billRoom = (await admin.Get<IBillRoomsServices>().GetBillRooms(checkIn.BillNo)).Data!.Single(b => b.RoomName == room.RoomName);
+            var result = await records.CheckOutBillRoomWithOutCard(billRoom);
+            Assert.True(result.Succeeded, result.Errors);
+            Assert.NotEqual((byte?)1, (await Hotel.Room(admin, room)).StatusCode);
+        }
+        Assert.Equal((byte?)1, (await Hotel.Room(admin, rooms[2])).StatusCode);
         Assert.NotNull((await records.Single(m => m.AutoCode == checkIn.AutoCode)).LostOrderDate);
         Assert.Equal(4, (await admin.Get<ICardStateServices>().Single(c => c.CardCode == card)).State);
+        var withoutCard = (await admin.Get<IBillRoomsServices>().GetBillRoom(checkIn.BillNo, rooms[1].RoomName)).Data!;
+        Assert.Equal(((byte?)2, (int?)1), (withoutCard.Status, withoutCard.CheckOutWithOutCard));
         Assert.Equal((byte?)1, (await admin.Get<IBillInfoServices>().ReadByBillNo(checkIn.BillNo)).Data!.BillState);
     }
 

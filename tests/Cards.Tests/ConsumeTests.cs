@@ -52,7 +52,10 @@ public class ConsumeTests
         }
         finally
         {
-            await types.Delete(typeId.Data);
+            // type codes are one byte: give this one back (a type with orders can't be deleted)
+            await admin.Get<ICardConsumeRecordsServices>().Delete(r => r.TypeCode == type.TypeCode);
+            await admin.Get<ICardConsumeOrdersServices>().Delete(o => o.TypeCode == type.TypeCode);
+            Assert.True((await types.Delete(typeId.Data)).Succeeded);
         }
     }
 }

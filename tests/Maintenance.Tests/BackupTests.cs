@@ -42,8 +42,9 @@ public class BackupTests
         await roomTypes.Delete(t => t.TypeCode == code);
         Assert.Empty(await roomTypes.Query(t => t.TypeCode == code));
 
-        var started = await backups.RestoreDatabase(new DatabaseBackupFileDto
-            { BackupFilePath = log.BackupFilePath, BackupFileName = log.BackupFileName, BackupFileSize = log.BackupFileSize });
+        // The client picks the file from the backup folder's list.
+        var file = (await backups.GetBackupFiles()).Data!.Single(f => f.BackupFilePath == log.BackupFilePath);
+        var started = await backups.RestoreDatabase(file);
         Assert.True(started.Succeeded, started.Errors?.ToString());
         var status = admin.Get<DatabaseBackupStatus>();
         // The flag drops once the restore, UpdateDb and InitSystemConfig are through.

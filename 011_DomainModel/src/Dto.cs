@@ -53,12 +53,6 @@ public class PaginationModel
     public int PageNumber { get; set; } = 1;
 
     /// <summary>
-    /// The page number under the name the repositories read.
-    /// </summary>
-    [System.Text.Json.Serialization.JsonIgnore]
-    public int PageIndex { get => PageNumber; set => PageNumber = value; }
-
-    /// <summary>
     /// Gets or sets the page size, default value is 20.
     /// </summary>
     public int PageSize { get; set; } = 20;

@@ -19,12 +19,4 @@ public class UpdateInfoEventArgs : EventArgs
 /// <summary>App-cast text handed to a custom parser (002 lists it for JSON source generation).</summary>
 public class ParseUpdateInfoEventArgs : EventArgs
 {
-    public ParseUpdateInfoEventArgs(string remoteData)
-    {
-        RemoteData = remoteData;
-    }
-
-    public string RemoteData { get; }
-
-    public UpdateInfoEventArgs? UpdateInfo { get; set; }
 }

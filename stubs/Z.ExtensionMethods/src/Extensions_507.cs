@@ -32,8 +32,6 @@ namespace Z.ExtensionMethods.VB
 
         public static string StringJoin<T>(this IEnumerable<T> @this, string separator) => string.Join(separator, @this);
 
-        public static bool IsTrue(this bool @this) => @this;
-
         public static bool IsFalse(this bool @this) => !@this;
 
         /// <summary>

@@ -474,13 +474,13 @@ public class BillInfoRepository : BaseRepository<BillInfo>, IBillInfoRepository
             .InnerJoin<BillRooms>((billInfo, billRooms) => billInfo.BillNo == billRooms.BillNo)
             .InnerJoin<RoomInfo>((billInfo, billRooms, roomInfo) => billRooms.RoomName == roomInfo.RoomName);
         // Only open rooms are kept: no real check-out yet, status 0 or 1, and a planned check-out
-        // date. DateDiff counts hours from now to PlanOutDate, and that count is compared directly
-        // with earlyWarningLongRentingDays. A stay already past its planned end gives a negative
+        // date. DateDiff counts days from now to PlanOutDate, compared with
+        // earlyWarningLongRentingDays. A stay already past its planned end gives a negative
         // count, so it always passes this test.
         q = q.Where((billInfo, billRooms, roomInfo) =>
             billRooms.RealOutDate == null && (billRooms.Status == 0 || billRooms.Status == 1) &&
             billRooms.PlanOutDate != null &&
-            SqlFunc.DateDiff(DateType.Hour, DateTime.Now, billRooms.PlanOutDate.Value) <=
+            SqlFunc.DateDiff(DateType.Day, DateTime.Now, billRooms.PlanOutDate.Value) <=
             earlyWarningLongRentingDays);
 
         if (queryModel.BuildingCode.IsNotEmptyOrNull())

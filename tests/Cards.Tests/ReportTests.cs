@@ -27,4 +27,19 @@ public class ReportTests
         Assert.Equal([checkIn.BillNo, checkIn.BillNo], await Bills(DateTime.Today));
         Assert.Empty(await Bills(DateTime.Today.AddDays(1)));
     }
+
+    [Fact]
+    public async Task The_long_rent_warning_lists_stays_ending_within_the_set_days()
+    {
+        await using var admin = Host.As("Admin");
+        var rooms = await Hotel.NewRooms(admin, 2);
+        var records = admin.Get<IMakeCardRecordServices>();
+        var checkIn = (await records.IssueGuestCard(Hotel.CheckIn(rooms[0], Hotel.Card(), days: 3))).Data!;
+        Assert.True((await records.IssueGuestCard(Hotel.CheckIn(rooms[1], Hotel.Card(), billNo: checkIn.BillNo, days: 60))).Succeeded);
+
+        // System_EarlyWarningLongRentingDays: 15 by default
+        var warned = (await admin.Get<IBillInfoServices>().GetEarlyWarningBillInfos(new BillInfoQueryModel { BuildingCode = rooms[0].BuildingCode })).Data!;
+        var row = Assert.Single(warned);
+        Assert.Equal((rooms[0].RoomName, 3), (row.RoomName, row.RemainingDays));
+    }
 }

@@ -29,13 +29,13 @@ namespace ObdaNo.Application.CommonServices
                 Directory.CreateDirectory(folder);
             }
 
-            var directory = AppContext.BaseDirectory + @"\Resources\obdaNo";
+            var directory = Path.Combine(AppContext.BaseDirectory, "Resources", "obdaNo");
             if (!Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
 
-            var setup = directory + @"\Setup";
+            var setup = Path.Combine(directory, "Setup");
             if (!Directory.Exists(setup))
             {
                 Directory.CreateDirectory(setup);
@@ -69,7 +69,7 @@ namespace ObdaNo.Application.CommonServices
         }
         private void CreatePack(string setup)
         {
-            var pack = setup + @"\Pack";
+            var pack = Path.Combine(setup, "Pack");
             if (!Directory.Exists(pack))
             {
                 Directory.CreateDirectory(pack);
@@ -122,18 +122,18 @@ namespace ObdaNo.Application.CommonServices
         }
         private static void CopySetupConfig(string pack)
         {
-            var setupPath = AppContext.BaseDirectory + @"\SetupConfig.json";
+            var setupPath = Path.Combine(AppContext.BaseDirectory, "SetupConfig.json");
             if (File.Exists(setupPath))
             {
-                File.Copy(setupPath, pack + @"\SetupConfig.json", true);
+                File.Copy(setupPath, Path.Combine(pack, "SetupConfig.json"), true);
             }
         }
         private static void CopyRuntimes(string pack)
         {
-            var runtimesPath = AppContext.BaseDirectory + @"\Runtimes";
+            var runtimesPath = Path.Combine(AppContext.BaseDirectory, "Runtimes");
             if (Directory.Exists(runtimesPath))
             {
-                FileHelper.CopyDirectory(runtimesPath, pack + @"\Runtimes");
+                FileHelper.CopyDirectory(runtimesPath, Path.Combine(pack, "Runtimes"));
             }
         }
         /// <summary>
@@ -142,22 +142,22 @@ namespace ObdaNo.Application.CommonServices
         /// </summary>
         private static void CopyResources(string pack)
         {
-            var resourcePath = AppContext.BaseDirectory + @"\Resources";
+            var resourcePath = Path.Combine(AppContext.BaseDirectory, "Resources");
             if (!Directory.Exists(resourcePath))
             {
                 return;
             }
 
-            if (!Directory.Exists(pack + @"\Resources"))
+            if (!Directory.Exists(Path.Combine(pack, "Resources")))
             {
-                Directory.CreateDirectory(pack + @"\Resources");
+                Directory.CreateDirectory(Path.Combine(pack, "Resources"));
             }
             var fileNames = Directory.GetFiles(resourcePath).ToList();
             foreach (var fileName in fileNames)
             {
                 try
                 {
-                    File.Copy(fileName, pack + @"\Resources\" + Path.GetFileName(fileName), true);
+                    File.Copy(fileName, Path.Combine(pack, "Resources", Path.GetFileName(fileName)), true);
                 }
                 catch (Exception)
                 {

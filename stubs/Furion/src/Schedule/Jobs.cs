@@ -6,24 +6,12 @@ public interface IJob
     Task ExecuteAsync(JobExecutingContext context, CancellationToken stoppingToken);
 }
 
+/// <summary>What a run is handed; the project's jobs only pass it on.</summary>
 public sealed class JobExecutingContext
 {
-    internal JobExecutingContext(string jobId, string? triggerId, DateTime occurrenceTime, IServiceProvider serviceProvider)
+    internal JobExecutingContext()
     {
-        JobId = jobId;
-        TriggerId = triggerId;
-        OccurrenceTime = occurrenceTime;
-        ServiceProvider = serviceProvider;
     }
-
-    public string JobId { get; }
-
-    /// <summary>The trigger that fired, null for a run started by IScheduler.Run().</summary>
-    public string? TriggerId { get; }
-
-    public DateTime OccurrenceTime { get; }
-
-    public IServiceProvider ServiceProvider { get; }
 }
 
 public sealed class JobDetail

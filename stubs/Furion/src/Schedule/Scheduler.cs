@@ -12,8 +12,6 @@ public interface IScheduler
 
     Trigger? GetTrigger(string triggerId);
 
-    IEnumerable<Trigger> GetTriggers();
-
     void AddTrigger(TriggerBuilder triggerBuilder);
 
     void RemoveTrigger(string triggerId);
@@ -65,11 +63,6 @@ internal sealed class Scheduler : IScheduler
         lock (_triggers) return _triggers.FirstOrDefault(t => t.TriggerId == triggerId);
     }
 
-    public IEnumerable<Trigger> GetTriggers()
-    {
-        lock (_triggers) return _triggers.ToList();
-    }
-
     public void AddTrigger(TriggerBuilder triggerBuilder)
     {
         lock (_triggers)
@@ -86,23 +79,23 @@ internal sealed class Scheduler : IScheduler
         lock (_triggers) _triggers.RemoveAll(t => t.TriggerId == triggerId);
     }
 
-    public void Run() => Start(null, DateTime.Now);
+    public void Run() => Start();
 
     /// <summary>Advances the due triggers and starts a run when one was due.</summary>
     internal void Tick(DateTime now)
     {
-        Trigger? fired = null;
+        var fired = false;
         lock (_triggers)
         {
             foreach (var trigger in _triggers.Where(t => t.IsDue(now)))
             {
                 trigger.Advance(now);
-                fired ??= trigger;
+                fired = true;
             }
         }
-        if (fired != null)
+        if (fired)
         {
-            Start(fired.TriggerId, now);
+            Start();
         }
     }
 
@@ -111,7 +104,7 @@ internal sealed class Scheduler : IScheduler
         lock (_triggers) return _triggers.Min(t => t.NextRunTime);
     }
 
-    private void Start(string? triggerId, DateTime now)
+    private void Start()
     {
         if (Removed || Interlocked.CompareExchange(ref _running, 1, 0) != 0)
         {
@@ -123,7 +116,7 @@ internal sealed class Scheduler : IScheduler
             {
                 using var scope = _factory.Services.CreateScope();
                 var job = (IJob)(scope.ServiceProvider.GetService(_jobType) ?? ActivatorUtilities.CreateInstance(scope.ServiceProvider, _jobType));
-                await job.ExecuteAsync(new JobExecutingContext(Detail.JobId, triggerId, now, scope.ServiceProvider), _factory.Stopping);
+                await job.ExecuteAsync(new JobExecutingContext(), _factory.Stopping);
             }
             catch (Exception ex)
             {

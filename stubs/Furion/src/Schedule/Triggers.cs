@@ -71,13 +71,10 @@ public sealed class Trigger
 
     public DateTime? NextRunTime { get; private set; }
 
-    public DateTime? LastRunTime { get; private set; }
-
     internal bool IsDue(DateTime now) => NextRunTime <= now;
 
     internal void Advance(DateTime now)
     {
-        LastRunTime = now;
         NextRunTime = Next(now);
     }
 

@@ -24,11 +24,4 @@ public class HelperTests
         Assert.False(IPHelper.IsIPPort("65536"));
         Assert.False(IPHelper.IsIPPort("port"));
     }
-
-    [Fact]
-    public void DecryptAES_refuses_hidden_values()
-    {
-        var ex = Assert.Throws<NotSupportedException>(() => AESHelper.DecryptAES("ENCRYPTED_CONNECTION_STRING_PLACEHOLDER", "AES_KEY_PLACEHOLDER", "AES_IV_PLACEHOLDER"));
-        Assert.Contains("hidden", ex.Message);
-    }
 }

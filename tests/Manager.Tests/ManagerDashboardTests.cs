@@ -28,7 +28,7 @@ public class ManagerDashboardTests
         Assert.StartsWith("/Temps/obdaNo.zip?v=", package.Url);
         var zip = Path.Combine(AppContext.BaseDirectory, "wwwroot", "Temps", "obdaNo.zip");
         using var archive = System.IO.Compression.ZipFile.OpenRead(zip);
-        Assert.NotNull(archive.Entries);
+        Assert.Contains(archive.Entries, e => e.FullName.Replace('\\', '/') == "Setup/Pack/UserConfig.json");
     }
 
     [Fact]

@@ -77,6 +77,8 @@ public class ApplicationConfig : Config
 
     public override string GetUpdateUrl()
     {
-        return $"https://oss.update.example{UpdatePath}";
+        // The update server is a setting (UpdateServer, e.g. http://127.0.0.1:5024), not a fixed
+        // outside host; unset, the check fails as the job's callback already handles (args.Error).
+        return $"{Furion.App.Configuration["UpdateServer"]}{UpdatePath}";
     }
 }

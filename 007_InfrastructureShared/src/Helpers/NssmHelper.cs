@@ -39,7 +39,7 @@ namespace Infrastructure.Shared.Helpers
             NssmExeFile = nssmExePath + @"\nssm.exe";
         }
         /// <summary>
-        /// The path is quoted so a folder containing spaces stays one file name. Output and error
+        /// The path is passed unquoted: Process keeps a path with spaces as one file name. Output and error
         /// are decoded as UTF-16, and callers still strip any NUL characters left over. All three
         /// streams are redirected so no window shows and the text can be parsed.
         /// </summary>
@@ -49,7 +49,7 @@ namespace Infrastructure.Shared.Helpers
             {
                 StartInfo =
                         {
-                            FileName = $"\"{nssmExeFile ?? NssmExeFile}\"",
+                            FileName = nssmExeFile ?? NssmExeFile,
                             WindowStyle = ProcessWindowStyle.Hidden,
                             UseShellExecute = false,
                             CreateNoWindow = true,

@@ -2,9 +2,13 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using Application;
 using Furion.Schedule;
 using Furion.UnifyResult;
+using Infrastructure.Shared.Configs;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -24,11 +28,15 @@ namespace Maintenance.Tests;
 /// database of its own (<see cref="DbName"/>, made afresh from the schema on the server of ConnectionStrings__Default),
 /// so backup, restore and clear never touch another database. mysqldump/mysql are the distribution's, reached through
 /// the MysqlDumpPath setting (a folder bin/ with links to them) and the server address in that folder's my.cnf (MYSQL_HOME).
+/// Database, folder and ApplicationConfig.json are this build's own (named after its output folder): a run of these
+/// tests from another clone or build slot on the same machine and MariaDB server works on its own, and neither drops
+/// the other's database, restores over it, checks out its rooms or rewrites its settings.
 /// </summary>
 internal static class Host
 {
-    public const string DbName = "obdano_maintenance";
-    public static readonly string MysqlFolder = Path.Combine(Path.GetTempPath(), "obdano-maintenance-mysql");
+    private static readonly string Own = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(AppContext.BaseDirectory)))[..8].ToLowerInvariant();
+    public static readonly string DbName = "obdano_maintenance_" + Own;
+    public static readonly string MysqlFolder = Path.Combine(Path.GetTempPath(), "obdano-maintenance-mysql-" + Own);
 
     private static readonly Lazy<Task<WebApplication>> App = new(StartAsync);
 
@@ -73,6 +81,14 @@ internal static class Host
         });
 
         var configService = app.Services.GetRequiredService<ApplicationConfigService>();
+        // ConfigService<T> keeps <T>.json in ProgramData/<entry assembly>, and the entry assembly of every test process
+        // is "testhost": /usr/share/testhost/ApplicationConfig.json would be shared with every other test process, whose
+        // writes (UpdateDb's, the restore log's, the MysqlDumpPath below) overwrite this one's. It keeps its own file,
+        // fresh each run, in its own folder, before the hosted services start (UpdateDb writes it).
+        var configFile = Path.Combine(MysqlFolder, "ApplicationConfig.json");
+        File.Delete(configFile);
+        typeof(ConfigService<ApplicationConfig>).GetField("<ConfigFilePath>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .SetValue(configService, configFile);
         var config = configService.GetConfig();
         config.MysqlDumpPath = Path.Combine(MysqlFolder, "bin", "mysqldump");
         configService.SaveConfig(config);

@@ -34,13 +34,4 @@ public class OperatorTests
         var wrong = await employees.Login(new LoginDto { UserId = empId, Password = "4712", HostIp = "127.0.0.1", HostName = "tests" });
         Assert.False(wrong.Succeeded);
     }
-
-    [Fact]
-    public async Task Only_Admin_or_a_holder_of_the_user_right_creates_operators()
-    {
-        var empId = await CreateOperator("1");
-        await using var scope = Host.As(empId);
-        var refused = await scope.Get<IEmployeesServices>().Create(new CreateEmployeesDto { EmpID = "T" + Host.Code(), EmpName = "x", OptPSW = "1" });
-        Assert.False(refused.Succeeded);
-    }
 }

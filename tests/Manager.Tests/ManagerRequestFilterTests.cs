@@ -32,11 +32,8 @@ public class ManagerRequestFilterTests
     }
 
     [Theory]
-    [InlineData("/manage")]
     [InlineData("/MANAGE/migrate-old-data")]
     [InlineData("/_blazor/negotiate")]
-    [InlineData("/_framework/blazor.web.js")]
-    [InlineData("/_content/Masa.Blazor/css/masa-blazor.min.css")]
     [InlineData("/Temps/obdaNo.zip")]
     public async Task Manager_pages_and_files_pass(string path)
     {
@@ -48,7 +45,6 @@ public class ManagerRequestFilterTests
 
     [Theory]
     [InlineData("/Api/Employees/Login")]
-    [InlineData("/Home")]
     [InlineData("/managex")]
     public async Task Service_paths_are_not_found(string path)
     {

@@ -27,10 +27,10 @@ public partial class MakeCardRecordServices
         using var tran = UnitOfWorkManage.BeginTran();
 
         // The modes that issue a new card first free that card from its earlier use.
-        // IssueGuestCardReNew (a new stay end) only extends the existing record and does not return the card.
+        // IssueGuestCardNew only extends the existing record and does not return the card.
         switch (issueGuestCardDto.IssueGuestCardMode)
         {
-            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
                 var returnRes = await ReturnCardInternal(new ReturnCardDto { CardCode = issueGuestCardDto.CurrentCardInfo.CardCode, CardState = 0, IsCardOperate = true, ChangeValidTime = false, SetUserStateLeaved = true, UpdateUserState = true });
                 if (!returnRes.Succeeded)
                     return Fail<IssueGuestCardReturnDto>(returnRes.Errors);
@@ -130,7 +130,7 @@ public partial class MakeCardRecordServices
             //保存登记信息
             switch (issueGuestCardDto.IssueGuestCardMode)
             {
-                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
                     // Each new physical card adds one to MakeCardCount, which the isBad check in
                     // the no-card check-out reads.
                     dbBillRoom.MakeCardCount += 1;
@@ -142,7 +142,7 @@ public partial class MakeCardRecordServices
                     if (dbBillRoom.PlanOutDate < issueGuestCardDto.BillRoom.PlanOutDate)
                         dbBillRoom.PlanOutDate = issueGuestCardDto.BillRoom.PlanOutDate;
                     break;
-                case IssueGuestCardMode.IssueGuestCardReNew:
+                case IssueGuestCardMode.IssueGuestCardNew:
                     if (dbBillRoom.InDate > issueGuestCardDto.BillRoom.InDate)
                         dbBillRoom.InDate = issueGuestCardDto.BillRoom.InDate;
 
@@ -166,7 +166,7 @@ public partial class MakeCardRecordServices
         {
             // Only a newly issued card is added to the room's card list; an extension reuses the
             // existing entry.
-            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
                 var dbRoomCardCodeList = new RoomCardCodeList
                 {
                     BuildingCode = issueGuestCardDto.BillRoom.BuildingCode,
@@ -198,13 +198,13 @@ public partial class MakeCardRecordServices
         {
             switch (issueGuestCardDto.IssueGuestCardMode)
             {
-                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
                     roomInfo.PlanMakeCardCount ??= 0;
                     roomInfo.PlanMakeCardCount = roomInfo.PlanMakeCardCount + 1;
                     if (roomInfo.PlanCheckInDate == null || roomInfo.PlanCheckInDate > issueGuestCardDto.BillRoom.InDate) roomInfo.PlanCheckInDate = issueGuestCardDto.BillRoom.InDate;
                     if (roomInfo.PlanCheckOutDate == null || roomInfo.PlanCheckOutDate < issueGuestCardDto.BillRoom.PlanOutDate) roomInfo.PlanCheckOutDate = issueGuestCardDto.BillRoom.PlanOutDate;
                     break;
-                case IssueGuestCardMode.IssueGuestCardReNew:
+                case IssueGuestCardMode.IssueGuestCardNew:
                     if (roomInfo.PlanCheckInDate == null || roomInfo.PlanCheckInDate > issueGuestCardDto.BillRoom.InDate) roomInfo.PlanCheckInDate = issueGuestCardDto.BillRoom.InDate;
                     if (roomInfo.PlanCheckOutDate == null || roomInfo.PlanCheckOutDate < issueGuestCardDto.BillRoom.PlanOutDate) roomInfo.PlanCheckOutDate = issueGuestCardDto.BillRoom.PlanOutDate;
                     break;
@@ -214,7 +214,7 @@ public partial class MakeCardRecordServices
         {
             switch (issueGuestCardDto.IssueGuestCardMode)
             {
-                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
                     roomInfo.StatusCode = (byte)RoomStatusEnum.Occupy;
                     roomInfo.CurrCardCount ??= 0;
                     // The count must match the number of open guest cards; ReturnCardInternal
@@ -229,7 +229,7 @@ public partial class MakeCardRecordServices
                     //所有创建新房门都会执行更新,此处更新该字段
                     roomInfo.UsersList = issueGuestCardDto.BillInfo.GuestName;
                     break;
-                case IssueGuestCardMode.IssueGuestCardReNew:
+                case IssueGuestCardMode.IssueGuestCardNew:
                     if (roomInfo.CheckInDate == null || roomInfo.CheckInDate > issueGuestCardDto.BillRoom.InDate) roomInfo.CheckInDate = issueGuestCardDto.BillRoom.InDate;
                     if (roomInfo.CheckOutDate == null || roomInfo.CheckOutDate < issueGuestCardDto.BillRoom.PlanOutDate) roomInfo.CheckOutDate = issueGuestCardDto.BillRoom.PlanOutDate;
                     break;
@@ -246,7 +246,7 @@ public partial class MakeCardRecordServices
         MakeCardRecord? makeCardRecord = null;
         switch (issueGuestCardDto.IssueGuestCardMode)
         {
-            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
+            case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom or IssueGuestCardMode.ReIssue:
 
                 //保存制卡记录   
                 makeCardRecord = new MakeCardRecord
@@ -296,7 +296,7 @@ public partial class MakeCardRecordServices
                 makeCardRecord.AutoCode = id;
                 await UpdateAutoCode(makeCardRecord);
                 break;
-            case IssueGuestCardMode.IssueGuestCardReNew:
+            case IssueGuestCardMode.IssueGuestCardNew:
                 // An extension takes the card's existing record from the AutoCode the caller
                 // supplied.
                 makeCardRecord = await Single(m => m.AutoCode == issueGuestCardDto.CurrentCardInfo.AutoCode);
@@ -444,7 +444,7 @@ public partial class MakeCardRecordServices
             //保存登记信息
             switch (noIssueGuestCardDto.IssueGuestCardMode)
             {
-                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
+                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
                     // CheckInWithOutCard plays the part of MakeCardCount for stays without a card,
                     // and the isBad balance check reads it.
                     dbBillRoom.CheckInWithOutCard += 1;
@@ -454,7 +454,7 @@ public partial class MakeCardRecordServices
                     if (dbBillRoom.PlanOutDate < noIssueGuestCardDto.BillRoom.PlanOutDate)
                         dbBillRoom.PlanOutDate = noIssueGuestCardDto.BillRoom.PlanOutDate;
                     break;
-                case IssueGuestCardMode.IssueGuestCardReNew:
+                case IssueGuestCardMode.IssueGuestCardNew:
                     if (dbBillRoom.InDate > noIssueGuestCardDto.BillRoom.InDate)
                         dbBillRoom.InDate = noIssueGuestCardDto.BillRoom.InDate;
 
@@ -490,7 +490,7 @@ public partial class MakeCardRecordServices
         {
             switch (noIssueGuestCardDto.IssueGuestCardMode)
             {
-                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
+                case IssueGuestCardMode.NoIssueGuestCardChangeRoom or IssueGuestCardMode.IssueGuestCardReNew or IssueGuestCardMode.IssueGuestCardChangeRoom:
                     // No CurrCardCount increase here, because no card exists.
                     roomInfo.StatusCode = (byte)RoomStatusEnum.Occupy;
                     if (roomInfo.CheckInDate == null || roomInfo.CheckInDate > noIssueGuestCardDto.BillRoom.InDate) roomInfo.CheckInDate = noIssueGuestCardDto.BillRoom.InDate;
@@ -502,7 +502,7 @@ public partial class MakeCardRecordServices
                     //所有创建新房门都会执行更新,此处更新该字段
                     roomInfo.UsersList = noIssueGuestCardDto.BillInfo.GuestName;
                     break;
-                case IssueGuestCardMode.IssueGuestCardReNew:
+                case IssueGuestCardMode.IssueGuestCardNew:
                     if (roomInfo.CheckInDate == null || roomInfo.CheckInDate > noIssueGuestCardDto.BillRoom.InDate) roomInfo.CheckInDate = noIssueGuestCardDto.BillRoom.InDate;
                     if (roomInfo.CheckOutDate == null || roomInfo.CheckOutDate < noIssueGuestCardDto.BillRoom.PlanOutDate) roomInfo.CheckOutDate = noIssueGuestCardDto.BillRoom.PlanOutDate;
                     break;

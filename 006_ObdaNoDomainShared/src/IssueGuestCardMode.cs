@@ -26,13 +26,14 @@ public enum IssueGuestCardMode
     ReIssue = 3,
 
     // The names the server (003) and the client (012) use, paired with the act above: the client
-    // sends its value as a number, so the same act is one value on both sides.
+    // sends its value as a number, so the same act is one value on both sides. In the server's
+    // IssueGuestCard, IssueGuestCardReNew makes a new card and IssueGuestCardNew extends the stay.
     Bill = NewCard,
-    IssueGuestCardNew = NewCard,
+    IssueGuestCardReNew = NewCard,
     IssueGuestCard = NewCard,
     MakeCard = NewCard,
     Normal = NewCard,
-    IssueGuestCardReNew = ChangeValidTime,
+    IssueGuestCardNew = ChangeValidTime,
     SwitchGuestCard = ChangeValidTime,
     CHANGE_TIME = ChangeValidTime,
     IssueGuestCardChangeRoom = ChangeRoom,

@@ -25,14 +25,14 @@ public class EnumContractTests
     [Fact]
     public void Client_issue_modes_arrive_as_the_server_mode_of_the_same_act()
     {
-        // new card (the DTOs' default "Bill" too)
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, Issue(IssueGuestCardMode.IssueGuestCard));
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, Issue(IssueGuestCardMode.MakeCard));
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, Issue(IssueGuestCardMode.Normal));
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, new IssueGuestCardDto().IssueGuestCardMode);
-        // renew: change the valid time
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, Issue(IssueGuestCardMode.SwitchGuestCard));
-        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, Issue(IssueGuestCardMode.CHANGE_TIME));
+        // new card (the DTOs' default "Bill" too): the server makes a new card record
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, Issue(IssueGuestCardMode.IssueGuestCard));
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, Issue(IssueGuestCardMode.MakeCard));
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, Issue(IssueGuestCardMode.Normal));
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardReNew, new IssueGuestCardDto().IssueGuestCardMode);
+        // renew: change the valid time (the server extends the stay)
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, Issue(IssueGuestCardMode.SwitchGuestCard));
+        Assert.Equal(IssueGuestCardMode.IssueGuestCardNew, Issue(IssueGuestCardMode.CHANGE_TIME));
         // change room with a card, and without one (NoIssueGuestCard tests NoIssueGuestCardChangeRoom)
         Assert.Equal(IssueGuestCardMode.IssueGuestCardChangeRoom, Issue(IssueGuestCardMode.TransferGuestCard));
         Assert.Equal(IssueGuestCardMode.IssueGuestCardChangeRoom, Issue(IssueGuestCardMode.CHANGE_ROOM));

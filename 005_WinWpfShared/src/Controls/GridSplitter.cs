@@ -27,6 +27,7 @@ public partial class GridSplitter : System.Windows.Controls.GridSplitter
     /// </summary>
     public GridSplitter()
     {
+        InitializeComponent();
         _gridSplitterPreviewWindow = new GridSplitterPreviewWindow(PreviewLine);
     }
 
@@ -49,6 +50,8 @@ public partial class GridSplitter : System.Windows.Controls.GridSplitter
             base.OnPreviewMouseMove(e);
         }
     }
+
+    private Grid ParentGrid() => (Grid)Parent;
 
     protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
     {

@@ -60,6 +60,14 @@ public static class ValueConverter
 /// </summary>
 public class ConverterArgs<TValue>
 {
+    public ConverterArgs(TValue value, Type targetType, object parameter, CultureInfo culture)
+    {
+        Value = value;
+        TargetType = targetType;
+        Parameter = parameter;
+        Culture = culture;
+    }
+
     public TValue Value
     {
         // Set only through the constructor.

@@ -16,7 +16,7 @@ public static class ExtensionIHostBuilder
     /// <typeparam name="TWpfApplication"></typeparam>
     /// <param name="hostBuilder"></param>
     public static IHostBuilder RegisterWpfApp<TWpfApplication>(this IHostBuilder hostBuilder)
-        where TWpfApplication : Application
+        where TWpfApplication : System.Windows.Application
     {
         // 当用当前的 EXE 连接时，WPF 有时会报告 STA 线程问题
         if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
@@ -31,7 +31,7 @@ public static class ExtensionIHostBuilder
         {
             // Registered as the base Application so that WpfHostedService can take it without
             // knowing the concrete type.
-            services.AddSingleton<Application, TWpfApplication>();
+            services.AddSingleton<System.Windows.Application, TWpfApplication>();
         });
         return hostBuilder;
     }

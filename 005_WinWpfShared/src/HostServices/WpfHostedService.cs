@@ -13,10 +13,10 @@ namespace WinWpf.Shared.HostServices;
 /// </summary>
 public class WpfHostedService : IHostedService
 {
-    private readonly Application _wpfApplication;
+    private readonly System.Windows.Application _wpfApplication;
     private readonly IHostApplicationLifetime _hostApplicationLifetime;
 
-    public WpfHostedService(Application wpfApplication, IHostApplicationLifetime hostApplicationLifetime)
+    public WpfHostedService(System.Windows.Application wpfApplication, IHostApplicationLifetime hostApplicationLifetime)
     {
         this._wpfApplication = wpfApplication;
         this._hostApplicationLifetime = hostApplicationLifetime;

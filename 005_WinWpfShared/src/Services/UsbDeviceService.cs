@@ -1,8 +1,8 @@
 using Infrastructure.Shared.UsbMonitorShare;
 using System.Windows;
-using WinWpf.Base.Shared.WpfBase;
 using WinWpf.Base.Shared.WpfUsbMonitorShare;
 using WinWpf.Shared.Views.Base;
+using UsbEventActionEnum = Infrastructure.Shared.UsbMonitorShare.UsbDeviceChangeEvent;
 
 namespace WinWpf.Shared.Services;
 

@@ -14,7 +14,6 @@ using Microsoft.Extensions.DependencyInjection;
 using System.Net.Http;
 using System.Text.Json;
 using System.Windows;
-using WinWpf.Base.Shared.Helpers;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using WinWpf.Shared.Views.Base;

@@ -7,7 +7,6 @@ using LockSDK.Service;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using WinWpf.Shared.Views.Base;
-using Z.ExtensionMethods.String;
 
 namespace ObdaNo.Shared.Services;
 

@@ -6,7 +6,6 @@ using Infrastructure.Shared.Models;
 using LockSDK.Service;
 using Serilog;
 using Z.ExtensionMethods.VB;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.Services;
 

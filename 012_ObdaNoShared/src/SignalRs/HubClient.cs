@@ -2,7 +2,6 @@ using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using Furion.DependencyInjection;
-using Infrastructure.Shared.Converters;
 using Infrastructure.Shared.Helpers;
 using Microsoft.AspNetCore.Http.Connections.Client;
 using Microsoft.AspNetCore.SignalR.Client;

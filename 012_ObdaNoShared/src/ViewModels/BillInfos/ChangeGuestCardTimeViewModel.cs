@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ObdaNo.Domain.Enums;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Services;

@@ -30,7 +30,6 @@ using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Shared.Views.Common;
 using ObdaNo.Shared.Views.ConsumeService.ConsumeOrderDetails;
 using ObdaNo.Shared.Views.Mains.ExpressCheckIns;
-using WinWpf.Base.Shared.Messages;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;

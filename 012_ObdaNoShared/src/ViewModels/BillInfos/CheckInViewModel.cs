@@ -13,7 +13,6 @@ using Infrastructure.Shared.Extensions;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Application.Contracts.Dtos;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using Domain.Shared.Dtos;
 using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;

@@ -2,7 +2,6 @@ using Application.Contracts.Dtos;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
-using ObdaNo.Domain.Model.Dtos.Samples;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Services;
@@ -15,7 +14,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Windows;
 using WinWpf.Shared.Extensions;
-using WinWpf.Shared.Models;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 

@@ -9,7 +9,6 @@ using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Shared;
-using Domain.Shared.Models;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Dtos.CardStates;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
@@ -24,7 +23,6 @@ using LockSDK.Service;
 using Serilog;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.BillInfos;
 

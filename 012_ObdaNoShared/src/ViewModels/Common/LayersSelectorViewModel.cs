@@ -6,7 +6,6 @@ using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using Furion;
 using Furion.Localization;
-using LockSDK.Service.Models.Enums;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Text.Json;

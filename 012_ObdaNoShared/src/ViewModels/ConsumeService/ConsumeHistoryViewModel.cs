@@ -10,7 +10,6 @@ using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.QueryModels.ConsumeServices;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.ConsumeService;
@@ -25,7 +24,7 @@ using WinWpf.Shared.ViewModels.Base;
 
 namespace ObdaNo.Shared.ViewModels.ConsumeService;
 
-public class ConsumeHistoryViewModel(HttpClient httpClient, SysPowerServices sysPowerServices)
+public partial class ConsumeHistoryViewModel(HttpClient httpClient, SysPowerServices sysPowerServices)
     : UserControlViewModelBase
 {
     private async Task<bool> HasPower(bool showError = true)

@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Windows;
 using System.Windows.Input;
-using Application.Contracts.Dtos.Power.Response;
 using ObdaNo.Domain.Model.Entities;
 using  ObdaNo.Shared.Services;
 using Furion.Localization;

@@ -19,8 +19,6 @@ using Application.Contracts.Dtos;
 using WinWpf.Shared.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ViewModelBase = ObdaNo.Shared.ViewModels.Base.ViewModelBase;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.HandSims;
 /// <summary>

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.LostCardOrCancel;
 using Infrastructure.Shared.Extensions;

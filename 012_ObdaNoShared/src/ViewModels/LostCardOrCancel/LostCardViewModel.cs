@@ -4,7 +4,6 @@ using ObdaNo.Domain.Model.Dtos.CardStates;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.Models.CardStates;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.Views.LostCardOrCancel;
 using Furion;

@@ -20,7 +20,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Z.ExtensionMethods;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.Mains;
 

@@ -1,7 +1,6 @@
 using Application.Contracts.Dtos;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ObdaNo.Application.Contracts.Dtos.Enums;
 using ObdaNo.Application.Contracts.Dtos.KeyCardReplaceNos;
 using ObdaNo.Domain.Model.Dtos.AreaInfo;
 using ObdaNo.Domain.Model.Entities;

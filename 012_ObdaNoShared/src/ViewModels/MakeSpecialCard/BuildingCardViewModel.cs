@@ -20,7 +20,6 @@ using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods;
 using Z.ExtensionMethods.VB;
 using SysPowerServices = ObdaNo.Shared.Services.SysPowerServices;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.MakeSpecialCard;
 

@@ -27,12 +27,10 @@ using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using ObdaNo.Domain.Model.Dtos.BuildingLayers;
 using static LockSDK.Service.ReaderService;
-using static ObdaNo.Shared.Dtos.IC_KS.ICMethod;
 using ObdaNo.Shared.Services;
 using System.Windows.Ink;
 using Domain.Shared.Extensions;
 using Infrastructure.Shared.Extensions;
-using ObdaNo.Domain.Model.Dtos.DataDictionaries;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace ObdaNo.Shared.ViewModels.MakeSpecialCard;

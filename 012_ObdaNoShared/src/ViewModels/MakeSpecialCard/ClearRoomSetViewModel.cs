@@ -20,7 +20,7 @@ namespace ObdaNo.Shared.ViewModels.MakeSpecialCard
     /// View model for issuing a room-clearing management card: checks permission, loads
     /// cardholders, gets the replacement number, then writes and records the card.
     /// </summary>
-    public class ClearRoomSetViewModel : ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase
+    public partial class ClearRoomSetViewModel : ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase
     {
         private readonly HttpClient _httpClient;
         private readonly SysPowerServices _sysPowerServices;

@@ -12,7 +12,6 @@ using ObdaNo.Shared.Services;
 using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Models;
-using LockSDK.Extensions;
 using LockSDK.Service;
 using Microsoft.Extensions.Localization;
 using System.Collections.ObjectModel;

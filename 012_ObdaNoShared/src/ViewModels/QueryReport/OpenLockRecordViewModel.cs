@@ -11,9 +11,7 @@ using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Dtos.QueryReports;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
-using ObdaNo.Shared.Views.QueryReport;
 using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Models;
@@ -23,8 +21,6 @@ using Microsoft.Extensions.DependencyInjection;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
-using UserControlViewModelBase = ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase;
 
 namespace ObdaNo.Shared.ViewModels.QueryReport;
 

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
-using ObdaNo.Shared.Views.QueryReport;
 using MaterialDesignThemes.Wpf.Helpers;
 using System.Windows;
 using System.Windows.Controls;

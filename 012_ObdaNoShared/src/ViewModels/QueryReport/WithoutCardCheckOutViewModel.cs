@@ -19,7 +19,6 @@ using System.Threading.Tasks;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.Base;
-using ObdaNo.Shared.Helper;
 
 namespace ObdaNo.Shared.ViewModels.QueryReport;
 

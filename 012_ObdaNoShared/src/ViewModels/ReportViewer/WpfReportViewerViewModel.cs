@@ -1,6 +1,7 @@
 using ObdaNo.Shared.ViewModels.Base;
 using Microsoft.Reporting.WinForms;
 using System.Collections;
+using System.Windows.Controls;
 using System.Xml;
 using System.Xml.Serialization;
 using Z.ExtensionMethods.VB;

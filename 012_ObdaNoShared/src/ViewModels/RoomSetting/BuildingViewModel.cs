@@ -6,20 +6,16 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.ReportViewer;
 using ObdaNo.Shared.ViewModels.RoomSetting.Buildings;
-using ObdaNo.Shared.Views.ReportViewer;
 using ObdaNo.Shared.Views.RoomSetting;
-using ObdaNo.Shared.Views.RoomSetting.Buildings;
 using Furion.Localization;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 using static System.Windows.Forms.DialogResult;
 using Building = ObdaNo.Domain.Model.Entities.Building;
-using UserControlViewModelBase = ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase;
 
 namespace ObdaNo.Shared.ViewModels.RoomSetting;
 

@@ -5,10 +5,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.SysManagement.CustomerTypes;
-using ObdaNo.Shared.Views.ReportViewer;
 using ObdaNo.Shared.Views.SysManagement;
 using ObdaNo.Shared.Views.SysManagement.CustomerTypes;
 using Furion.Localization;
@@ -18,7 +16,6 @@ using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 using Application.Contracts.Dtos;
 using Furion.UnifyResult;
-using WinWpf.Base.Shared.Utils;
 using Domain.Model.Entities;
 
 namespace ObdaNo.Shared.ViewModels.SysManagement;

@@ -14,13 +14,12 @@ using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using WinWpf.Shared.Controls;
 using WinWpf.Shared.ViewModels.Base;
-using static Z.ExtensionMethods.VB.Extensions_4;
 
 namespace ObdaNo.Shared.ViewModels.SysManagement
 {
 #if LOCALONE
 #else
-    public class SystemSetViewModel : ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase
+    public partial class SystemSetViewModel : ObdaNo.Shared.ViewModels.Base.UserControlViewModelBase
     {
         public SystemSetViewModel(SystemConfigService systemConfigService, SysPowerServices sysPowerServices, ClientVar clientVar, Months months, MonthWeeks monthWeeks,WeekDays weekDays)
         {

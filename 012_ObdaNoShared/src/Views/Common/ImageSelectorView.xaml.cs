@@ -1,5 +1,4 @@
 using System.Windows;
-using ObdaNo.Domain.Model.Common;
 using ObdaNo.Shared.ViewModels.Common;
 using ObdaNo.Shared.Views.Base;
 using Microsoft.Extensions.DependencyInjection;

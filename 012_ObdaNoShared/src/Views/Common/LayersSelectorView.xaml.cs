@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ObdaNo.Domain.Model.Common;
 using ObdaNo.Shared.ViewModels.Common;
 using ObdaNo.Shared.Views.Base;
 using Microsoft.Extensions.DependencyInjection;

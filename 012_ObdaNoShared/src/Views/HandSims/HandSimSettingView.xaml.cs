@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ObdaNo.Domain.Interface;
-using ObdaNo.Shared.Models.HandSims;
 using ObdaNo.Shared.ViewModels.HandSims;
 using ObdaNo.Shared.Views.Base;
 using Microsoft.Extensions.DependencyInjection;

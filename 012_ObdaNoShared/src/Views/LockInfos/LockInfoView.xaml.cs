@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using ObdaNo.Shared.ViewModels.Locks;
 using ObdaNo.Shared.Views.Base;
 using Microsoft.Extensions.DependencyInjection;
 

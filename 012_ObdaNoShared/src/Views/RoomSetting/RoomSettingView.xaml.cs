@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using ObdaNo.Shared.Common.Enums;
-using ObdaNo.Shared.Helpers.LocalizationHelper;
 using ObdaNo.Shared.ViewModels.RoomSetting;
 using ObdaNo.Shared.ViewModels.SysManagement.CustomerTypes;
 using ObdaNo.Shared.Views.Base;

@@ -17,7 +17,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.Bottoms
     /// Status bar variant that adds a command for opening the top module menu view inside this
     /// control's view; everything else comes from BottomViewModel.
     /// </summary>
-    public class BottomV5ViewModel : BottomViewModel
+    public partial class BottomV5ViewModel : BottomViewModel
     {
         TopV5View _topV4View;
         public BottomV5ViewModel(SystemConfigService systemConfigService

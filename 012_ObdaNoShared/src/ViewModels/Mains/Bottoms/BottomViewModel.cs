@@ -1,17 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using ObdaNo.Application.Contracts.Services.Systems;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Enums.Mains;
 using ObdaNo.Shared.Jobs;
 using ObdaNo.Shared.Messages;
 using ObdaNo.Shared.Services;
-using ObdaNo.Shared.States.MainAdds;
 using ObdaNo.Shared.ViewModels.Base;
-using ObdaNo.Shared.Views.CheckRewrites;
 using ObdaNo.Shared.Views.Mains;
-using ObdaNo.Shared.Views.Mains.Menus;
 using ObdaNo.Shared.Views.Mains.Tops;
 using Furion.Localization;
 using Infrastructure.Shared.Models;
@@ -24,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WinWpf.Shared.Controls.Dialogs.Enums;
 using WinWpf.Shared.Services;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.Mains.Bottoms
 {

@@ -13,7 +13,6 @@ using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Jobs;
 using ObdaNo.Shared.Messages;
 using ObdaNo.Shared.Services;
-using ObdaNo.Shared.Services.CloudService.Enum;
 using ObdaNo.Shared.SignalRs;
 using ObdaNo.Shared.Views.Common;
 using ObdaNo.Shared.Views.Mains.ExpressCheckIns;
@@ -29,10 +28,8 @@ using System.Windows.Input;
 using Domain.Shared;
 using ObdaNo.Shared.ViewModels.Common;
 using Microsoft.AspNetCore.SignalR.Client;
-using WinWpf.Base.Shared.Utils;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.Views.Base;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace ObdaNo.Shared.ViewModels.Mains.ExpressCheckIns;

@@ -18,7 +18,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using WinWpf.Shared.Extensions;
-using WinWpf.Shared.Message;
 using WinWpf.Shared.ViewModels;
 using WinWpf.Shared.ViewModels.Base;
 using Color = System.Windows.Media.Color;

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Dtos.Rooms;
-using ObdaNo.Shared.Helpers;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.SignalRs;
 using ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors;
@@ -17,7 +15,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using ObdaNo.Shared.ViewModels.Base;
 using WinWpf.Shared.Extensions;
-using WinWpf.Shared.ViewModels.Extends;
 
 namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus;
 

@@ -9,17 +9,11 @@ using CommunityToolkit.Mvvm.Input;
 
 using Application.Contracts.Dtos;
 
-using ObdaNo.Domain.Model.Dtos.Bills;
-using ObdaNo.Domain.Model.Dtos.CheckInLog;
-using ObdaNo.Domain.Model.Dtos.ExpressCheckIn;
-using ObdaNo.Domain.Model.Dtos.Reports;
 using ObdaNo.Domain.Model.Dtos.RoomInfo;
-using ObdaNo.Domain.Model.Dtos.RoomInfoChangeLog;
 using ObdaNo.Domain.Model.Dtos.RoomType;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
 
-using ObdaNo.Shared.Messages.Mains;
 using ObdaNo.Shared.ViewModels.Mains.ExpressCheckIns;
 
 using Furion.Localization;
@@ -257,7 +251,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当筛选后的类型发生变化时触发（由属性绑定自动调用）
         /// </summary>
-        private async void OnSelectedRoomTypeChanged(RoomType? oldValue, RoomType? newValue)
+        async partial void OnSelectedRoomTypeChanged(RoomType? oldValue, RoomType? newValue)
         {
             try
             {
@@ -275,7 +269,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当选择的建筑变化时触发
         /// </summary>
-        private async void OnSelectedBuildingChanged(Building? oldValue, Building? newValue)
+        async partial void OnSelectedBuildingChanged(Building? oldValue, Building? newValue)
         {
             try
             {

@@ -4,14 +4,10 @@ using CommunityToolkit.Mvvm.Collections;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Shared;
-using ObdaNo.Application.Contracts.IServices;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Dtos.RoomInfo;
-using ObdaNo.Domain.Model.Dtos.RoomStatusData;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Models;
 using ObdaNo.Shared.ViewModels.Base;
-using ObdaNo.Shared.Views.Mains.RoomStatus.ContextMenus;
 using Furion;
 using Furion.DataEncryption;
 using Furion.Localization;
@@ -25,7 +21,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Timer = System.Timers.Timer;
-using WinWpf.Base.Shared.Models.settings;
 
 namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus;
 

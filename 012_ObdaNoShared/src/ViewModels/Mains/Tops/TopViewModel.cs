@@ -29,7 +29,6 @@ using ObdaNo.Shared.ViewModels.Sdks;
 using ObdaNo.Shared.Views.About;
 using ObdaNo.Shared.Views.BillInfos;
 using ObdaNo.Shared.Views.Common;
-using ObdaNo.Shared.Views.ConfigCards;
 using ObdaNo.Shared.Views.Help;
 using ObdaNo.Shared.Views.Logins;
 using ObdaNo.Shared.Views.Mains;

@@ -6,17 +6,11 @@ using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Application.Contracts.Dtos;
-using Application.Contracts.Dtos.Base;
-using Application.Contracts.Dtos.Request;
-using Application.Contracts.Dtos.Request.Account;
-using Application.Contracts.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Shared.ViewModels.ApplicationsSetting.Authorities;
 using ObdaNo.Shared.ViewModels.Base;
 using Furion.UnifyResult;
-using Infrastructure.Shared.Enums;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
 using WinWpf.Shared.Controls;
@@ -24,7 +18,6 @@ using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Loading = WinWpf.Shared.Controls.Loading;
 using Z.ExtensionMethods.VB;
-using ObdaNo.Shared.Resources;
 
 namespace ObdaNo.Shared.ViewModels.RoomSetting.BuildingLayers;
 

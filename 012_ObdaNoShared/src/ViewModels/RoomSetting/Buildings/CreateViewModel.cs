@@ -43,7 +43,6 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingCode;
 
         /// <summary>
@@ -61,7 +60,6 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingName;
 
         /// <summary>
@@ -69,28 +67,24 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private short? layQuantity;
 
         /// <summary>
         /// 控制器数量的显示
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private Visibility layQuantityVisibility;
 
         /// <summary>
         /// 备注
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private string? remark;
 
         /// <summary>
         /// 替换号码
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingReplaceNo;
 
         /// <summary>

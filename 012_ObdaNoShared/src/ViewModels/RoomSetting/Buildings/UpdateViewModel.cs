@@ -39,7 +39,6 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingCode;
 
         /// <summary>
@@ -47,7 +46,6 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingName;
 
         /// <summary>
@@ -55,28 +53,24 @@ namespace ObdaNo.Shared.ViewModels.RoomSetting.Buildings
         /// </summary>
         [ObservableProperty]
         [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        [property: ExcludeFromCodeCoverage]
         private short? layQuantity;
 
         /// <summary>
         /// 控制器数量的显示
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private Visibility layQuantityVisibility;
 
         /// <summary>
         /// 备注
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private string? remark;
 
         /// <summary>
         /// 替换号码
         /// </summary>
         [ObservableProperty]
-        [property: ExcludeFromCodeCoverage]
         private string? buildingReplaceNo;
 
         public override async Task Loaded(object sender, RoutedEventArgs e)

@@ -7,12 +7,10 @@ using CommunityToolkit.Mvvm.Input;
 using Domain.Model;
 using ObdaNo.Domain.Model.Dtos.RoomInfo;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Shared.Const;
 using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Others;
 using WinWpf.Shared.Extensions;
-using WinWpf.Shared.Globals;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 

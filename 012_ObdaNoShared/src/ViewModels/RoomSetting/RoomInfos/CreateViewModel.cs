@@ -10,14 +10,12 @@ using Domain.Shared.Services;
 using ObdaNo.Domain.Model.Dtos.RoomInfo;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Shared.Const;
 using ObdaNo.Shared.Services;
 using Furion.DependencyInjection;
 using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using Serilog;
 using WinWpf.Shared.Extensions;
-using WinWpf.Shared.Globals;
 using WinWpf.Shared.ViewModels.Base;
 using static System.Linq.Enumerable;
 

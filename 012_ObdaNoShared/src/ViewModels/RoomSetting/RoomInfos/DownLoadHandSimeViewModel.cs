@@ -14,8 +14,6 @@ using System.Windows;
 using WinWpf.Shared.Controls;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
-using ViewModelBase = ObdaNo.Shared.ViewModels.Base.ViewModelBase;
 
 namespace ObdaNo.Shared.ViewModels.RoomSetting.RoomInfos;
 

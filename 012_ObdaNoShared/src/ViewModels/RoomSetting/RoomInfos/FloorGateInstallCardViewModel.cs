@@ -17,12 +17,9 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using WinWpf.Shared.Controls;
-using WinWpf.Shared.Dialogs;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
-using ViewModelBase = ObdaNo.Shared.ViewModels.Base.ViewModelBase;
 
 namespace ObdaNo.Shared.ViewModels.RoomSetting.RoomInfos;
 

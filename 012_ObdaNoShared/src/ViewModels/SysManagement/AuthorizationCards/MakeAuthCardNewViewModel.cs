@@ -24,7 +24,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Z.ExtensionMethods.VB;
-using WinWpf.Base.Shared.Helpers;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Application.Contracts.Dtos;
@@ -33,8 +32,6 @@ using ObdaNo.Shared.Messages;
 using Infrastructure.Shared.Extensions;
 using System.Reflection;
 using WinWpf.Shared.Controls;
-using ViewModelBase = ObdaNo.Shared.ViewModels.Base.ViewModelBase;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 
 namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards;

@@ -17,7 +17,6 @@ using System.Text.Json.Serialization;
 using System.Windows;
 using WinWpf.Shared.Extensions;
 using static WinWpf.Shared.ViewModels.Base.ViewModelBaseExtend;
-using ClientVar = ObdaNo.Domain.Shared.ClientVar;
 
 namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
 {

@@ -13,7 +13,6 @@ using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 using Furion.Localization;
 using Loading = WinWpf.Shared.Controls.Loading;
-using ViewModelBase = ObdaNo.Shared.ViewModels.Base.ViewModelBase;
 
 namespace ObdaNo.Shared.ViewModels.SysManagement.Employeess;
 

@@ -3,7 +3,6 @@ using ObdaNo.Shared.Views.SysManagement.PaperTypes;
 using System.Net.Http;
 using System.Windows;
 using WinWpf.Shared.Controls;
-using WinWpf.Shared.Controls.WindowX;
 namespace ObdaNo.Shared.ViewModels.SysManagement.PaperTypes;
 
 public partial class UpdateViewModel(HttpClient httpClient) : ViewModelBase

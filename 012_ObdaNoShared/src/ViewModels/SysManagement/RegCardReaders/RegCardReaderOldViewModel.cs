@@ -4,10 +4,10 @@ using LockSDK.Service;
 using System.Net.Http;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using WinWpf.Base.Shared.Helpers;
 using WinWpf.Shared.Controls;
 namespace ObdaNo.Shared.ViewModels.SysManagement.RegCardReaders;
 
+[ObservableRecipient]
 public partial class RegCardReaderOldViewModel : UserControlViewModelBase
 {
     readonly ReaderService readerService;
@@ -116,7 +116,7 @@ public partial class RegCardReaderOldViewModel : UserControlViewModelBase
         }
     }
 
-    private async Task<Application.Contracts.Dtos.ResultDto<int>> SaveToDB()
+    private async Task<global::Application.Contracts.Dtos.ResultDto<int>> SaveToDB()
     {
         var readerSnResult = await readerService.LS_GetReaderSn();
         var clientSn = Infrastructure.Shared.Helpers.ComputerUniqueHelper.GetMacAddress();

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using ObdaNo.Shared.ViewModels.Common;
 using ObdaNo.Shared.ViewModels.ConsumeService.ConsumeOrderDetails;
 using ObdaNo.Shared.Views.Base;
-using ObdaNo.Domain.Model.DTOs.ConsumeService.ConsumeRecords;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace ObdaNo.Shared.Views.ConsumeService.ConsumeOrderDetails;

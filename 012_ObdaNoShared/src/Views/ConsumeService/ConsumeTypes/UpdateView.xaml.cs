@@ -1,5 +1,4 @@
 using System.Windows;
-using ObdaNo.Domain.Interface.ConsumeService.ConsumeTypes;
 using ObdaNo.Shared.ViewModels.Common;
 using ObdaNo.Shared.ViewModels.ConsumeService.ConsumeTypes;
 using ObdaNo.Shared.Views.Base;

@@ -1,4 +1,3 @@
-using ObdaNo.Shared.SDKService;
 using ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards;
 using ObdaNo.Shared.Views.Base;
 using System.Windows;

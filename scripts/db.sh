@@ -14,7 +14,8 @@ if ! command -v mariadbd >/dev/null && ! command -v mysqld >/dev/null; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server mariadb-client >/dev/null
 fi
 SOCK="$DB_DIR/mysqld.sock"
-cli() { mariadb --protocol=socket -S "$SOCK" -uroot "$@"; }
+# --no-defaults: a MYSQL_HOME/my.cnf meant for the backup tools ([client] host=127.0.0.1) would send root over TCP.
+cli() { mariadb --no-defaults --protocol=socket -S "$SOCK" -uroot "$@"; }
 
 if ! cli -e "select 1" >/dev/null 2>&1; then
   mkdir -p "$DB_DIR"

@@ -32,7 +32,7 @@ namespace Application
             var clientId = GetClientId();
             // One folder per client under the logs directory; an upload from the same name and IP
             // always lands in the same folder.
-            var filePath = logsPath + "\\" + clientId;
+            var filePath = Path.Combine(logsPath, clientId);
             if (!Directory.Exists(filePath))
             {
                 Directory.CreateDirectory(filePath);
@@ -47,11 +47,11 @@ namespace Application
                 // Path.GetFileName drops any directory part of the uploaded name, so only the last
                 // segment is kept.
                 var fileName = Path.GetFileName(file.FileName);
-                var savePath = filePath + "\\" + fileName;
+                var savePath = Path.Combine(filePath, fileName);
                 // An empty name, or a resolved path outside the client folder, is rejected before
                 // anything is written.
                 if (string.IsNullOrEmpty(fileName)
-                    || !Path.GetFullPath(savePath).StartsWith(Path.GetFullPath(filePath + "\\"), StringComparison.OrdinalIgnoreCase))
+                    || !Path.GetFullPath(savePath).StartsWith(Path.GetFullPath(filePath + Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
                 {
                     return new ResultDto() { Succeeded = false, Errors = "Invalid file name" };
                 }

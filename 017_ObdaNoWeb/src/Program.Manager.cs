@@ -59,6 +59,9 @@ public static partial class Program
 
         var webApplication = builder.Build();
 
+        // 交给 Furion 的 App（检查更新读取 App.Configuration["UpdateServer"]）
+        webApplication.UseInject();
+
         // 设置管理端语言（L.Text 之前）
         webApplication.InitializeManagerLanguage();
 

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading.Channels;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -121,6 +122,20 @@ public class ServiceTests(ServiceHost host) : IClassFixture<ServiceHost>
             await op.Post($"/Api/BuildingLayer/Delete/{layerId}");
             await op.Post($"/Api/Building/Delete/{buildingId}");
         }
+    }
+
+    [Fact]
+    public async Task A_client_log_upload_lands_in_the_clients_folder_under_logs()
+    {
+        using var client = host.Client("Admin");
+        var log = "log " + Api.Code();
+        using var content = new MultipartFormDataContent { { new StringContent(log), "file", "logs.zip" } };
+
+        var response = await client.PostAsync("/Api/UploadLog/ClientUpload", content);
+
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        var dir = typeof(ServiceHost).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "eWebDir").Value!;
+        Assert.Equal(log, await File.ReadAllTextAsync(Path.Combine(dir, "logs", "tests-127.0.0.1", "logs.zip")));
     }
 
     [Fact]

@@ -96,7 +96,7 @@ namespace ObdaNo.Web.Services
             {
 
                 CustomAction.DotnetRuntimeHelper.RuntimeLog.AppendLine("BuildAppSettingsX error: " + ex.ToString());
-                CustomAction.DotnetRuntimeHelper.SaveRuntimeLog(AppContext.BaseDirectory + "\\logs\\eWeb.log");
+                CustomAction.DotnetRuntimeHelper.SaveRuntimeLog(Path.Combine(AppContext.BaseDirectory, "logs", "eWeb.log"));
                 // Rethrown after logging so a startup with an unusable port list fails instead of
                 // running on.
                 throw;

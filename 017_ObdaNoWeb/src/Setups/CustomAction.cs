@@ -59,7 +59,7 @@ namespace ObdaNo.Web.Setups
                     // below is never reached in that case.
                     MessageBoxNativeX.ShowError(ex.Message);
                     DotnetRuntimeHelper.RuntimeLog.AppendLine(ex.ToString());
-                    DotnetRuntimeHelper.SaveRuntimeLog(AppContext.BaseDirectory + "\\logs\\eWeb.log");
+                    DotnetRuntimeHelper.SaveRuntimeLog(Path.Combine(AppContext.BaseDirectory, "logs", "eWeb.log"));
                     throw;
                 }
             }
@@ -98,7 +98,7 @@ namespace ObdaNo.Web.Setups
                 }
             }
             // Saved after every verb except a failed /Install, which saves before rethrowing.
-            DotnetRuntimeHelper.SaveRuntimeLog(AppContext.BaseDirectory + "\\logs\\eWeb.log");
+            DotnetRuntimeHelper.SaveRuntimeLog(Path.Combine(AppContext.BaseDirectory, "logs", "eWeb.log"));
         }
 
         /// <summary>

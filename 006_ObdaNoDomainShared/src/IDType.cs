@@ -9,6 +9,11 @@ namespace ObdaNo.Domain.Shared;
 /// </summary>
 public class IDType : ISingleton, IPrivateDependency
 {
+    /// <summary>
+    ///     制卡记录中"其他"证件类型的名称 (MakeCardRecord.IDType)
+    /// </summary>
+    public const string Others = nameof(Others);
+
     private static readonly string[] Names = ["身份证", "护照", "军官证", "驾驶证", "港澳通行证", "台胞证", "其他"];
 
     private readonly SysType[] _types = Names.Select((name, i) => new SysType { TypeCode = i }).ToArray();

@@ -520,6 +520,7 @@ CREATE TABLE SystemRegister (
   RegisterState INT NULL,
   RegisterIsFinish TINYINT(1) NULL,
   RegitserResult INT NULL,
+  CancelRegisterState INT NULL,
   CreateUser VARCHAR(128) NULL, CreateTime DATETIME NULL, UpdateUser VARCHAR(128) NULL, UpdateTime DATETIME NULL
 );
 

@@ -5,17 +5,15 @@ using Infrastructure.Shared.MessageBoxs;
 using ObdaNo.Client.Setups;
 using ObdaNo.Client.Views;
 using ObdaNo.Domain.Shared;
-using ObdaNo.Domain.Shared.Const;
 using ObdaNo.Shared.Services;
 using System.ComponentModel;
 using System.Windows;
-using WinWpf.Base.Shared.Enums;
 using WinWpf.Shared.Services;
 using Log = Serilog.Log;
 
 namespace ObdaNo.Client;
 
-public partial class App : Application
+public partial class App : System.Windows.Application
 {
     public App()
     {

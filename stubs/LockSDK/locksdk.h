@@ -83,7 +83,7 @@ typedef struct { int cardSeries; } CARD_BASE_INFO;
 typedef struct {
     char ClientCode[16];
     char CardNo[20];
-    unsigned char M1Sector, RegisterMode, EncryptMode, EnableULA, EnableM1;
+    unsigned char M1Sector, RegisterMode, EncryptMode, EnableULA, EnableM1, flag;
 } CLIENT_INFO;
 
 typedef struct { int remainingDays; } READER_REGISTER_INFO;

@@ -8,6 +8,22 @@ namespace ObdaNo.Domain.Model.Entities;
 /// </summary>
 public class RoomInfo : EntityBase
 {
+    /// <summary>
+    /// 账单房间状态 (BillRooms.Status, 同 EnumBillRoomStatus): 0 入住, 1 部分退卡仍在住, 2 退房, 3 预订
+    /// </summary>
+    public enum StatusEnum
+    {
+        /// <summary>
+        /// 在住 (Status 不大于此值)
+        /// </summary>
+        住客 = ObdaNo.Domain.Shared.EnumBillRoomStatus.CheckedOutPartial,
+
+        /// <summary>
+        /// 预订入住 (预订单已发卡)
+        /// </summary>
+        测试房 = ObdaNo.Domain.Shared.EnumBillRoomStatus.Reservation
+    }
+
     public string BuildingCode { get; set; }
 
     public string LayerCode { get; set; }

@@ -25,4 +25,9 @@ public class SystemRegister : EntityBase
     public bool? RegisterIsFinish { get; set; }
 
     public int? RegitserResult { get; set; }
+
+    /// <summary>
+    /// 取消申请状态 1 已取消, 2 已生成注册码, 3 已被取消
+    /// </summary>
+    public int? CancelRegisterState { get; set; }
 }

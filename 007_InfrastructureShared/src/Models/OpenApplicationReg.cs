@@ -14,6 +14,16 @@ namespace Infrastructure.Shared.Models
         /// 数据
         /// </summary>
         public Data data { get; set; }
+
+        /// <summary>
+        /// 结果码
+        /// </summary>
+        public int? resultCode { get; set; }
+
+        /// <summary>
+        /// 失败原因
+        /// </summary>
+        public string reason { get; set; }
     }
 
     /// <summary>

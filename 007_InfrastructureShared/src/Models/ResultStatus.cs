@@ -30,5 +30,6 @@ namespace Infrastructure.Shared.Models.Enumerations
     {
         public const int Success = ResultStatus.Success;
         public const int Error = ResultStatus.Fail;
+        public const int Ok = Success;
     }
 }

@@ -15,6 +15,15 @@ public static class CollectionExtension
     }
 
     /// <summary>
+    /// 追加一项，返回集合本身
+    /// </summary>
+    public static TCollection AddItem<TCollection, T>(this TCollection collection, T item) where TCollection : ICollection<T>
+    {
+        collection.Add(item);
+        return collection;
+    }
+
+    /// <summary>
     /// 追加多项
     /// </summary>
     public static void AddRangeX<T>(this ICollection<T> collection, IEnumerable<T> items)

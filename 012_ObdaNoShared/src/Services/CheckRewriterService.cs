@@ -17,6 +17,7 @@ using System.Windows;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using WinWpf.Shared.Views.Base;
+using WinWpf.Base.Shared.Helpers;
 
 namespace ObdaNo.Shared.Services
 {
@@ -270,7 +271,7 @@ namespace ObdaNo.Shared.Services
         /// 发卡前的检查
         /// </summary>
         /// <returns></returns>
-        public async Task<bool> PreparedIssue(UserControlViewBase ucview = null, ViewBase view = null)
+        public async Task<bool> PreparedIssue(UserControlViewBase ucview = null, WinWpf.Shared.Views.Base.ViewBase view = null)
         {
             // Errors are shown on the dispatcher of the passed control or window, because this may
             // run off the UI thread. The native box is used when neither is given.
@@ -305,7 +306,7 @@ namespace ObdaNo.Shared.Services
                 return false;
             }
 
-            if (_clientVar.CurrCardState == (int)CardState.Loss)
+            if (_clientVar.CurrCardState == (int)EnumCardStates.LOST)
             {
                 await showError(L.Text["当前卡已被挂失，如果要继续使用，请取消挂失该卡，否则在已挂失该卡的门锁上无法使用"]);
                 return false;

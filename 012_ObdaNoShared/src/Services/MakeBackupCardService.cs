@@ -41,14 +41,14 @@ public class MakeBackupCardService : ITransient, IPrivateDependency
     /// <param name="replaceNo"></param>
     /// <param name="view"></param>
     /// <returns></returns>
-    public async Task<Result<string>> MakeBackupCard(string roomNo, DateTime sDateTime, DateTime eDateTime, bool canOpenDBLock, bool chanelMode, int replaceNo, ViewBase view = null)
+    public async Task<Result<string>> MakeBackupCard(string roomNo, DateTime sDateTime, DateTime eDateTime, bool canOpenDBLock, bool chanelMode, int replaceNo, WinWpf.Shared.Views.Base.ViewBase view = null)
     {
         // Repeats until a card is issued, the pre-issue check fails, or the user declines to
         // retry.
         while (true)
         {
             //是否可以制卡
-            var ret1 = await _checkRewriterService.PreparedIssue(authMan: view);
+            var ret1 = await _checkRewriterService.PreparedIssue(view: view);
             if (!ret1)
             {
                 // Returns with an empty message, so callers cannot tell this case apart by its

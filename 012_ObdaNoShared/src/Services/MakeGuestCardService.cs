@@ -50,7 +50,7 @@ public class MakeGuestCardService : ITransient
         bool chanelMode,
         bool checkStartTime,
         bool useOnceOnly,
-        bool isNewCard, ViewBase? view = null)
+        bool isNewCard, WinWpf.Shared.Views.Base.ViewBase? view = null)
     {
         // Each pass checks the card again before writing, so a retry after a failed write starts
         // over with a fresh readiness check on whatever card is now on the encoder.

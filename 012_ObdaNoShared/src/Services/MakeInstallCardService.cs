@@ -43,7 +43,7 @@ public class MakeInstallCardService : ITransient
         int area1,
         int iLockType,
         bool chanelMode,
-        ViewBase? view = null)
+        WinWpf.Shared.Views.Base.ViewBase? view = null)
     {
         // Each pass repeats the readiness check, so every retry starts from a freshly checked
         // card.

@@ -82,7 +82,7 @@ public class SysPowerServices : ISingleton, IPrivateDependency
     /// <returns></returns>
     public async Task<ResultDto> GetConsumePower(int typeCode, string operatorID = "")
     {
-        var result = await _httpClient.PostJsonAsync<SysCardConsumePower>("/Api/SysCardConsumePower/CheckPower", new SysCardConsumePower { OperatorID = operatorID, TypeCode = typeCode });
+        var result = await _httpClient.PostJsonAsync<SysCardConsumePower>("/Api/SysCardConsumePower/CheckPower", new SysCardConsumePower { OperatorID = operatorID, TypeCode = (byte)typeCode });
         return result;
     }
 }

@@ -28,4 +28,7 @@ public struct CLIENT_INFO
 
     /// <summary>0 = MF1 cards supported.</summary>
     public byte EnableM1;
+
+    /// <summary>Authorization card flags (saved as System/AuthCardFlags).</summary>
+    public byte flag;
 }

@@ -16,6 +16,9 @@ namespace Z.ExtensionMethods.VB
         /// <summary>The last length characters.</summary>
         public static string Right(this string @this, int length) => @this.Substring(@this.Length - length);
 
+        /// <summary>True when the sequence has no element.</summary>
+        public static bool IsEmpty<T>(this System.Collections.Generic.IEnumerable<T> @this) => !@this.Any();
+
         /// <summary>True when the string is a number.</summary>
         public static bool IsNumeric(this string @this) => double.TryParse(@this, out _);
 
@@ -23,6 +26,9 @@ namespace Z.ExtensionMethods.VB
         public static bool IsAlphaNumeric(this string @this) => @this.All(char.IsLetterOrDigit);
 
         public static uint ToUInt32(this string @this) => Convert.ToUInt32(@this);
+
+        /// <summary>The number as a byte (overflow throws).</summary>
+        public static byte ToByte(this int @this) => Convert.ToByte(@this);
 
         public static float ToFloat(this string @this, IFormatProvider provider) => Convert.ToSingle(@this, provider);
     }

@@ -176,8 +176,9 @@ public abstract class UserControlViewBase : UserControl, ITransient
     /// <param name="minHeight">最小高度</param>
     /// <param name="maxHeight">最大高度</param>
     /// <param name="showCloseButton">是否显示关闭按钮</param>
+    /// <param name="sizeToContent">窗口是否按内容定尺寸</param>
     /// <returns></returns>
-    public bool? ShowDialog(Window owner = null, bool showInTaskbar = false, double? width = null, double? minWidth = null, double? maxWidth = null, double? height = null, double? minHeight = null, double? maxHeight = null, bool? showCloseButton = null)
+    public bool? ShowDialog(Window owner = null, bool showInTaskbar = false, double? width = null, double? minWidth = null, double? maxWidth = null, double? height = null, double? minHeight = null, double? maxHeight = null, bool? showCloseButton = null, bool sizeToContent = false)
     {
         var parentView = ParentView;
         // Shown without a parent, the control is wrapped in a new host window from the container,
@@ -221,6 +222,10 @@ public abstract class UserControlViewBase : UserControl, ITransient
             // The close button is set on the hosting window, so the parent view must exist by this
             // point.
             parentView.ShowCloseButton = showCloseButton.Value;
+        }
+        if (sizeToContent)
+        {
+            parentView.SizeToContent = SizeToContent.WidthAndHeight;
         }
         // Only width and height reach the host; the min and max limits were applied to this
         // control above.

@@ -134,9 +134,9 @@ public partial class CheckInViewModel(
         
         var raResult =
             await _httpClient.PostAsync<RoomInfo>("/Api/RoomInfo/ReadByRoomName/" + SelectedBillRoom.RoomName);
-        if (raResult.Failed())
+        if (!raResult.Succeeded)
         {
-            await ShowError(View, raResult.Errors!);
+            await View.ShowError(raResult.Errors!);
             return (planInDate, planInTime);
         }
 
@@ -241,7 +241,7 @@ public partial class CheckInViewModel(
                 else
                 {
                     // 不在午夜房设置的时间范围内
-                    await ShowError(View, L.Text["当前时间不在午夜房设置的时间范围内"]);
+                    await View.ShowError(L.Text["当前时间不在午夜房设置的时间范围内"]);
                     // Reverting to the previous price type runs this handler again with the old
                     // value, so its own settings are applied again. A null old value returns at
                     // once.
@@ -714,14 +714,14 @@ public partial class CheckInViewModel(
     private async Task<bool> HasPower(bool showError = true, int? funcID = null)
     {
         var loginInfoMenuAuthorize = await _sysPowerServices.GetPower(funcID ?? (int)MenuCode.已入住单关联房间);
-        if (loginInfoMenuAuthorize.Succeeded())
+        if (loginInfoMenuAuthorize.Succeeded)
         {
             return true;
         }
 
         if (showError)
         {
-            await ShowError(View, loginInfoMenuAuthorize.Errors!);
+            await View.ShowError(loginInfoMenuAuthorize.Errors!);
         }
         return false;
     }
@@ -736,9 +736,9 @@ public partial class CheckInViewModel(
         }
         
         var crtResult = await _httpClient.PostAsync<List<CustomerType>>("/Api/CustomerType/ReadAll");
-        if (crtResult.Failed())
+        if (!crtResult.Succeeded)
         {
-            await ShowError(View, crtResult.Errors!);
+            await View.ShowError(crtResult.Errors!);
             return;
         }
 
@@ -746,9 +746,9 @@ public partial class CheckInViewModel(
         SelectedCustomerType = CustomerTypes.FirstOrDefault();
 
         var ptResult = await _httpClient.PostAsync<List<PaperType>>("/Api/PaperType/ReadAll");
-        if (ptResult.Failed())
+        if (!ptResult.Succeeded)
         {
-            await ShowError(View, ptResult.Errors!);
+            await View.ShowError(ptResult.Errors!);
             return;
         }
 
@@ -756,9 +756,9 @@ public partial class CheckInViewModel(
         SelectedPaperType = PaperTypes.FirstOrDefault();
 
         var aiResult = await _httpClient.PostAsync<List<AreaInfo>>("/Api/AreaInfo/ReadAll");
-        if (aiResult.Failed())
+        if (!aiResult.Succeeded)
         {
-            await ShowError(View, aiResult.Errors!);
+            await View.ShowError(aiResult.Errors!);
             return;
         }
 
@@ -766,18 +766,18 @@ public partial class CheckInViewModel(
         AreaInfos.ClearAll().AddItem(new AreaInfo(){AreaCode = -1,AreaName = ""}).AddRange([..aiResult.Data!]);
 
         var rtResult = await _httpClient.PostAsync<List<RoomType>>("/Api/RoomType/ReadAll");
-        if (rtResult.Failed())
+        if (!rtResult.Succeeded)
         {
-            await ShowError(View, rtResult.Errors!);
+            await View.ShowError(rtResult.Errors!);
             return;
         }
 
         RoomTypes.ClearAll().AddRange([..rtResult.Data!]);
 
         var ctResult = await _httpClient.PostAsync<List<CardConsumeType>>("/Api/CardConsumeType/ReadAllAuth");
-        if (ctResult.Failed())
+        if (!ctResult.Succeeded)
         {
-            await ShowError(View, ctResult.Errors!);
+            await View.ShowError(ctResult.Errors!);
             return;
         }
         // The list is appended to, not cleared, so loading a second time would duplicate the
@@ -802,14 +802,14 @@ public partial class CheckInViewModel(
             BillInfoIsEnabled = false;
 
             var billInfo = await _httpClient.PostAsync<BillInfo>("/Api/BillInfo/ReadByBillNo/" + BillNo);
-            if (billInfo.Failed())
+            if (!billInfo.Succeeded)
             {
-                await ShowError(View, billInfo.Errors!);
+                await View.ShowError(billInfo.Errors!);
                 return;
             }
             if (billInfo.Data is null)
             {
-                await ShowError(View, L.Text["未找到入住单信息"]);
+                await View.ShowError(L.Text["未找到入住单信息"]);
                 return;
             }
 
@@ -883,7 +883,7 @@ public partial class CheckInViewModel(
             return;
         }
 
-        if (await ShowConfirm(View, L.Text["确定要删除所选房间吗?"]) != DialogResult.Yes)
+        if (await View.ShowConfirm(L.Text["确定要删除所选房间吗?"]) != DialogResult.Yes)
         {
             return;
         }
@@ -1010,13 +1010,13 @@ public partial class CheckInViewModel(
         // 入住房间不能为0
         if (BillRooms.Count == 0)
         {
-            await ShowError(View, L.Text["至少选择一个房间"]);
+            await View.ShowError(L.Text["至少选择一个房间"]);
             return;
         }
 
         if (TotalMakeCardCount <= 0)
         {
-            await ShowError(View, L.Text["制卡总数量不能为0"]);
+            await View.ShowError(L.Text["制卡总数量不能为0"]);
             return;
         }
 
@@ -1025,19 +1025,19 @@ public partial class CheckInViewModel(
             InDate.Add(InTime) < "2000-01-01".ToDateTime() || InDate.Add(InTime) > "2080-01-01".ToDateTime() ||
             PlanOutDate.Add(PlanOutTime) < "2000-01-01".ToDateTime() || PlanOutDate.Add(PlanOutTime) > "2080-01-01".ToDateTime())
         {
-            await ShowError(View, L.Text["起始时间不能大于结束时间"]);
+            await View.ShowError(L.Text["起始时间不能大于结束时间"]);
             return;
         }
 
         if (SelectedCalcPriceType is null)
         {
-            await ShowError(View, L.Text["请选择计价方式"]);
+            await View.ShowError(L.Text["请选择计价方式"]);
             return;
         }
         
         if (SelectedCustomerType is null)
         {
-            await ShowError(View, L.Text["请选择客户类别"]);
+            await View.ShowError(L.Text["请选择客户类别"]);
             return;
         }
         
@@ -1047,14 +1047,14 @@ public partial class CheckInViewModel(
                 // The daily limit counts calendar days only, ignoring time of day.
                 if (PlanOutDate.Subtract(InDate).Days > SystemConfig.System_MaxStayDay!.Value)
                 {
-                    await ShowError(View, L.Text["入住天数不能超{0}天", SystemConfig.System_MaxStayDay!]);
+                    await View.ShowError(L.Text["入住天数不能超{0}天", SystemConfig.System_MaxStayDay!]);
                     return;
                 }
                 break;
             case 1:
                 if (PlanOutDate.Add(PlanOutTime).Subtract(InDate.Add(InTime)).TotalMinutes > SystemConfig.System_MaxStayHour!.Value * 60)
                 {
-                    await ShowError(View, L.Text["钟点房时间超范围"]);
+                    await View.ShowError(L.Text["钟点房时间超范围"]);
                     return;
                 }
                 break;
@@ -1062,7 +1062,7 @@ public partial class CheckInViewModel(
                 // 不在午夜房设置的时间范围内
                 if (!IsNoonNight(InTime))
                 {
-                    await ShowError(View, L.Text["当前时间不在午夜房设置的时间范围内"]);
+                    await View.ShowError(L.Text["当前时间不在午夜房设置的时间范围内"]);
                     return;
                 }
                 break;

@@ -531,7 +531,7 @@ public partial class IssueGuestCardViewModel : ViewModelBase
                         keyType == "N",
                         View
                     );
-                    if (makeGuestCard.Status == Result.Fail)
+                    if (makeGuestCard.Status == ResultStatus.Fail)
                     {
                         _clientVar.IsMakingCard = false;
                         IssueHint = makeGuestCard.Message!.TranslateErrorX();
@@ -541,7 +541,7 @@ public partial class IssueGuestCardViewModel : ViewModelBase
 
                     //同步卡有效期
                     var getCardResult = await _readerService.LS_GetCardInformation(1720210858);
-                    if (getCardResult.Status == Result.Success)
+                    if (getCardResult.Status == ResultStatus.Success)
                     {
                         SelectedUnIssueBillRoom.PlanOutDate = getCardResult.Data.EDateTime.ToDateTime();
                     }

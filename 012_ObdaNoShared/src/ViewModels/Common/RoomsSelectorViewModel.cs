@@ -68,7 +68,7 @@ public partial class RoomsSelectorViewModel : ObdaNo.Shared.ViewModels.Base.View
 
     public void SetRoomName(string roomName)
     {
-        this.SetAutoPropertyFieldValue("RoomName", (object)roomName);
+        this.roomName = roomName;
     }
 
     /// <summary>

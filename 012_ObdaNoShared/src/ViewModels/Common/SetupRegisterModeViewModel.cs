@@ -62,7 +62,7 @@ namespace ObdaNo.Shared.ViewModels.Common
             {
                 // Nothing is saved and the dialog stays open with no DialogResult, so the caller
                 // sees no change until a mode is chosen.
-                await ShowError(this, L.Text["请选择发卡器注册模式"], "Error");
+                await this.ShowError(L.Text["请选择发卡器注册模式"], "Error");
                 return;
             }
             ((Window)View).DialogResult = true;

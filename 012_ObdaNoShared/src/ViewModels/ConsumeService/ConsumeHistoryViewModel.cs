@@ -10,6 +10,7 @@ using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.QueryModels.ConsumeServices;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.ConsumeService;

@@ -11,10 +11,12 @@ using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Dtos.ConsumeServices;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.ReportViewer;
 using ObdaNo.Shared.Views.ConsumeService;
+using ObdaNo.Shared.Views.ReportViewer;
 using Furion.Localization;
 using LockSDK.Service;
 using Microsoft.Extensions.DependencyInjection;
@@ -284,7 +286,7 @@ public partial class ConsumeRegisterViewModel(
             var resultConsumeOrderDetails = await httpClient
                 .PostJsonAsync<CardState, List<ConsumeOrderDetailDto>>(
                     requestUri: "/Api/CardConsumeOrders/GetConsumeOrderDetailByCard",
-                    data: cardState);
+                    value: cardState);
             if (!resultConsumeOrderDetails.Succeeded)
             {
                 ShowLoading = Visibility.Collapsed;
@@ -385,7 +387,7 @@ public partial class ConsumeRegisterViewModel(
 
             var resultConsumeRecords = await httpClient
                 .PostJsonAsync<ConsumeOrderDetailDto, List<CardConsumeRecords>>(
-                    requestUri: "/Api/CardConsumeOrders/GetTodayConsumeRecord", data: detail);
+                    requestUri: "/Api/CardConsumeOrders/GetTodayConsumeRecord", value: detail);
             if (!resultConsumeRecords.Succeeded)
             {
                 ShowLoading = Visibility.Collapsed;
@@ -418,7 +420,7 @@ public partial class ConsumeRegisterViewModel(
 
             // Booking goes to the server only after all local and server-side checks pass.
             var resultConsumeRecord = await httpClient.PostJsonAsync<ConsumeOrderDetailDto, int>(
-                requestUri: "/Api/CardConsumeOrders/AddConsumeRecord", data: detail);
+                requestUri: "/Api/CardConsumeOrders/AddConsumeRecord", value: detail);
             if (!resultConsumeRecord.Succeeded)
             {
                 ShowLoading = Visibility.Collapsed;

@@ -16,6 +16,7 @@ using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.QueryModels.DataManagers;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.DataManager;

@@ -1,8 +1,10 @@
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.LostCardOrCancel;
 using Infrastructure.Shared.Extensions;
+using Infrastructure.Shared.Models.Enumerations;
 using LockSDK.Service;
 using MiniExcelLibs.Attributes;
 using System.Net.Http;

@@ -9,6 +9,15 @@ namespace ObdaNo.Shared.ViewModels.LostCardOrCancel
     public partial class LostCardOrCancelViewModel:ViewModelBase
     {
         /// <summary>
+        /// 页签(顺序与 LostCardOrCancelView 的页签一致)
+        /// </summary>
+        public enum Section
+        {
+            Lost,
+            CancelLost
+        }
+
+        /// <summary>
         /// The source generator turns this field into a public SelectedIndex property that raises
         /// change notifications for the view binding.
         /// </summary>

@@ -4,6 +4,7 @@ using ObdaNo.Domain.Model.Dtos.CardStates;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.Models.CardStates;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.Views.LostCardOrCancel;
 using Furion;
@@ -264,7 +265,7 @@ public partial class LostCardViewModel : UserControlViewModelBase
                 var queryModel = new QueryDto<LostCardInfoQueryModel>(new()
                 {
                     LostCardNo = LostCardNo,
-                });
+                }, new PaginationModel());
 
                 var result = await httpClient.PostJsonAsync<QueryDto<LostCardInfoQueryModel>, List<LostCardInfoDto>>(
                         "/Api/CardState/GetLostCard", queryModel);
@@ -318,7 +319,7 @@ public partial class LostCardViewModel : UserControlViewModelBase
                     {
                         // Choosing Yes retries the same number. Any other answer returns, and the
                         // finally block clears IsMakingCard.
-                        if (await View.ShowConfirm(cardResult.Message.TranslateErrorX(L.Text["制卡失败,是否重试?"]), "Information") ==
+                        if (await View.ShowConfirm(cardResult.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"]) ==
                             DialogResult.Yes)
                             continue;
                         else

@@ -23,7 +23,7 @@ public partial class NotifyIconViewModel(System.Net.Http.HttpClient httpClient) 
 {
     private readonly System.Net.Http.HttpClient httpClient = httpClient;
 
-    public ViewBase GetMainView() => View.AS<NotifyIconView>().MainView;
+    public ViewBase GetMainView() => (ViewBase)View.AS<NotifyIconView>().MainView;
 
     [RelayCommand]
     private async Task ExitApplication()

@@ -291,7 +291,7 @@ namespace ObdaNo.Shared.ViewModels.MakeSpecialCard
         private async Task<bool> GetReplaceNo(bool isReplaceOld = false)
         {
             var reReplaceNoResult = await _httpClient.PostJsonAsync<GetReplaceNoDto, byte>("/Api/KeyCardReplaceNo/GetReplaceNo"
-                , new GetReplaceNoDto(CardTypeCode: 9, IsReplaceOld: isReplaceOld, EmpID: null));
+                , new GetReplaceNoDto(cardType: 9, isReplaceOld: isReplaceOld, roomName: null));
 
             if (!reReplaceNoResult.Succeeded)
             {

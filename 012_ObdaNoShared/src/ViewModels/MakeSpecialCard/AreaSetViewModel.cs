@@ -254,7 +254,7 @@ public partial class AreaSetViewModel(HttpClient httpClient, SysPowerServices sy
             {
                 CardCode = cardId,
                 CardTypeCode = (byte)18,
-                CardType = CardType.LOCK_SETTING_CARD.ToString(),
+                CardType = CardTypeCode.LOCK_SETTING_CARD.ToString(),
                 UserID = SelectedEmployees?.EmpID,
                 UserName = SelectedEmployees?.EmpName,
                 IDCode = SelectedEmployees?.EmpID,

@@ -8,6 +8,7 @@ using ObdaNo.Domain.Model.Models.RoomInfo;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.RoomSetting.RoomInfos;
+using ObdaNo.Shared.Views.RoomSetting.RoomInfos;
 using Z.ExtensionMethods.VB;
 using Furion;
 using Furion.Localization;

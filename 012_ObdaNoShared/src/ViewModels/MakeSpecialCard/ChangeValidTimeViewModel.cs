@@ -175,7 +175,7 @@ public partial class ChangeValidTimeViewModel(
 
         // Must succeed before anything is written; on false the method returns before IsMakingCard
         // is set.
-        if (await checkRewriterService.PreparedIssue(View: View) == false)
+        if (await checkRewriterService.PreparedIssue(view: View) == false)
             return;
 
         // On this card type bit 0x01 carries the double-lock right and bit 0x02 the channel mode,
@@ -189,8 +189,8 @@ public partial class ChangeValidTimeViewModel(
 
         try
         {
-            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock: CanOpenDBLock,
-                ChanelMode: ChanelMode, OnlyNightUse: false, BlockWeb: false, CardIsLost: true);
+            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock,
+                ChanelMode, false, false, true);
             // The check-in time written to the card and the one sent to the server are this single
             // value, so both carry the same instant.
             var CheckIn = DateTime.Now;
@@ -288,7 +288,7 @@ public partial class ChangeValidTimeViewModel(
             return;
         }
 
-        if (await checkRewriterService.PreparedIssue(View: View) == false)
+        if (await checkRewriterService.PreparedIssue(view: View) == false)
             return;
 
         var CanOpenDBLock = (clientVar.CurrCardInfo.Value.iCardFlags & 0x01) == 0x01;
@@ -299,19 +299,19 @@ public partial class ChangeValidTimeViewModel(
 
         try
         {
-            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock: CanOpenDBLock,
-                ChanelMode: ChanelMode, OnlyNightUse: false, BlockWeb: false, CardIsLost: true);
+            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock,
+                ChanelMode, false, false, true);
 
             var CheckIn = DateTime.Now;
             Result<string> ret;
             do
             {
                 ret = await readerService.LS_MakeBuildingCard(
-                    dwBuildingFlags: buildingList,
-                    CheckIn: CheckIn,
-                    CheckOut: NewEDateTime,
-                    makeCardFlags: (int)MakeCardFlags1,
-                    ReplaceNo: ReplaceNo);
+                    buildingList: buildingList,
+                    sDateTime: CheckIn,
+                    eDateTime: NewEDateTime,
+                    flags: (int)MakeCardFlags1,
+                    iReplaceNo: ReplaceNo);
                 if (ret.Status == 0 &&
                     (await View.ShowConfirm(ret.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"])) !=
                     DialogResult.Yes)
@@ -373,7 +373,7 @@ public partial class ChangeValidTimeViewModel(
             return;
         }
 
-        if (await checkRewriterService.PreparedIssue(View: View) == false)
+        if (await checkRewriterService.PreparedIssue(view: View) == false)
             return;
 
 
@@ -383,17 +383,17 @@ public partial class ChangeValidTimeViewModel(
         clientVar.IsMakingCard = true;
         try
         {
-            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock: CanOpenDBLock,
-                ChanelMode: ChanelMode, OnlyNightUse: false, BlockWeb: false, CardIsLost: true);
+            var MakeCardFlags1 = readerService.GetMakeCardFlagsValue(CanOpenDBLock,
+                ChanelMode, false, false, true);
             var CheckIn = DateTime.Now;
             Result<string> ret;
             do
             {
                 ret = await readerService.LS_MakeChiefCard(
-                    CheckIn: CheckIn,
-                    CheckOut: NewEDateTime,
-                    makeCardFlags: (int)MakeCardFlags1,
-                    ReplaceNo: ReplaceNo);
+                    sDateTime: CheckIn,
+                    eDateTime: NewEDateTime,
+                    flags: (int)MakeCardFlags1,
+                    iReplaceNo: ReplaceNo);
                 if (ret.Status == 0 &&
                     (await View.ShowConfirm(ret.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"])) !=
                     DialogResult.Yes)
@@ -464,7 +464,7 @@ public partial class ChangeValidTimeViewModel(
         var EndTime2 = clientVar.CurrCardInfo.Value.EndTime2;
         var StartTime3 = clientVar.CurrCardInfo.Value.StartTime3;
         var EndTime3 = clientVar.CurrCardInfo.Value.EndTime3;
-        if (await checkRewriterService.PreparedIssue(View: View) == false)
+        if (await checkRewriterService.PreparedIssue(view: View) == false)
             return;
 
         clientVar.IsMakingCard = true;
@@ -483,19 +483,19 @@ public partial class ChangeValidTimeViewModel(
             do
             {
                 ret = await readerService.LS_MakeElevatorCard(
-                    dwBuildingFlags: buildingList.ToInt(),
-                    dwLayerFlags: floorList,
-                    dwWardFlags: cAreaList,
-                    cCheckIn: checkInDate.ToString("yyyy-MM-dd HH:mm:ss"),
-                    cCheckOut: NewEDateTime.ToString("yyyy-MM-dd HH:mm:ss"),
-                    cTimeSection1_BeginTime: StartTime1,
-                    cTimeSection1_EndTime: EndTime1,
-                    cTimeSection2_BeginTime: StartTime2,
-                    cTimeSection2_EndTime: EndTime2,
-                    cTimeSection3_BeginTime: StartTime3,
-                    cTimeSection3_EndTime: EndTime3,
-                    dwMakeCardFlags: iCardFlags,
-                    replaceNo: ReplaceNo);
+                    building: buildingList.ToInt(),
+                    floorList: floorList,
+                    areaList: cAreaList,
+                    sDateTime: checkInDate.ToString("yyyy-MM-dd HH:mm:ss"),
+                    eDateTime: NewEDateTime.ToString("yyyy-MM-dd HH:mm:ss"),
+                    cSTime1: StartTime1,
+                    cETime1: EndTime1,
+                    cSTime2: StartTime2,
+                    cETime2: EndTime2,
+                    cSTime3: StartTime3,
+                    cETime3: EndTime3,
+                    iFlags: iCardFlags,
+                    iReplaceNo: ReplaceNo);
                 if (ret.Status == 0 &&
                     (await View.ShowConfirm(ret.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"])) !=
                     DialogResult.Yes)
@@ -565,7 +565,7 @@ public partial class ChangeValidTimeViewModel(
 
         var buildingList = clientVar.CurrCardInfo.Value.BuildingList;
         var floorList = clientVar.CurrCardInfo.Value.FloorList;
-        if (await checkRewriterService.PreparedIssue(View: View) == false)
+        if (await checkRewriterService.PreparedIssue(view: View) == false)
             return;
 
         clientVar.IsMakingCard = true;
@@ -581,10 +581,10 @@ public partial class ChangeValidTimeViewModel(
             Result<string> ret;
             do
             {
-                ret = await readerService.LS_MakeCheckoutCard(dwBuildingFlags: buildingList.ToInt(),
-                    dwLayerFlags: floorList, checkIn: checkInDate, checkOut: NewEDateTime,
-                    automatic: DateTime.MinValue,
-                    makeCardFlags: iCardFlags, replaceNo: ReplaceNo);
+                ret = await readerService.LS_MakeCheckoutCard(building: buildingList.ToInt(),
+                    floorList: floorList, sDateTime: checkInDate, eDateTime: NewEDateTime,
+                    cStopTime: DateTime.MinValue,
+                    iFlags: iCardFlags, iReplaceNo: ReplaceNo);
                 if (ret.Status == 0 &&
                     (await View.ShowConfirm(ret.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"])) !=
                     DialogResult.Yes)

@@ -271,7 +271,7 @@ public partial class CheckOutCardViewModel(
     {
         var replaceNoResult = await _httpClient.PostJsonAsync<GetReplaceNoDto, byte>
             ("/Api/KeyCardReplaceNo/GetReplaceNo",
-                new GetReplaceNoDto((byte)CardType.CHECKOUT_CARD, isReplaceOld));
+                new GetReplaceNoDto((byte)CardTypeCode.CHECKOUT_CARD, isReplaceOld));
         if (replaceNoResult.Succeeded != true)
         {
             await View.ShowError(replaceNoResult.Errors!);
@@ -370,9 +370,9 @@ public partial class CheckOutCardViewModel(
             // The flags passed to the encoder are inverted from the screen: an unlimited building
             // turns on the building/floor flag and unlimited floors turn on the time-section flag,
             // while DisableGuestCard is sent as the multi-building flag.
-            var timeSection1 = _readerService.GetMakeCardFlagsValue(disableAll:false,
-                disableGuestCard: false,enableBuildindFloorLimit:!LimitBuildings,enableTimeSectionLimit:!LimitBuildingLayers,disableMultiBuildingCard:DisableGuestCard,
-                disableMultiDoorCard: DisableMultiDoorCard);
+            var timeSection1 = _readerService.GetMakeCardFlagsValue(openDbLock:false,
+                channelMode: false,allBuildings:!LimitBuildings,allLayers:!LimitBuildingLayers,checkoutGuestOnly:DisableGuestCard,
+                checkoutStaffOnly: DisableMultiDoorCard);
 
             // Each checked floor code is left-padded to three digits and joined with dots, so
             // floors 1 and 12 become "001.012"; with no floors checked the encoder still gets
@@ -423,7 +423,7 @@ public partial class CheckOutCardViewModel(
                 var makeCardRecord = new MakeCardRecord()
                 {
                     CardCode = cardCode,
-                    CardTypeCode = (byte)CardType.CHECKOUT_CARD,
+                    CardTypeCode = (byte)CardTypeCode.CHECKOUT_CARD,
                     CardType = "CHECKOUT_CARD",
                     UserID = SelectedEmployees?.EmpID,
                     UserName = SelectedEmployees?.EmpName,

@@ -568,10 +568,10 @@ public partial class ElevatorCardViewModel : global::ObdaNo.Shared.ViewModels.Ba
 					// 当标记 制卡中 为 true 时：不进行断线响应操作；
 					_clientVar.IsMakingCard = true;
 
-					byte makeCardFlags = _readerService.GetMakeCardFlagsValue(UseInputTime: false,
-																			  UseCardReplaceNo: false,
-																			  NoLimitBuildingRght: !LimitBuildings,
-																			  NoLimitFloorRght: !LimitBuildingLayers);
+					byte makeCardFlags = _readerService.GetMakeCardFlagsValue(openDbLock: false,
+																			  channelMode: false,
+																			  allBuildings: !LimitBuildings,
+																			  allLayers: !LimitBuildingLayers);
 
 					// Layer codes are padded to three digits and joined with dots, so layers "1"
 					// and "12" give "001.012". The same string goes to the encoder and into the

@@ -150,7 +150,7 @@ public partial class EmergencyCardViewModel : ObdaNo.Shared.ViewModels.Base.User
 
             // Built from the current check boxes, so the same two values go on the card and into
             // the record.
-            var flag = _readerService.GetMakeCardFlagsValue(canOpenDBLock: OpenDBLock, chanelMode: ChanelMode);
+            var flag = _readerService.GetMakeCardFlagsValue(openDbLock: OpenDBLock, channelMode: ChanelMode);
             var sdate = "2000-01-01";
             var edate = "2080-01-01";
             Result<string> rs;

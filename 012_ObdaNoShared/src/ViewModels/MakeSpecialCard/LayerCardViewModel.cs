@@ -351,7 +351,7 @@ public partial class LayerCardViewModel(HttpClient httpClient, SysPowerServices 
                 var result = await readerService.LS_MakeFloorCard(SelectedBuilding.BuildingCode.ToInt(), layerList, STime1!.Value, ETime1!.Value, STime2!.Value, ETime2!.Value, STime3!.Value, ETime3!.Value, checkDate, ExpirationDate, type, ReplaceNo);
                 if (result.Status == 0)
                 {
-                    if (await View.ShowConfirm(LanguageHelperExtension.TranslateErrorX(result.Message), L.Text["制卡失败,是否重试?"]) == DialogResult.Yes)
+                    if (await View.ShowConfirm(WinWpf.Shared.Extensions.LanguageHelperExtension.TranslateErrorX(result.Message), L.Text["制卡失败,是否重试?"]) == DialogResult.Yes)
                         continue;
 
                     return;
@@ -362,7 +362,7 @@ public partial class LayerCardViewModel(HttpClient httpClient, SysPowerServices 
                 var resultCardInfo = await readerService.LS_GetCardInformation();
                 if (resultCardInfo.Status == 0)
                 {
-                    await View.ShowError(LanguageHelperExtension.TranslateErrorX(resultCardInfo.Message), "Error");
+                    await View.ShowError(WinWpf.Shared.Extensions.LanguageHelperExtension.TranslateErrorX(resultCardInfo.Message), "Error");
                     return;
                 }
 

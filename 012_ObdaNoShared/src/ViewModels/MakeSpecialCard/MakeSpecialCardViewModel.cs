@@ -12,6 +12,35 @@ namespace ObdaNo.Shared.ViewModels.MakeSpecialCard
 {
     public partial class MakeSpecialCardViewModel : ViewModelBase
     {
+        /// <summary>
+        /// 开门卡页签 (顺序同 OpenDoorCard 的页签)
+        /// </summary>
+        public enum Section1
+        {
+            MasterCard,
+            EmergencyCard,
+            BuildingCard,
+            LayerCard,
+            MutiDoorCard,
+            BackupCard,
+            ElevatorCard
+        }
+
+        /// <summary>
+        /// 功能卡页签 (顺序同 FunctionCard 的页签)
+        /// </summary>
+        public enum Section2
+        {
+            DataCard,
+            AdjustTimeCard,
+            ClearRoomSet,
+            CheckOutCard,
+            LockSetting,
+            AreaSet,
+            CancelArea,
+            Network
+        }
+
         #region ----- Private Definition ------
         private SystemConfigService _systemConfigService;
         #endregion

@@ -1,5 +1,7 @@
 #nullable enable
 using Furion.Localization;
+using ObdaNo.Application.Contracts.Dtos.KeyCardReplaceNos;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace ObdaNo.Shared.ViewModels.MakeSpecialCard;
 
@@ -175,7 +177,7 @@ public partial class MasterCardViewModel(
             // clears it on every exit path, including early returns and exceptions.
             _clientVar.IsMakingCard = true;
 
-            var value = _readerService.GetMakeCardFlagsValue(OpenDbLock, ChanelMode, DoorH: false, PassageH: false, AutoEntrance: true);
+            var value = _readerService.GetMakeCardFlagsValue(OpenDbLock, ChanelMode, false, false, true);
             // One timestamp serves as both the card's start time and the record's check-in date.
             var checkInTime = DateTime.Now;
 
@@ -187,7 +189,7 @@ public partial class MasterCardViewModel(
                 var sdkResult = await _readerService.LS_MakeChiefCard(checkInTime, ExpirationDate, value, ReplaceNo);
                 if (sdkResult.Status == 0)
                 {
-                    if (await View.ShowConfirm(LanguageHelperExtension.TranslateErrorX(sdkResult.Message!), (string)L.Text["制卡失败,是否重试?"]) == DialogResult.Yes)
+                    if (await View.ShowConfirm(WinWpf.Shared.Extensions.LanguageHelperExtension.TranslateErrorX(sdkResult.Message!), (string)L.Text["制卡失败,是否重试?"]) == DialogResult.Yes)
                         continue;
                     return;
                 }
@@ -199,7 +201,7 @@ public partial class MasterCardViewModel(
                 var sdkResult1 = await _readerService.LS_GetCardInformation(0x668855AA);
                 if (sdkResult1.Status == 0)
                 {
-                    _ = await View.ShowError(LanguageHelperExtension.TranslateErrorX(sdkResult1.Message!), "Error");
+                    _ = await View.ShowError(WinWpf.Shared.Extensions.LanguageHelperExtension.TranslateErrorX(sdkResult1.Message!), "Error");
                     return;
                 }
 

@@ -573,9 +573,9 @@ public partial class MutiDoorCardViewModel : UserControlViewModelBase
 			byte iCardFlags = _readerService.GetMakeCardFlagsValue(
 				OpenDbLock,
 				ChanelMode,
-				openLock: false,
-				lift: false,
-				extensionCard: true);
+				false,
+				false,
+				true);
 
 			// Area codes are padded to three digits and dot-joined, e.g. codes 5 and 12 become
 			// "005.012".
@@ -600,11 +600,11 @@ public partial class MutiDoorCardViewModel : UserControlViewModelBase
 					ETime2!.Value,
 					STime3!.Value,
 					ETime3!.Value,
-					readerID: 0,
-					userID2: 0,
-					userID3: 0,
-					userID1: SelectedEmployees?.EmpID ?? "",
-					remarks: "",
+					facultyNo: 0,
+					majorNo: 0,
+					classNo: 0,
+					userName: SelectedEmployees?.EmpID ?? "",
+					lostCardSn: "",
 					iCardFlags,
 					ReplaceNo);
 				if (makeCardResult.Status == 0)
@@ -620,7 +620,7 @@ public partial class MutiDoorCardViewModel : UserControlViewModelBase
 				string currCardCode = makeCardResult.Data;
 				// Reads the card back after writing; the expiry stored on the card replaces the
 				// form value and is what gets recorded.
-				var cardInfoResult = await _readerService.LS_GetCardInformation(retmain: 0x668855AA);
+				var cardInfoResult = await _readerService.LS_GetCardInformation(infoPsw: 0x668855AA);
 				if (cardInfoResult.Status == 0)
 				{
 					await View.ShowError(cardInfoResult.Message.TranslateErrorX());

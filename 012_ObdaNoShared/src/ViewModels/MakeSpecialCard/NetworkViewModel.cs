@@ -196,7 +196,7 @@ public partial class NetworkViewModel : ObdaNo.Shared.ViewModels.Base.UserContro
                     var model = new MakeCardRecord
                     {
                         CardCode = csn,
-                        CardTypeCode = (byte)CardType.JOIN_NET_CARD,
+                        CardTypeCode = (byte)CardTypeCode.JOIN_NET_CARD,
                         CardType = "JOIN_NET_CARD",
                         UserID = SelectedEmployees?.EmpID,
                         UserName = SelectedEmployees?.EmpName,
@@ -270,7 +270,7 @@ public partial class NetworkViewModel : ObdaNo.Shared.ViewModels.Base.UserContro
                     var model = new MakeCardRecord
                     {
                         CardCode = csn,
-                        CardTypeCode = (byte)CardType.EXIT_NET_CARD,
+                        CardTypeCode = (byte)CardTypeCode.EXIT_NET_CARD,
                         CardType = "EXIT_NET_CARD",
                         UserID = SelectedEmployees?.EmpID,
                         UserName = SelectedEmployees?.EmpName,

@@ -4,6 +4,8 @@ using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Dtos.BillInfos;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.Models.QueryReports;
+using ObdaNo.Shared.Helper;
+using ObdaNo.Shared.Views.QueryReport;
 using Furion;
 using Furion.UnifyResult;
 using MiniExcelLibs;

@@ -11,7 +11,9 @@ using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Dtos.QueryReports;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
+using ObdaNo.Shared.Views.QueryReport;
 using Furion.Localization;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Models;
@@ -182,7 +184,7 @@ public partial class OpenLockRecordViewModel : UserControlViewModelBase
                     OpenRecords.Add(new OpenRecordDto()
                     {
                         Id = id,
-                        BuildingCode = openDoorRecord.Data.Building.PadLeft(3),
+                        BuildingCode = openDoorRecord.Data.Building.PadLeft(3, '0'),
                         CardCode = openDoorRecord.Data.CardSn,
                         LockNo = openDoorRecord.Data.LockNo,
                         OpenTypeName = $"{openDoorRecord.Data.OpenKind} - {openTypeName}",

@@ -6,6 +6,7 @@ using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Entities;
 using ObdaNo.Domain.Model.Models.QueryReports;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using Furion.Localization;
 using System.Collections.ObjectModel;

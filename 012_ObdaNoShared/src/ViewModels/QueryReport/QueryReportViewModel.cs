@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using ObdaNo.Domain.Shared;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
+using ObdaNo.Shared.Views.QueryReport;
 using MaterialDesignThemes.Wpf.Helpers;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,6 +16,32 @@ namespace ObdaNo.Shared.ViewModels.QueryReport;
 /// </summary>
 public partial class QueryReportViewModel : ViewModelBase
 {
+    /// <summary>
+    /// 查询选项卡(Query)的顺序
+    /// </summary>
+    public enum Section1
+    {
+        CheckInBillInfo,
+        BillInfo,
+        MakeCardRecord,
+        MakeMutiDoorCardRecord,
+        OpenLockRecord,
+        EarlyWarningLongRenting,
+        SysLog,
+    }
+
+    /// <summary>
+    /// 报表选项卡(Report)的顺序
+    /// </summary>
+    public enum Section2
+    {
+        CardInfo,
+        OughtCheckOut,
+        WithoutCardCheckOut,
+        OperatorReport,
+        PMSOrder,
+    }
+
     /// <summary>
     /// 系统配置服务
     /// </summary>

@@ -15,6 +15,7 @@ using System.Windows;
 using ObdaNo.Domain.Model.Dtos;
 using ObdaNo.Domain.Model.Dtos.SysLogs;
 using ObdaNo.Domain.Model.Models.SysLogs;
+using ObdaNo.Shared.Views.QueryReport.SysLogs;
 using ObdaNo.Shared.ViewModels.QueryReport.SysLogs;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
@@ -22,6 +23,8 @@ using Application.Contracts.Dtos;
 using Z.ExtensionMethods.VB;
 using Domain.Model;
 using ObdaNo.Domain.Model.Entities;
+using ObdaNo.Shared.Helper;
+using ObdaNo.Shared.Views.QueryReport;
 using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 

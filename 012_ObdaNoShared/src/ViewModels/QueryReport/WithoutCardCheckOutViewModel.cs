@@ -19,6 +19,7 @@ using System.Threading.Tasks;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.Base;
+using ObdaNo.Shared.Helper;
 
 namespace ObdaNo.Shared.ViewModels.QueryReport;
 

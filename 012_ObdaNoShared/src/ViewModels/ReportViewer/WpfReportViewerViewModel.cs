@@ -1,7 +1,9 @@
 using ObdaNo.Shared.ViewModels.Base;
 using Microsoft.Reporting.WinForms;
 using System.Collections;
+using System.Globalization;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Xml;
 using System.Xml.Serialization;
 using Z.ExtensionMethods.VB;

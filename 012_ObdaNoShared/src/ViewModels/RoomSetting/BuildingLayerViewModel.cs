@@ -3,17 +3,22 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Entities;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.ReportViewer;
 using ObdaNo.Shared.ViewModels.RoomSetting.BuildingLayers;
+using ObdaNo.Shared.Views.ReportViewer;
 using ObdaNo.Shared.Views.RoomSetting;
+using ObdaNo.Shared.Views.RoomSetting.BuildingLayers;
 using Furion.Localization;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Windows;
 using System.Windows.Forms;
 using Window = System.Windows.Window;
+using Loading = WinWpf.Shared.Controls.Loading;
+using static System.Windows.Forms.MessageBoxIcon;
 
 namespace ObdaNo.Shared.ViewModels.RoomSetting;
 
@@ -106,7 +111,7 @@ public partial class BuildingLayerViewModel(HttpClient httpClient, SysPowerServi
         }
         // The dialog is modal, so Read runs only after it closes, even if the user cancelled
         // without saving.
-        Ioc.Default.GetRequiredService<CreateView>().ShowDialog(View.ParentView, ownerClosing: false);
+        Ioc.Default.GetRequiredService<CreateView>().ShowDialog(View.ParentView, showInTaskbar: false);
         await Read();
     }
 
@@ -129,7 +134,7 @@ public partial class BuildingLayerViewModel(HttpClient httpClient, SysPowerServi
         // The Id must be set before ShowDialog so the edit view can load that record when it
         // opens.
         view.ViewModel.AS<UpdateViewModel>()!.Id = SelectedRow.Id;
-        view.ShowDialog(View.ParentView, ownerClosing: false);
+        view.ShowDialog(View.ParentView, showInTaskbar: false);
         await Read();
     }
 

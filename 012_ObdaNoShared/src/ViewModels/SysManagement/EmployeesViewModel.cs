@@ -18,6 +18,8 @@ using Microsoft.Win32;
 using Microsoft.Extensions.DependencyInjection;
 using ObdaNo.Shared.Views.SysManagement;
 using ObdaNo.Shared.Views.SysManagement.Employees;
+using ObdaNo.Shared.Views.ReportViewer;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.ViewModels.SysManagement.Employeess;
 using System.Windows;
 using System.Net.Http;

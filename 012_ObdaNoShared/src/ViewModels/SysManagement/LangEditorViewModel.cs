@@ -18,10 +18,12 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Application.Contracts.Dtos.Others;
 using ObdaNo.Domain.Shared;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.Services;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.ReportViewer;
 using ObdaNo.Shared.ViewModels.SysManagement.LanEditors;
+using ObdaNo.Shared.Views.ReportViewer;
 using ObdaNo.Shared.Views.SysManagement;
 using ObdaNo.Shared.Views.SysManagement.LangEditors;
 using Furion.Localization;
@@ -40,6 +42,7 @@ using WinWpf.Shared.Controls;
 using WinWpf.Shared.Helpers;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
+using WinWpfReportViewerView = ObdaNo.Shared.Views.ReportViewer.WpfReportViewerView;
 
 namespace ObdaNo.Shared.ViewModels.SysManagement;
 
@@ -541,7 +544,7 @@ public partial class LangEditorViewModel : UserControlViewModelBase
                 return;
             }
 
-            using var _ = View.ShowLoading();
+            using var loading = View.ShowLoading();
             if (e.Column.SortMemberPath == nameof(SelectedRow.LanValue1))
             {
                 var filePath = $"{AppContext.BaseDirectory}Resources\\Lang.{SelectedSourceLanguage.Name}.json";

@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Model.Entities;
 using ObdaNo.Domain.Model.Entities;
+using ObdaNo.Shared.Helper;
 using ObdaNo.Shared.ViewModels.Base;
 using ObdaNo.Shared.Views.SysManagement;
 using Furion.Localization;

@@ -47,6 +47,6 @@ public abstract class UserControlViewBase : WinWpf.Shared.Views.Base.UserControl
         viewModel.ViewType = opener.GetType(); // 记录当前视图类型
         window.Tag = "Opened"; // 标记已打开，防止重复打开
         // The dialog is modal, so the opener waits until it closes.
-        window.ShowDialog(height: 768, width: 500, isSkinned: true);
+        window.ShowDialog(height: 768, width: 500);
     }
 }

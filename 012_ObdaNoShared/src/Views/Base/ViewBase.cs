@@ -52,7 +52,7 @@ public abstract class ViewBase : WinWpf.Shared.Views.Base.ViewBase
         // The editor is told which view type opened it.
         viewModel.ViewType = opener.GetType(); // 记录当前视图类型
         window.Tag = "Opened"; // 标记已打开，防止重复打开
-        window.ShowDialog(height: 768, width: 500, isSkinned: true);
+        window.ShowDialog(height: 768, width: 500);
     }
 
     /// <summary>

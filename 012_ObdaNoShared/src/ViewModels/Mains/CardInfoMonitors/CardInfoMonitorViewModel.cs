@@ -36,6 +36,7 @@ using ObdaNo.Shared.ViewModels.QueryReport;
 using ObdaNo.Shared.Views.BillInfos;
 using ObdaNo.Shared.Views.HandSims;
 using ObdaNo.Shared.Views.LockInfos;
+using ObdaNo.Shared.Views.QueryReport;
 using ObdaNo.Shared.Views.RoomSetting;
 using ObdaNo.Shared.Views.SysManagement;
 using WinWpf.Shared.Extensions;
@@ -410,7 +411,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
 
             var checkInInfo = Ioc.Default.GetRequiredService<CheckInInfoView>();
             checkInInfo.ViewModel.AS<CheckInInfoViewModel>().BillNo = result.Data.BillNo;
-            checkInInfo.ShowDialog(parentView: View.ParentView);
+            checkInInfo.ShowDialog(View.ParentView);
         }
 
         [ObservableProperty]
@@ -450,7 +451,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
             viewModel.BillNo = result.Data.BillNo;
             viewModel.DefaultRoom = result.Data.RoomName;
             viewModel.BillOperate = BillOperate.ChangeRoom;
-            checkInInfoView.ShowDialog(parentView: View.ParentView);
+            checkInInfoView.ShowDialog(View.ParentView);
         }
 
         [ObservableProperty]
@@ -490,7 +491,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
             viewModel.BillNo = result.Data.BillNo;
             viewModel.DefaultRoom = result.Data.RoomName;
             viewModel.BillOperate = BillOperate.ChangeValidTime;
-            checkInInfoView.ShowDialog(parentView: View.ParentView);
+            checkInInfoView.ShowDialog(View.ParentView);
         }
 
         [ObservableProperty]
@@ -517,7 +518,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
                 var viewModel = changeValidTimeView.ViewModel.AS<ChangeValidTimeViewModel>();
                 viewModel.CardCode = clientVar.CurrCardCode;
                 viewModel.CardTypeCode = clientVar.CurrCardTypeCode;
-                changeValidTimeView.ShowDialog(parentView: View.ParentView);
+                changeValidTimeView.ShowDialog(View.ParentView);
             }
         }
 
@@ -553,7 +554,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
         private void HandSimSetting()
         {
             var handSimSettingView = Ioc.Default.GetRequiredService<HandSimSettingView>();
-            handSimSettingView.ShowDialog(parentView: View.ParentView);
+            handSimSettingView.ShowDialog(View.ParentView);
         }
 
         [ObservableProperty]
@@ -648,7 +649,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
         private void BatchReturnGuestCard()
         {
             var batchReturnGuestCardView = Ioc.Default.GetRequiredService<BatchReturnGuestCardView>();
-            batchReturnGuestCardView.ShowDialog(parentView: View.ParentView);
+            batchReturnGuestCardView.ShowDialog(View.ParentView);
         }
 
         /// <summary>

@@ -812,12 +812,12 @@ public partial class ExpressCheckInViewModel : UserControlViewModelBase
             var result = await _makeGuestCardService.MakeGuestCard(lockNo, billRoomDto.AreaList, billRoomDto.FloorList ?? "",
                 billRoomDto.InDate!.Value, billRoomDto.PlanOutDate!.Value, guestCardOpenDblock, extendACT,
                 isPlanOrder,
-                isPlanOrderAndPlanOverCard, keyType == "N", View.ParentView);
+                isPlanOrderAndPlanOverCard, keyType == "N", View.ParentView as ObdaNo.Shared.Views.Base.ViewBase);
 
             if (result.Status == 0)
             {
                 _clientVar.IsMakingCard = false;
-                _snackbarMessageQueue.Enqueue(LanguageHelperExtension.TranslateErrorX(result.Message), true);
+                _snackbarMessageQueue.Enqueue(result.Message.TranslateErrorX(), true);
                 return;
             }
 

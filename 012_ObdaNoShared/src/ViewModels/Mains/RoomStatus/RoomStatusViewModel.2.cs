@@ -49,7 +49,7 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
         // choice ahead of the loaded remarks.
         Remarks.ClearAll()
             .AddItem(new SysType() { TypeCode = -1, TypeName = "" })
-            .AddRangeX(bvg.Items);
+            .AddRangeX(_roomRemark.Items);
     }
 
     // 当系统中所有房间
@@ -210,6 +210,10 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     }
 
     // 当菜单中查看订单信息时
+    [ObservableProperty]
+    private bool _menuViewBillInfoIsEnabled;
+    [ObservableProperty]
+    private Visibility _menuViewBillInfoVisibility;
     [RelayCommand]
     private async Task MenuViewBillInfo()
     {
@@ -228,6 +232,8 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     }
 
     // 当菜单中查看预订单信息时
+    [ObservableProperty]
+    private Visibility _menuViewPlanBillInfoVisibility;
     [RelayCommand]
     private async Task MenuViewPlanBillInfo()
     {
@@ -239,7 +245,7 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
         var dto = new BillRoomDto() { RoomName = SelectedRoomStatus.rn, IsPlanOrder = SelectedRoomStatus.IsPlan };
         // The bill number is looked up from the server for the room's latest plan order instead of
         // using the room's own bill number.
-        var result = await bva.PostJsonAsync<BillRoomDto, BillRooms>(
+        var result = await _httpClient.PostJsonAsync<BillRoomDto, BillRooms>(
             "/Api/BillRooms/GetLastBillRooms", dto);
         if (!result.Succeeded)
         {
@@ -264,6 +270,10 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     }
 
     // 当菜单中更改入住时间时
+    [ObservableProperty]
+    private bool _menuChangeTimeIsEnabled;
+    [ObservableProperty]
+    private Visibility _menuChangeTimeVisibility;
     [RelayCommand]
     private async Task MenuChangeTime()
     {

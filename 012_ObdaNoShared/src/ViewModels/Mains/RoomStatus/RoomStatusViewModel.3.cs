@@ -28,6 +28,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 {
     #region Menu
 
+    [ObservableProperty]
+    public partial bool MenuReIssueCardIsEnabled { get; set; }
+    [ObservableProperty]
+    public partial System.Windows.Visibility MenuReIssueCardVisibility { get; set; }
     /// <summary>
     /// Each Menu command runs the operator permission check first, then returns silently when no
     /// room is selected, so a missing selection gives no message while a missing permission is
@@ -167,7 +171,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         if (SelectedRoomStatus == null)
             return;
 
-        ResultDto<List<BillRoomDto>> ro = await bva.PostAsync<List<BillRoomDto>>($"/Api/BillRooms/GetBillRooms/{SelectedRoomStatus.bn}");
+        ResultDto<List<BillRoomDto>> ro = await _httpClient.PostAsync<List<BillRoomDto>>($"/Api/BillRooms/GetBillRooms/{SelectedRoomStatus.bn}");
         if (!ro.Succeeded)
         {
             await base.View.ShowError(ro.Errors, "Error");
@@ -191,7 +195,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         }
 
         // On success nothing is shown here; only a failure reaches the operator.
-        ResultDto<bool> result = await bva.PostJsonAsync<BillRoomDto, bool>("/Api/MakeCardRecord/CheckOutBillRoomWithOutCard", billRoom);
+        ResultDto<bool> result = await _httpClient.PostJsonAsync<BillRoomDto, bool>("/Api/MakeCardRecord/CheckOutBillRoomWithOutCard", billRoom);
         if (!result.Succeeded)
         {
             await base.View.ShowError(result.Errors, "Error");
@@ -240,7 +244,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
             {
                 // The configuration is fetched only when a room is added, because it supplies the
                 // default card count and whether areas are used.
-                SystemConfig sc = await bvc.GetConfigAsync();
+                SystemConfig sc = await _systemConfigService.GetConfigAsync();
                 checkInViewModel.BillRooms.Add(new BillRoomDto
                 {
                     BuildingCode = SelectedRoomStatus.bc,
@@ -284,7 +288,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         {
             RoomName = SelectedRoomStatus.rn
         };
-        ResultDto<BillRooms?> result = await bva.PostJsonAsync<BillRoomDto, BillRooms>("/Api/BillRooms/GetLastBillRooms", query);
+        ResultDto<BillRooms?> result = await _httpClient.PostJsonAsync<BillRoomDto, BillRooms>("/Api/BillRooms/GetLastBillRooms", query);
         if (!result.Succeeded)
         {
             await base.View.ShowError(result.Errors, "Error");
@@ -294,7 +298,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         // No previous stay is reported as an info message, not as an error.
         if (billNo.IsNullOrEmpty())
         {
-            bvi.Enqueue(L.Text["未找到入住信息"], true);
+            _snackbarMessageQueue.Enqueue(L.Text["未找到入住信息"], true);
             return;
         }
         CheckInInfoView checkInInfoView = Ioc.Default.GetRequiredService<CheckInInfoView>();
@@ -326,7 +330,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
             await base.View.ShowError(L.Text["当前房间处入住状态,不能修改房态"], "Error");
             return;
         }
-        ResultDto<bool> result = await bva.PostAsync<bool>($"/Api/RoomInfo/ChangeToMaintaining/{SelectedRoomStatus.rn}");
+        ResultDto<bool> result = await _httpClient.PostAsync<bool>($"/Api/RoomInfo/ChangeToMaintaining/{SelectedRoomStatus.rn}");
         if (!result.Succeeded)
         {
             await base.View.ShowError(result.Errors, "Error");

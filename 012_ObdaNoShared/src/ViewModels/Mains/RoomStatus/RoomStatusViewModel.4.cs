@@ -22,14 +22,14 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
     {
         try
         {
-            // Cleared before any check so a null selection, blank building code or failed request
+            // Cleared before any check so a null selection, blank bill number or failed request
             // never leaves the previous room's bill on screen.
             BillRooms.ClearAll();
-            if (SelectedRoomStatus != null && SelectedRoomStatus.BuildingCode.IsNotNullOrWhiteSpace())
+            if (SelectedRoomStatus != null && SelectedRoomStatus.BillNo.IsNotNullOrWhiteSpace())
             {
-                // Only the selected room's bill row is kept from the building-wide result; if no
+                // Only the selected room's bill row is kept from the bill's rooms; if no
                 // row matches the room name, the list stays empty rather than showing stale rows.
-                var result = await bva.PostAsync<List<BillRoomDto>>("/Api/BillRooms/GetBillRooms/" + SelectedRoomStatus.BuildingCode);
+                var result = await _httpClient.PostAsync<List<BillRoomDto>>("/Api/BillRooms/GetBillRooms/" + SelectedRoomStatus.BillNo);
                 if (result.Succeeded != true)
                 {
                     await View.ShowError(result.Errors);
@@ -96,6 +96,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
     
     #region 空脏
 
+    [ObservableProperty]
+    private bool _vacantCleanIsChecked;
+    [ObservableProperty]
+    private int _vacantCleanCount;
     /// <summary>
     /// 空净
     /// </summary>
@@ -114,6 +118,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         await GetRoomStatusData();
     }
 
+    [ObservableProperty]
+    private bool _vacantDirtyIsChecked;
+    [ObservableProperty]
+    private int _vacantDirtyCount;
     /// <summary>
     /// 空脏
     /// </summary>
@@ -134,6 +142,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 住客
 
+    [ObservableProperty]
+    private bool _occupyIsChecked;
+    [ObservableProperty]
+    private int _occupyCount;
     /// <summary>
     /// 住客
     /// </summary>
@@ -154,6 +166,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 维护
 
+    [ObservableProperty]
+    private bool _maintainingIsChecked;
+    [ObservableProperty]
+    private int _maintainingCount;
     /// <summary>
     /// 维护
     /// </summary>
@@ -174,6 +190,10 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 全部
 
+    [ObservableProperty]
+    private bool _allStatusIsChecked = true;
+    [ObservableProperty]
+    private int _allStatusCount;
     /// <summary>
     /// 全部
     /// </summary>
@@ -194,6 +214,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 个人房
 
+    [ObservableProperty]
+    private bool _individualGuestRoomIsChecked;
     /// <summary>
     /// 个人房
     /// </summary>
@@ -223,6 +245,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 团体房
 
+    [ObservableProperty]
+    private bool _groupGuestRoomIsChecked;
     /// <summary>
     /// 团体房
     /// </summary>
@@ -247,6 +271,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 钟点房
 
+    [ObservableProperty]
+    private bool _hourRoomIsChecked;
     /// <summary>
     /// 钟点房
     /// </summary>
@@ -271,6 +297,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 午夜房
 
+    [ObservableProperty]
+    private bool _midnightRoomIsChecked;
     /// <summary>
     /// 午夜房
     /// </summary>
@@ -295,6 +323,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 当日离店
 
+    [ObservableProperty]
+    private bool _outTodayRoomIsChecked;
     /// <summary>
     /// 当日离店
     /// </summary>
@@ -319,6 +349,8 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
     #region 次日离店
 
+    [ObservableProperty]
+    private bool _outTomorrowRoomIsChecked;
     /// <summary>
     /// 次日离店
     /// </summary>
@@ -348,7 +380,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
     {
         // Any unsuccessful result counts as no permission; errors are shown only when showError is
         // true, otherwise the denial is silent.
-        var post = await bvb.GetPower(funcId, "");
+        var post = await _sysPowerServices.GetPower(funcId, "");
         if (post.Succeeded)
             return true;
         if (showError)

@@ -20,6 +20,7 @@ using Furion.Localization;
 using Furion.UnifyResult;
 
 using Infrastructure.Shared.Extensions;
+using Microsoft.AspNetCore.SignalR.Client;
 using WinWpf.Shared.ViewModels.Base;
 using Z.ExtensionMethods.VB;
 
@@ -32,7 +33,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// </summary>
         private async Task<bool> HasBuildingPower(string buildingCode)
         {
-            ResultDto<string> result = await roomInfoService.GetBuildingPower(buildingCode);
+            ResultDto<string> result = await _sysPowerServices.GetBuildingPower(buildingCode);
             if (result.Succeeded)
             {
                 return true;
@@ -42,6 +43,28 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         }
 
         public MouseButtonEventHandler RoomStatusViewBorder_OnPreviewMouseDown { get; }
+
+        /// <summary>
+        /// 房态颜色 (SystemConfig)
+        /// </summary>
+        [ObservableProperty]
+        private string? _vacantCleanBackground;
+        [ObservableProperty]
+        private string? _vacantDirtyBackground;
+        [ObservableProperty]
+        private string? _occupyBackground;
+        [ObservableProperty]
+        private string? _maintainingBackground;
+
+        /// <summary>
+        /// 图标提示面板与房间尺寸 (UserConfig)
+        /// </summary>
+        [ObservableProperty]
+        private Visibility _showIconHint;
+        [ObservableProperty]
+        private double _roomHeight;
+        [ObservableProperty]
+        private double _roomWidth;
 
         /// <summary>
         /// Order matters: colours and the user config come first because GetGroupKey reads
@@ -55,19 +78,19 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
             // cleared in Closed.
             Instance = this;
 
-            SystemConfig systemSetting = await systemConfigService.GetConfigAsync();
+            SystemConfig systemSetting = await _systemConfigService.GetConfigAsync();
             VacantCleanBackground = systemSetting.RoomStatus_EmptyRoomColor.ToHexColor();
             VacantDirtyBackground = systemSetting.RoomStatus_DirtyRoomColor.ToHexColor();
             OccupyBackground = systemSetting.RoomStatus_CheckinedRoomColor.ToHexColor();
             MaintainingBackground = systemSetting.RoomStatus_RepairingRoomColor.ToHexColor();
 
-            UserConfig = await systemUserConfigService.GetConfigAsync();
+            UserConfig = await _userConfigService.GetConfigAsync();
             ShowIconHint = UserConfig.ShowIconHintPanel.GetValueOrDefault() ? Visibility.Visible : Visibility.Collapsed;
             RoomHeight = UserConfig.RoomHeight;
             RoomWidth = UserConfig.RoomWidth;
 
-            CalcPriceTypes.ClearAll().AddRange(typeEnumService.Items.ToArray());
-            BillStatus.ClearAll().AddRange(billStatusService.Items.ToArray());
+            CalcPriceTypes.ClearAll().AddRange(_calcPriceType.Items.ToArray());
+            BillStatus.ClearAll().AddRange(_billRoomStatus.Items.ToArray());
             await ReadRoomType();
             await ReadBuilding();
             ReadRemark();
@@ -98,8 +121,8 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
             Instance = null;
             // Removes the hub handlers by method name so a closed view no longer reacts to server
             // pushes; if the connection is null, nothing is registered or removed.
-            signalRClientService.Connection?.Remove("OnRoomInfoChanged");
-            signalRClientService.Connection?.Remove("OnEntityChanged");
+            _hubClient.Connection?.Remove("OnRoomInfoChanged");
+            _hubClient.Connection?.Remove("OnEntityChanged");
             await base.Closed(sender, e);
         }
 
@@ -109,12 +132,12 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// </summary>
         public async Task SettingHasChanged()
         {
-            SystemConfig systemSetting = await systemConfigService.GetConfigAsync();
+            SystemConfig systemSetting = await _systemConfigService.GetConfigAsync();
             VacantCleanBackground = systemSetting.RoomStatus_EmptyRoomColor.ToHexColor();
             VacantDirtyBackground = systemSetting.RoomStatus_DirtyRoomColor.ToHexColor();
             OccupyBackground = systemSetting.RoomStatus_CheckinedRoomColor.ToHexColor();
             MaintainingBackground = systemSetting.RoomStatus_RepairingRoomColor.ToHexColor();
-            UserConfig = await systemUserConfigService.GetConfigAsync();
+            UserConfig = await _userConfigService.GetConfigAsync();
             ShowIconHint = UserConfig.ShowIconHintPanel.GetValueOrDefault() ? Visibility.Visible : Visibility.Collapsed;
 
             RoomHeight = UserConfig.RoomHeight;
@@ -124,8 +147,8 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
 
         private void RegisterHubHandler()
         {
-            signalRClientService.Connection?.On<RoomInfoLog>("OnRoomInfoChanged", OnRoomInfoChanged);
-            signalRClientService.Connection?.On<string>("OnEntityChanged", OnEntityChanged);
+            _hubClient.Connection?.On<RoomInfoLog>("OnRoomInfoChanged", OnRoomInfoChanged);
+            _hubClient.Connection?.On<string>("OnEntityChanged", OnEntityChanged);
         }
 
         private async Task OnEntityChanged(string entityName)
@@ -274,7 +297,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
             try
             {
                 if (newValue == null) return;
-                await ReadBuildingLayer();
+                await LoadBuildingLayers();
             }
             catch (Exception e)
             {
@@ -285,7 +308,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当选择的楼层变化时触发
         /// </summary>
-        private async void OnSelectedBuildingLayerChanged(BuildingLayer? oldValue, BuildingLayer? newValue)
+        async partial void OnSelectedBuildingLayerChanged(BuildingLayer? oldValue, BuildingLayer? newValue)
         {
             try
             {
@@ -301,7 +324,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当选择的备注变化时触发
         /// </summary>
-        private async void OnSelectedRemarkChanged(string? oldValue, string? newValue)
+        async partial void OnSelectedRemarkChanged(string? oldValue, string? newValue)
         {
             try
             {
@@ -317,7 +340,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当选择的房间名变化时触发
         /// </summary>
-        private async void OnRoomNameChanged(string? oldValue, string? newValue)
+        async partial void OnRoomNameChanged(string? oldValue, string? newValue)
         {
             try
             {
@@ -334,7 +357,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
         /// <summary>
         /// 当选择的房间变化时触发
         /// </summary>
-        private async void OnSelectedRoomStatusChanged(RoomStatusDto? oldValue, RoomStatusDto? newValue)
+        async partial void OnSelectedRoomStatusChanged(RoomStatusDto? oldValue, RoomStatusDto? newValue)
         {
             try
             {
@@ -430,7 +453,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
                 // The flag is reset before the error is reported, so a failed refresh does not
                 // block later selections.
                 _canEntryCallBack = true;
-                snackbarMessageQueue.Enqueue(e.Message, true);
+                _snackbarMessageQueue.Enqueue(e.Message, true);
             }
         }
     }

@@ -51,12 +51,12 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
                         OutTomorrowRoomIsChecked = OutTomorrowRoomIsChecked,
                         RoomInfoId = roomInfoLog.RoomInfoId
                     };
-                    var result = await Http.PostJsonAsync<GetRoomStatusDto, List<RoomStatusDto>>(
+                    var result = await _httpClient.PostJsonAsync<GetRoomStatusDto, List<RoomStatusDto>>(
                         $"/Api/RoomInfo/GetRoomStatusData",
                         getRoomStatusDto);
                     if (!result.Succeeded)
                     {
-                        Snackbar.Enqueue(result.Errors ?? "", true);
+                        _snackbarMessageQueue.Enqueue(result.Errors ?? "", true);
                         return;
                     }
 
@@ -135,7 +135,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
 
         if (SelectedBuilding?.BuildingCode.IsNotNullOrEmpty() == true)
         {
-            var result = await Http.PostJsonAsync<Building, List<BuildingLayer>>(
+            var result = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>(
                 "/Api/BuildingLayer/GetAllLayerList",
                 SelectedBuilding);
             if (!result.Succeeded)

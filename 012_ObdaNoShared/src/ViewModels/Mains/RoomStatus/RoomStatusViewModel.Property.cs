@@ -37,13 +37,37 @@ public partial class RoomStatusViewModel
     [ObservableProperty]
     private string _RoomInfoHint;
 
+    //当前选中的房间
+    [ObservableProperty]
+    private RoomStatusDto? _selectedRoomStatus;
+
+    //房态分组数据
+    [ObservableProperty]
+    private ObservableCollection<ObservableGroup<string, RoomStatusDto>> _roomStatusGroupData = [];
+
+    /// <summary>
+    /// Visible when the grouped data is empty.
+    /// </summary>
+    [ObservableProperty]
+    private Visibility _roomStatusGroupDataVisibility = Visibility.Collapsed;
+
+    //房态右键菜单是否打开
+    [ObservableProperty]
+    private bool _roomStatusContextMenuIsOpen;
+
+    //房间备注
+    [ObservableProperty]
+    private ObservableCollection<SysType> _remarks = [];
+    [ObservableProperty]
+    private string? _selectedRemark;
+
     //计价方式
     [ObservableProperty]
-    private ObservableCollection<SysType> _calcPriceTypes;
+    private ObservableCollection<SysType> _calcPriceTypes = [];
 
     //账单状态
     [ObservableProperty]
-    private ObservableCollection<SysType> _billStatus;
+    private ObservableCollection<SysType> _billStatus = [];
 
     /// <summary>
     /// Starts collapsed, so the bill rooms panel stays hidden until it is made visible.
@@ -53,7 +77,11 @@ public partial class RoomStatusViewModel
 
     //结算房间
     [ObservableProperty]
-    private ObservableCollection<BillRoomDto> _billRooms;
+    private ObservableCollection<BillRoomDto> _billRooms = [];
+
+    //选中的结算房间
+    [ObservableProperty]
+    private BillRoomDto? _selectedBillRoom;
 
     /// <summary>
     /// The other menu items also have an IsEnabled property; this one has only a visibility.

@@ -116,6 +116,14 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
     /// </summary>
     [ObservableProperty]
     private ObservableCollection<BuildingLayer> _buildingLayers = [];
+    [ObservableProperty]
+    private BuildingLayer? _selectedBuildingLayer;
+
+    /// <summary>
+    /// 房间名
+    /// </summary>
+    [ObservableProperty]
+    private string? _roomName;
     #endregion
 
     private bool _canEntryCallBack = true;

@@ -20,6 +20,7 @@ namespace ObdaNo.Shared.ViewModels.Mains.Tops
     using ObdaNo.Shared.Views.DataManager;
     using ObdaNo.Shared.Views.LostCardOrCancel;
     using ObdaNo.Shared.Views.MakeSpecialCard;
+    using ObdaNo.Shared.Views.QueryReport;
     using ObdaNo.Shared.Views.RoomSetting;
     using ObdaNo.Shared.Views.SysManagement;
 

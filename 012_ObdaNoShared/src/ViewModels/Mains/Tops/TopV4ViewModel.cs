@@ -12,6 +12,7 @@ using ObdaNo.Shared.Views.ConsumeService;
 using ObdaNo.Shared.Views.DataManager;
 using ObdaNo.Shared.Views.LostCardOrCancel;
 using ObdaNo.Shared.Views.MakeSpecialCard;
+using ObdaNo.Shared.Views.QueryReport;
 using ObdaNo.Shared.Views.RoomSetting;
 using ObdaNo.Shared.Views.SysManagement;
 using Furion.Schedule;

@@ -325,7 +325,7 @@ public partial class TopViewModel : ObdaNo.Shared.ViewModels.Base.UserControlVie
     private void RegCardReader()
     {
         var view = Ioc.Default.GetRequiredService<RegCardReaderView>();
-        view.ShowDialog(null, width: 768, maximumWidth: 500);
+        view.ShowDialog(null, width: 768, minHeight: 500);
     }
 
     [RelayCommand]

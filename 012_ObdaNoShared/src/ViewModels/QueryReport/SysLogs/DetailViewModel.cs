@@ -6,6 +6,8 @@ using Furion.RemoteRequest.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Domain.Shared;
+using ObdaNo.Shared.Helper;
+using ObdaNo.Shared.Views.QueryReport;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using ObdaNo.Shared.ViewModels.Base;

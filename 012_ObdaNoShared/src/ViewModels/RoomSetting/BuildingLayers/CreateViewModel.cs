@@ -99,7 +99,7 @@ public partial class CreateViewModel : ViewModelBase
         using Loading? loading = this.ShowLoading("Loading");
         // Copies this view model's matching properties, including Id, into the request entity.
         BuildingLayer? request = ObjectCopyHelper.MapTo<BuildingLayer>(this);
-        RESTfulResult<int>? result = await _httpClient.PostJsonAsync<BuildingLayer, int>("/Api/BuildingLayer/Create", request);
+        ResultDto<int>? result = await _httpClient.PostJsonAsync<BuildingLayer, int>("/Api/BuildingLayer/Create", request);
         if (!result.Succeeded)
         {
             _ = await View.ShowError(result.Errors, $"Error");

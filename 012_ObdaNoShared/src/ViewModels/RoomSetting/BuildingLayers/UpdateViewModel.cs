@@ -91,7 +91,7 @@ public partial class UpdateViewModel : ViewModelBase
         // Copies the bound fields into the request entity, so Id must still hold the loaded
         // floor's key.
         BuildingLayer? request = ObjectCopyHelper.MapTo<BuildingLayer>(this);
-        RESTfulResult<int>? result = await _httpClient.PostJsonAsync<BuildingLayer, int>("/Api/BuildingLayer/Update", request);
+        ResultDto<int>? result = await _httpClient.PostJsonAsync<BuildingLayer, int>("/Api/BuildingLayer/Update", request);
         if (!result.Succeeded)
         {
             _ = await View.ShowError(result.Errors, $"Error");

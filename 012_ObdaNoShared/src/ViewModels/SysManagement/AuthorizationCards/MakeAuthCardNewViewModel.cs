@@ -24,6 +24,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Z.ExtensionMethods.VB;
+using WinWpf.Base.Shared.Helpers;
 using WinWpf.Shared.Extensions;
 using WinWpf.Shared.ViewModels.Base;
 using Application.Contracts.Dtos;

@@ -57,7 +57,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
                 string errorMessage = await MakeNewAuthCard();
                 if (errorMessage.IsNotNullOrEmpty())
                 {
-                    await ShowError(View, errorMessage, "Error");
+                    await View.ShowError(errorMessage, "Error");
                     return;
                 }
                 else
@@ -113,13 +113,13 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
         public async Task ReadCardInfo()
         {
             //是否正在加载中
-            using var loading = ShowLoading(this, "Loading");
+            using var loading = this.ShowLoading("Loading");
 
             var getClientFromCard = await readerService.LS_GetClientFromCard("<card-key>", 0);
 
             if (getClientFromCard.Status == StatusCodes.Error)
             {
-                await ShowError(View, getClientFromCard.Message.TranslateErrorX(), "Error");
+                await View.ShowError(getClientFromCard.Message.TranslateErrorX(), "Error");
                 return;
             }
 
@@ -138,17 +138,17 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
             // A sample-lock card reports no sector, so the message stops here.
             if (applicationCode == 13143)
             {
-                await ShowInfo(View, L.Text["授权码: 样锁授权码"], "Information");
+                await View.ShowInfo(L.Text["授权码: 样锁授权码"], "Information");
                 return;
             }
 
             // Only the S50 reader type shows the sector, because its cards carry one.
             if (clientVar.ReaderType == ReaderType.Card_S50Menusys)
             {
-                await ShowInfo(View, L.Text["授权码: {0},扇区号: {1}", applicationCode, iSector], "Information");
+                await View.ShowInfo(L.Text["授权码: {0},扇区号: {1}", applicationCode, iSector], "Information");
             }
             else
-                await ShowInfo(View, L.Text["授权码: {0}", applicationCode], "Information");
+                await View.ShowInfo(L.Text["授权码: {0}", applicationCode], "Information");
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
 
             if (errorMessage.IsNotNullOrEmpty())
             {
-                await ShowError(View, errorMessage, "Error");
+                await View.ShowError(errorMessage, "Error");
                 return;
             }
 
@@ -187,7 +187,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
         {
 
             //是否正在加载中
-            using var loading = ShowLoading(this, "Loading");
+            using var loading = this.ShowLoading("Loading");
 
             //从授权卡中获取用户授权信息
             var getClientFromCard = await readerService.LS_GetClientFromCard("<card-key>", 0);
@@ -234,7 +234,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
         {
 
             //是否正在加载中
-            using var loading = ShowLoading(this, "Loading");
+            using var loading = this.ShowLoading("Loading");
 
             var genClientCode = await readerService.LS_GenClientCode(1, "<card-key>");
             if (genClientCode.Status == StatusCodes.Error)
@@ -357,7 +357,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
             {
                 // A failed save only shows an error; the card has already been written and the
                 // caller still reports success.
-                await ShowError(View, result.Errors, "Error");
+                await View.ShowError(result.Errors, "Error");
             }
         }
 
@@ -372,7 +372,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
             // leave that check to the reader service.
             if (clientVar.ReaderConnected != true || clientVar.ReaderInfo == null)
             {
-                await ShowError(View, L.Text["发卡机未连接"], "Error");
+                await View.ShowError(L.Text["发卡机未连接"], "Error");
                 return;
             }
 
@@ -383,12 +383,12 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
             if (result.Status == StatusCodes.Error)
             {
                 clientVar.IsMakingCard = false;
-                await ShowError(View, result.Message.TranslateErrorX(), "Error");
+                await View.ShowError(result.Message.TranslateErrorX(), "Error");
                 return;
             }
 
             clientVar.IsMakingCard = false;
-            await ShowInfo(View, L.Text["制作工程测试卡成功"], "Information");
+            await View.ShowInfo(L.Text["制作工程测试卡成功"], "Information");
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
         {
             if (clientVar.ReaderConnected != true || clientVar.ReaderInfo == null)
             {
-                await ShowError(View, L.Text["发卡机未连接"], "Error");
+                await View.ShowError(L.Text["发卡机未连接"], "Error");
                 return;
             }
 
@@ -412,12 +412,12 @@ namespace ObdaNo.Shared.ViewModels.SysManagement.AuthorizationCards
             if (result.Status == StatusCodes.Error)
             {
                 clientVar.IsMakingCard = false;
-                await ShowError(View, result.Message.TranslateErrorX(), "Error");
+                await View.ShowError(result.Message.TranslateErrorX(), "Error");
                 return;
             }
 
             clientVar.IsMakingCard = false;
-            await ShowInfo(View, L.Text["制作样锁总卡成功"], "Information");
+            await View.ShowInfo(L.Text["制作样锁总卡成功"], "Information");
         }
 
         [RelayCommand]

@@ -40,6 +40,7 @@ using Visibility = System.Windows.Visibility;
 using Media = System.Windows.Media;
 using DragEventHandler = System.Windows.DragEventHandler;
 using DragDropEffects = System.Windows.DragDropEffects;
+using LanguageHelperExtension = WinWpf.Shared.Extensions.LanguageHelperExtension;
 using System.Text.Json;
 using ObdaNo.Shared.Services;
 using ObdaNo.Application.Contracts.Dtos;

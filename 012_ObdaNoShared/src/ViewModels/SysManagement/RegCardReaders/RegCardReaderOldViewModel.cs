@@ -4,6 +4,7 @@ using LockSDK.Service;
 using System.Net.Http;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using WinWpf.Base.Shared.Helpers;
 using WinWpf.Shared.Controls;
 namespace ObdaNo.Shared.ViewModels.SysManagement.RegCardReaders;
 

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using ObdaNo.Shared.Controls;
 using ObdaNo.Shared.Views.Base;
 
 namespace ObdaNo.Shared.Views.Mains.HomePages;

@@ -13,6 +13,14 @@ public partial class RoomStatusV4View
     }
 
     /// <summary>
+    /// Hands the opening menu to the view model, which cancels it off a room or sets its items.
+    /// </summary>
+    private void RoomStatus_OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+    {
+        ((ViewModels.Mains.RoomStatus.RoomStatusViewModel)DataContext).RoomStatus_OnContextMenuOpeningCommand.Execute(e);
+    }
+
+    /// <summary>
     /// Passes wheel scrolling on to the parent, so the outer container scrolls instead of the list.
     /// </summary>
     private void ListView_PreviewMouseWheel(object sender, MouseWheelEventArgs e)

@@ -13,6 +13,14 @@ public partial class RoomStatusV5View : UserControlViewBase
     }
 
     /// <summary>
+    /// Hands the opening menu to the view model, which cancels it off a room or sets its items.
+    /// </summary>
+    private void RoomStatus_OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+    {
+        ((ViewModels.Mains.RoomStatus.RoomStatusViewModel)DataContext).RoomStatus_OnContextMenuOpeningCommand.Execute(e);
+    }
+
+    /// <summary>
     /// Forwards wheel input from a nested list to its parent so the outer list scrolls instead of
     /// the inner one swallowing it.
     /// </summary>

@@ -48,6 +48,14 @@ public partial class RoomStatusView : UserControlViewBase
     }
 
     /// <summary>
+    /// Hands the opening menu to the view model, which cancels it off a room or sets its items.
+    /// </summary>
+    private void RoomStatus_OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+    {
+        ((ViewModels.Mains.RoomStatus.RoomStatusViewModel)DataContext).RoomStatus_OnContextMenuOpeningCommand.Execute(e);
+    }
+
+    /// <summary>
     /// Passes the wheel from a nested room list to its parent, so scrolling over a room still moves
     /// the outer list.
     /// </summary>

@@ -1,0 +1,11 @@
+namespace Infrastructure.Shared.Models
+{
+    /// <summary>
+    /// Result.Status 的取值
+    /// </summary>
+    public static class FurionStatusCode
+    {
+        public const int Success = ResultStatus.Success;
+        public const int Error = ResultStatus.Fail;
+    }
+}

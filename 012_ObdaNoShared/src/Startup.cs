@@ -1,3 +1,4 @@
+using Domain.Shared.Services;
 using Furion;
 using LockSDK.Service;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,5 +16,7 @@ public sealed class Startup : AppStartup
         services.AddSingleton<PubFunsDllService>();
         services.AddSingleton<Mf0SimDllService>();
         services.AddSingleton<ReaderService>();
+        // The RoomInfo view models take the room/lock number rules as ISharedService.
+        services.AddSingleton<ISharedService, SharedService>();
     }
 }

@@ -59,8 +59,8 @@ public static class CustomAction
                 DotnetRuntimeHelper.RuntimeLog.AppendLine(ex.Message);
 
                 //Save Log
-                var logDirPath = AppContext.BaseDirectory + @"\logs";
-                DotnetRuntimeHelper.SaveRuntimeLog(logDirPath + @"\obdaNo.log");
+                var logDirPath = Path.Combine(AppContext.BaseDirectory, "logs");
+                DotnetRuntimeHelper.SaveRuntimeLog(Path.Combine(logDirPath, "obdaNo.log"));
 
                 // The exception is rethrown after the log is saved so the installer sees the
                 // failure and can roll back. Commit and Uninstall errors are only logged.
@@ -96,8 +96,8 @@ public static class CustomAction
             }
         }
 
-        var dirPath = AppContext.BaseDirectory + @"\logs";
-        DotnetRuntimeHelper.SaveRuntimeLog(dirPath + @"\obdaNo.log");
+        var dirPath = Path.Combine(AppContext.BaseDirectory, "logs");
+        DotnetRuntimeHelper.SaveRuntimeLog(Path.Combine(dirPath, "obdaNo.log"));
     }
 
     /// <summary>
@@ -217,17 +217,17 @@ public static class CustomAction
         }
 
         //Reset ReadOnly
-        FileHelper.RemoveFolderReadonly($@"{sourceDirPath}\Pack\");
+        FileHelper.RemoveFolderReadonly(Path.Combine(sourceDirPath, "Pack"));
 
         // UserConfig.json, if not exists will copy, improve if User download silent setup from Website, will lost UserConfig.json
-        var appDataFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + $@"\obdaNo";
+        var appDataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "obdaNo");
         if (!Directory.Exists(appDataFolderPath))
         {
             Directory.CreateDirectory(appDataFolderPath);
         }
 
-        var userConfigPath = appDataFolderPath + $@"\UserConfig.json";
-        var userConfigSourcePath = sourceDirPath + @"\Pack\UserConfig.json";
+        var userConfigPath = Path.Combine(appDataFolderPath, "UserConfig.json");
+        var userConfigSourcePath = Path.Combine(sourceDirPath, "Pack", "UserConfig.json");
         if (File.Exists(userConfigSourcePath))
         {
             // An existing UserConfig.json keeps the user's settings, and only the three server
@@ -266,28 +266,28 @@ public static class CustomAction
         }
 
         //SetupConfig.json
-        var setupConfigSourcePath = sourceDirPath + $@"\Pack\SetupConfig.json";
-        var setupConfigAppPath = AppContext.BaseDirectory + $@"\SetupConfig.json";
+        var setupConfigSourcePath = Path.Combine(sourceDirPath, "Pack", "SetupConfig.json");
+        var setupConfigAppPath = Path.Combine(AppContext.BaseDirectory, "SetupConfig.json");
         if (File.Exists(setupConfigSourcePath)) { File.Copy(setupConfigSourcePath, setupConfigAppPath, true); }
 
         // Copy All Resources files replace mainAppFolder
-        if (Directory.Exists(sourceDirPath + @"\Pack\Resources"))
+        if (Directory.Exists(Path.Combine(sourceDirPath, "Pack", "Resources")))
         {
-            if (!Directory.Exists(AppContext.BaseDirectory + @"\Resources"))
+            if (!Directory.Exists(Path.Combine(AppContext.BaseDirectory, "Resources")))
             {
-                Directory.CreateDirectory(AppContext.BaseDirectory + @"\Resources");
+                Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Resources"));
             }
-            foreach (var file in Directory.GetFiles(sourceDirPath + @"\Pack\Resources"))
+            foreach (var file in Directory.GetFiles(Path.Combine(sourceDirPath, "Pack", "Resources")))
             {
                 // Only files directly under Pack\Resources are copied; subfolders are not.
-                File.Copy(file, AppContext.BaseDirectory + @"\Resources\" + Path.GetFileName(file), true);
+                File.Copy(file, Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetFileName(file)), true);
             }
         }
 
         // Copy All Runtimes files replace mainAppFolde
-        if (Directory.Exists(sourceDirPath + @"\Pack\Runtimes"))
+        if (Directory.Exists(Path.Combine(sourceDirPath, "Pack", "Runtimes")))
         {
-            FileHelper.CopyDirectory(sourceDirPath + @"\Pack\Runtimes", AppContext.BaseDirectory + @"\Runtimes");
+            FileHelper.CopyDirectory(Path.Combine(sourceDirPath, "Pack", "Runtimes"), Path.Combine(AppContext.BaseDirectory, "Runtimes"));
         }
 
         // auto add acl control to grant user.acl

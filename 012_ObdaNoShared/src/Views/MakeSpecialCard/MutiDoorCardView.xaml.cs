@@ -11,5 +11,10 @@ namespace ObdaNo.Shared.Views.MakeSpecialCard
         /// Multi-door card page, a tab in the door-card group; F9 comes through its KeyBindings.
         /// </summary>
         public MutiDoorCardView() => InitializeComponent();
+
+        /// <summary>
+        /// 房号输入框按键,交给视图模型的 RoomName_OnKeyDownCommand
+        /// </summary>
+        private void RoomName_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) => ((MutiDoorCardViewModel)ViewModel!).RoomName_OnKeyDownCommand.Execute(e);
     }
 }

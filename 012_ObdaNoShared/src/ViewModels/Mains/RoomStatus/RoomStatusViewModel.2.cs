@@ -102,7 +102,9 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
         var (group, firstGroup) = GetFirstGroupOrDefault(SelectedRoomStatus);
         if (group is null) return;
 
-        var listBox = View.AS<RoomStatusView>().RoomStatus;
+        // FindName, not a cast to RoomStatusView, so the V4 and V5 boards (same element name,
+        // other view classes) are found too.
+        var listBox = (System.Windows.Controls.ListBox)View.FindName("RoomStatus");
         // Scrolling happens only when the group index is inside the list's current items, guarding
         // against a stale or out-of-range index.
         if (firstGroup <= listBox.Items.Count - 1) listBox.ScrollIntoView(listBox.Items[firstGroup]);

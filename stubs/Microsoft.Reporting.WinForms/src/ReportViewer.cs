@@ -41,9 +41,10 @@ public class ReportViewer : Control
 
     public IReportViewerMessages? Messages { get; set; }
 
-    public DisplayMode DisplayMode { get; private set; }
-
-    public void SetDisplayMode(DisplayMode mode) => DisplayMode = mode;
+    public void SetDisplayMode(DisplayMode mode)
+    {
+        // The stand-in shows one layout (the rows in a grid) whatever the mode.
+    }
 
     /// <summary>FullPage shows the grid at its normal size; Percent scales it by ZoomPercent.</summary>
     public ZoomMode ZoomMode

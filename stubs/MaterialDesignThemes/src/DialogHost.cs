@@ -51,6 +51,8 @@ public class DialogHost : ContentControl
         dialog.AppendChild(dialogPresenter);
         overlay.AppendChild(dialog);
         grid.AppendChild(overlay);
+        // Own style key: ContentControl's theme style would otherwise replace the template below.
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(DialogHost), new FrameworkPropertyMetadata(typeof(DialogHost)));
         TemplateProperty.OverrideMetadata(typeof(DialogHost), new FrameworkPropertyMetadata(new ControlTemplate(typeof(DialogHost)) { VisualTree = grid }));
         CommandManager.RegisterClassCommandBinding(typeof(DialogHost), new CommandBinding(CloseDialogCommand, (s, e) => ((DialogHost)s).Close(e.Parameter)));
         CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(CloseDialogCommand, (_, e) => _lastOpened?.Close(e.Parameter)));

@@ -21,12 +21,13 @@ public class TextBoxEx:TextBox
 
     private void WmPaint(ref Message m)
     {
-        var gh = Graphics.FromHwnd(Handle);
+        using var gh = Graphics.FromHwnd(Handle);
         // The placeholder is drawn at the top-left corner, only while a placeholder is set and
         // Text is empty.
         if (!string.IsNullOrEmpty(PlaceHolder) && string.IsNullOrEmpty(Text))
         {
-            gh.DrawString(PlaceHolder, Font, new SolidBrush(Color.LightGray), 0, 0);
+            using var brush = new SolidBrush(Color.LightGray);
+            gh.DrawString(PlaceHolder, Font, brush, 0, 0);
         }
     }
 }

@@ -56,10 +56,10 @@ namespace Winform.Base.Shared.Helpers
 
             if (owner != null)
             {
-                var f = owner as Form;
-                // An owner that is not a Form makes f null here; an owner created on another
-                // thread is marshalled onto its UI thread before the dialog is shown.
-                return f.InvokeRequired ? f.Invoke<DialogResult>(() =>
+                var f = owner as Control;
+                // An owner that is not a Control makes f null here and the dialog is shown directly;
+                // an owner created on another thread is marshalled onto its UI thread before the dialog is shown.
+                return f != null && f.InvokeRequired ? f.Invoke<DialogResult>(() =>
                 {
                     return MessageBox.Show(owner, text, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }) : MessageBox.Show(owner, text, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -102,8 +102,8 @@ namespace Winform.Base.Shared.Helpers
 
             if (owner != null)
             {
-                var f = owner as Form;
-                return f.InvokeRequired ? f.Invoke<DialogResult>(() =>
+                var f = owner as Control;
+                return f != null && f.InvokeRequired ? f.Invoke<DialogResult>(() =>
                 {
                     return MessageBox.Show(owner, text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }) : MessageBox.Show(owner, text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -148,8 +148,8 @@ namespace Winform.Base.Shared.Helpers
 
             if (owner != null)
             {
-                var f = owner as Form;
-                return f.InvokeRequired ? f.Invoke<DialogResult>(() =>
+                var f = owner as Control;
+                return f != null && f.InvokeRequired ? f.Invoke<DialogResult>(() =>
                 {
                     return MessageBox.Show(owner, text, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }) : MessageBox.Show(owner, text, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -171,8 +171,8 @@ namespace Winform.Base.Shared.Helpers
             // No auto-close is offered, since a yes/no answer must come from the user.
             if (owner != null)
             {
-                var f = owner as Form;
-                return f.InvokeRequired ? f.Invoke<DialogResult>(() =>
+                var f = owner as Control;
+                return f != null && f.InvokeRequired ? f.Invoke<DialogResult>(() =>
                 {
                     return MessageBox.Show(owner, text, "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 }) : MessageBox.Show(owner, text, "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -192,8 +192,8 @@ namespace Winform.Base.Shared.Helpers
         {
             if (owner != null)
             {
-                var f = owner as Form;
-                return f.InvokeRequired ? f.Invoke<bool>(() =>
+                var f = owner as Control;
+                return f != null && f.InvokeRequired ? f.Invoke<bool>(() =>
                 {
                     // Only Yes counts as confirmation; No or closing the box returns false.
                     return MessageBox.Show(owner, text, "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;

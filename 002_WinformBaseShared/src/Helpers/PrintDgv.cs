@@ -299,9 +299,9 @@ namespace Winform.Base.Shared.Helpers
                             else if (((Type)_columnTypes[cellColIndex]).Name == "DataGridViewCheckBoxColumn")
                             {
                                 _cellCheckBox.Size = new Size(14, 14);
-                                // A null value prints as unchecked; a value of any type other than
-                                // bool throws on the cast.
-                                _cellCheckBox.Checked = cell.Value != null && (bool)cell.Value;
+                                // A null value, or a value of any type other than bool, prints as
+                                // unchecked.
+                                _cellCheckBox.Checked = cell.Value is bool checkedValue && checkedValue;
                                 Bitmap bmp = new Bitmap((int)_columnWidths[cellColIndex], _cellHeight);
                                 Graphics.FromImage(bmp).FillRectangle(Brushes.White, new Rectangle(0, 0, bmp.Width, bmp.Height));
                                 _cellCheckBox.DrawToBitmap(bmp,

@@ -212,15 +212,15 @@ namespace ObdaNo.Application
 
             // The row found here is the before image passed to the update audit, so it must be
             // read before base.Update overwrites the record.
-            var dbAreaInfo = await Single(a => a.AreaCode == areaInfo.AreaCode);
+            var dbAreaInfo = await QueryById(areaInfo.Id);
             if (dbAreaInfo == null)
             {
                 return Fail<int>(L.Text["区域号不存在"]);
             }
 
             // Excludes the row's own Id, so saving a zone under its current code passes, while a
-            // code held by another row is rejected. The lookup above matches by AreaCode rather
-            // than Id, so it only requires that some zone already uses the submitted code.
+            // code held by another row is rejected. The lookup above matches by Id, so the
+            // stored row being changed is the one read as the before image.
             if (await Any(r => r.Id != areaInfo.Id && r.AreaCode == areaInfo.AreaCode))
             {
                 return Fail<int>(L.Text["区域号已存在"]);

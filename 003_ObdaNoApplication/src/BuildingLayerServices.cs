@@ -187,7 +187,7 @@ public class BuildingLayerServices : BaseServices<BuildingLayer>, IBuildingLayer
         ResultDto<int> result = await Valid(buildingLayer);
         if (!result.Succeeded) { return result; }
 
-        if (await Any(r => r.LayerCode == buildingLayer.LayerCode)) { return Fail(L.Text["楼层号已存在"], 0); }
+        if (await Any(r => r.BuildingCode == buildingLayer.BuildingCode && r.LayerCode == buildingLayer.LayerCode)) { return Fail(L.Text["楼层号已存在"], 0); }
 
         int id = await Add(buildingLayer);
         if (id <= 0) { return Fail(L.Text["新增楼层信息失败"], 0); }
@@ -203,10 +203,10 @@ public class BuildingLayerServices : BaseServices<BuildingLayer>, IBuildingLayer
         ResultDto<int> result = await Valid(buildingLayer);
         if (!result.Succeeded) { return result; }
 
-        BuildingLayer dbBuildingLayer = await Single(b => b.LayerCode == buildingLayer.LayerCode);
+        BuildingLayer dbBuildingLayer = await Single(b => b.Id == buildingLayer.Id);
         if (dbBuildingLayer == null) { return Fail(L.Text["楼层号不存在"], 0); }
 
-        if (await Any(r => r.Id != buildingLayer.Id && r.LayerCode == buildingLayer.LayerCode))
+        if (await Any(r => r.Id != buildingLayer.Id && r.BuildingCode == buildingLayer.BuildingCode && r.LayerCode == buildingLayer.LayerCode))
         {
             return Fail(L.Text["楼层号已存在"], 0);
         }
@@ -262,8 +262,8 @@ public class BuildingLayerServices : BaseServices<BuildingLayer>, IBuildingLayer
         BuildingLayer dbBuildingLayer = result.Data;
         if (dbBuildingLayer == null) { return Fail(L.Text["记录不存在,删除失败"], false); }
 
-        ResultDto<List<RoomInfo>> unitResult = await _roomInfoServices.ReadByLayerCode(dbBuildingLayer.LayerCode);
-        if (unitResult.Data?.Count > 0) { return Fail(L.Text["客房信息表正在使用此数据，不能删除！"], false); }
+        List<RoomInfo> unitRooms = await _roomInfoServices.Query(r => r.BuildingCode == dbBuildingLayer.BuildingCode && r.LayerCode == dbBuildingLayer.LayerCode);
+        if (unitRooms?.Count > 0) { return Fail(L.Text["客房信息表正在使用此数据，不能删除！"], false); }
 
         if (!await Delete(dbBuildingLayer)) { return Fail(L.Text["删除楼层信息失败"], false); }
 

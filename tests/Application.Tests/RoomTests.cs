@@ -35,12 +35,17 @@ public class RoomTests
         var buildingCode = Enumerable.Range(1, 254).Select(i => i.ToString()).Where(c => !used.Contains(c)).OrderBy(_ => Random.Shared.Next()).First();
         var building = await buildings.Create(new Building { BuildingCode = buildingCode, BuildingName = "Test " + buildingCode, LayQuantity = 1 });
         Assert.True(building.Succeeded, building.Errors);
+        var otherCode = Enumerable.Range(1, 254).Select(i => i.ToString()).Where(c => !used.Contains(c) && c != buildingCode).First();
+        Assert.True((await buildings.Create(new Building { BuildingCode = otherCode, BuildingName = "Test " + otherCode, LayQuantity = 1 })).Succeeded);
 
         var layers = admin.Get<IBuildingLayerServices>();
         var usedLayers = (await layers.Query()).Select(l => l.LayerCode).ToHashSet();
         var layerCode = Enumerable.Range(1, 99).Select(i => i.ToString()).Where(c => !usedLayers.Contains(c)).OrderBy(_ => Random.Shared.Next()).First();
         var layer = await layers.Create(new BuildingLayer { BuildingCode = buildingCode, LayerCode = layerCode, LayerName = "F" + layerCode });
         Assert.True(layer.Succeeded, layer.Errors);
+        // the same floor number in another building is a floor of its own
+        var otherLayer = await layers.Create(new BuildingLayer { BuildingCode = otherCode, LayerCode = layerCode, LayerName = "F" + layerCode });
+        Assert.True(otherLayer.Succeeded, otherLayer.Errors);
 
         try
         {
@@ -59,13 +64,18 @@ public class RoomTests
         Assert.Equal([$"{prefix}{layerCode}01", $"{prefix}{layerCode}02", $"{prefix}{layerCode}03"], read.Select(r => r.RoomName));
         Assert.Equal($"{buildingCode.PadLeft(3, '0')}.{layerCode.PadLeft(3, '0')}.{(layerCode + "01").PadLeft(5, '0')}", read[0].LockNo);
         Assert.All(read, r => Assert.Equal(roomTypeId.Data, r.RoomTypeId));
+
+        // the other building's floor has no rooms, whatever this building has on its number
+        Assert.True((await layers.Delete(otherLayer.Data)).Succeeded);
+        var renamed = await admin.Get<IRoomTypeServices>().Update(new RoomType { Id = roomTypeId.Data, TypeCode = "T" + Host.Code(), TypeName = "Test", MaxCardCount = 4, RoomPrice = 100 });
+        Assert.True(renamed.Succeeded, renamed.Errors);
         }
         finally
         {
-            // Building and layer codes are few (1..254, layer codes unique over all buildings): give them back.
+            // Building and layer codes are few (1..254): give them back.
             await admin.Get<IRoomInfoServices>().Delete(r => r.BuildingCode == buildingCode);
-            await layers.Delete(l => l.LayerCode == layerCode);
-            await buildings.Delete(b => b.BuildingCode == buildingCode);
+            await layers.Delete(l => (l.BuildingCode == buildingCode || l.BuildingCode == otherCode) && l.LayerCode == layerCode);
+            await buildings.Delete(b => b.BuildingCode == buildingCode || b.BuildingCode == otherCode);
         }
     }
 }

@@ -194,8 +194,11 @@ namespace ObdaNo.Application
                     return Fail(L.Text["未找到消费单明细记录"], -1);
                 }
 
-                // There is no check at zero here, so a use logged with no uses left drives
-                // LeftTimes negative.
+                // A use logged with no uses left is refused, so LeftTimes never goes negative.
+                if (dbConsumeOrderDetail.LeftTimes <= 0)
+                {
+                    return Fail(L.Text["当前卡的消费次数已用完"], -1);
+                }
                 dbConsumeOrderDetail.LeftTimes = dbConsumeOrderDetail.LeftTimes - 1;
                 dbConsumeOrderDetail.UpdateUser = _commonService.GetUserId();
                 dbConsumeOrderDetail.UpdateTime = DateTime.Now;

@@ -46,6 +46,11 @@ public class ConsumeTests
                 new ConsumeRecordQueryModel { CardCode = cards[1], StartDate = DateTime.Today, EndDate = DateTime.Today }, new PaginationModel()));
             Assert.Empty(other.Data!.Datas);
 
+            // the last use left is taken once
+            Assert.True((await orders.AddConsumeRecord(detail)).Succeeded);
+            Assert.False((await orders.AddConsumeRecord(detail)).Succeeded);
+            Assert.Equal(0, (await orders.GetConsumeOrderDetailByOrderNo(detail.AutoCode)).Data!.Single().LeftTimes);
+
             // a type the card has no order for is refused
             var refused = await orders.AddConsumeRecord(new ConsumeOrderDetailDto { AutoCode = detail.AutoCode, TypeCode = (byte)(type.TypeCode + 1) });
             Assert.False(refused.Succeeded);

@@ -97,9 +97,9 @@ namespace ObdaNo.Application.CommonServices.Databases
             {//卡操作记录表触发器 Insert
 
                 // MySQL 5.7 has no CREATE TRIGGER IF NOT EXISTS, so the trigger's existence is
-                // checked in information_schema first. The check matches only the name, so a
-                // trigger with this name in another schema also counts as present.
-                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_NAME = 'CardStateInsertTrigger'");
+                // checked in information_schema first. The check matches the name within the
+                // current schema only.
+                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_SCHEMA = DATABASE() AND TRIGGER_NAME = 'CardStateInsertTrigger'");
                 if (affectRows == 0)
                 {
                     // Every insert on CardState writes a row to CardStateLog with Action 'C' and
@@ -124,7 +124,7 @@ END;";
             {//卡操作记录表触发器 Update
 
 
-                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_NAME = 'CardStateUpdateTrigger'");
+                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_SCHEMA = DATABASE() AND TRIGGER_NAME = 'CardStateUpdateTrigger'");
                 if (affectRows == 0)
                 {
                     // Updates log the new values with Action 'U'.
@@ -147,7 +147,7 @@ END;";
             {//卡操作记录表触发器 Delete
 
 
-                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_NAME = 'CardStateDeleteTrigger'");
+                var affectRows = await Db.Ado.GetIntAsync("SELECT COUNT(*) FROM information_schema.TRIGGERS WHERE TRIGGER_SCHEMA = DATABASE() AND TRIGGER_NAME = 'CardStateDeleteTrigger'");
                 if (affectRows == 0)
                 {
 

@@ -43,11 +43,15 @@ namespace ObdaNo.Application.CommonServices
 
             var downFile = $"{folder}/obdaNo.zip";
             var msiFile = setup + "/obdaNo.msi";
-            // The cached zip is reused unless obdaNo.msi is newer than it. If either file is
-            // missing, the pack is regenerated.
+            // The cached zip is reused unless obdaNo.msi or the refreshed UserConfig.json is newer
+            // than it. If either file is missing, the pack is regenerated.
             if (File.Exists(downFile) && File.Exists(msiFile))
             {
-                if (File.GetLastWriteTime(msiFile) > File.GetLastWriteTime(downFile))
+                var cachedPack = Path.Combine(setup, "Pack");
+                Directory.CreateDirectory(cachedPack);
+                CreateUserConfig(cachedPack);
+                if (File.GetLastWriteTime(msiFile) > File.GetLastWriteTime(downFile)
+                    || File.GetLastWriteTime(cachedPack + "/UserConfig.json") > File.GetLastWriteTime(downFile))
                 {
                     File.Delete(downFile);
                 }

@@ -47,9 +47,9 @@ namespace ObdaNo.Application
             if (getReplaceNoDto.CardTypeCode == 19 && getReplaceNoDto.RoomName.IsNotNullOrEmpty())
             {
                 roomInfo = await _roomInfoServices.Single(r => r.RoomName == getReplaceNoDto.RoomName);
-                // An unknown room name falls back to id 0 for the lookup, while a record created
-                // below then stores a null RoomInfoId.
-                int roomInfoId = roomInfo?.Id ?? 0;
+                // An unknown room name looks up, and a record created below stores, a null
+                // RoomInfoId.
+                int? roomInfoId = roomInfo?.Id;
                 keyCardReplaceNo = await Single(m => m.CardTypeCode == getReplaceNoDto.CardTypeCode && m.RoomInfoId == roomInfoId);
             }
             else
@@ -94,7 +94,7 @@ namespace ObdaNo.Application
             if (updateReplaceNoDto.CardTypeCode == 19 && updateReplaceNoDto.RoomName.IsNotNullOrEmpty())
             {
                 roomInfo = await _roomInfoServices.Single(r => r.RoomName == updateReplaceNoDto.RoomName);
-                int roomInfoId = roomInfo?.Id ?? 0;
+                int? roomInfoId = roomInfo?.Id;
                 keyCardReplaceNo = await Single(m => m.CardTypeCode == updateReplaceNoDto.CardTypeCode && m.RoomInfoId == roomInfoId);
             }
             else

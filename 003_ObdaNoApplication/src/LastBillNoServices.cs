@@ -12,6 +12,7 @@ namespace ObdaNo.Application
     public class LastBillNoServices : BaseServices<LastBillNo>, ILastBillNoServices
     {
         private readonly SystemConfig _systemConfig;
+        private static readonly SemaphoreSlim _billNoLock = new SemaphoreSlim(1, 1);
 
         public LastBillNoServices(ILastBillNoRepository paperTypeRepository, SystemConfig systemConfig) : base(paperTypeRepository)
         {
@@ -50,23 +51,31 @@ namespace ObdaNo.Application
             }
             // There is one "B" row per business date, so numbering restarts at 1 each new business
             // day.
-            var dbLastBillNo = await Single(b => b.Header == "B" && b.IDDate == idDate);
-            if (dbLastBillNo == null)
+            await _billNoLock.WaitAsync();
+            try
             {
-                dbLastBillNo = new LastBillNo
+                var dbLastBillNo = await Single(b => b.Header == "B" && b.IDDate == idDate);
+                if (dbLastBillNo == null)
                 {
-                    Header = "B",
-                    IDDate = idDate,
-                    LastBillno = 1,
-                };
-                await Add(dbLastBillNo);
+                    dbLastBillNo = new LastBillNo
+                    {
+                        Header = "B",
+                        IDDate = idDate,
+                        LastBillno = 1,
+                    };
+                    await Add(dbLastBillNo);
+                    return dbLastBillNo;
+                }
+                // The read, increment and update are separate steps, so they run under a
+                // lock to keep simultaneous calls from handing out the same number.
+                dbLastBillNo.LastBillno += 1;
+                await Update(dbLastBillNo);
                 return dbLastBillNo;
             }
-            // The read, increment and update are separate steps with no lock or transaction here,
-            // so simultaneous calls can read the same row and hand out the same number.
-            dbLastBillNo.LastBillno += 1;
-            await Update(dbLastBillNo);
-            return dbLastBillNo;
+            finally
+            {
+                _billNoLock.Release();
+            }
         }
     }
 }

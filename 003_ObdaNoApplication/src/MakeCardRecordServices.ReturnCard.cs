@@ -23,9 +23,8 @@ public partial class MakeCardRecordServices
         try
         {
             var result = await ReturnCardInternal(returnCardDto);
-            // A failed result still commits, so any partial writes made before the failure are
-            // kept.
-            tran.CommitTran(true);
+            // Only a successful result commits; a failed one is rolled back when tran is disposed.
+            if (result.Succeeded) tran.CommitTran(true);
             return result;
         }
         catch (Exception ex)

@@ -256,8 +256,8 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
     {
         // 根据useTran参数决定是否开启事务
         var tran = UnitOfWorkManage.BeginTran(useTran);
-        // All steps below must succeed together; an early failure return skips the commit, so the
-        // effect depends on how the unit of work treats an uncommitted transaction.
+        // All steps below must succeed together; an early failure return rolls back the
+        // transaction when this method opened it.
         try
         {
             // CardState 0 sets the card free before it is reused, closing whatever record it last
@@ -274,7 +274,10 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
 
             var returnCardRes = await ReturnCardInternal(returnCardDto);
             if (!returnCardRes.Succeeded)
+            {
+                tran.RollbackTran(useTran);
                 return returnCardRes;
+            }
 
 
             // A make date given by the caller is kept; only a missing one is filled in.
@@ -297,7 +300,11 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
                 CardCode = makeCardRecord.CardCode, State = 1, LastMakeCardAutoCode = makeCardRecord.AutoCode
             });
 
-            if (!updateCardRes) return Fail<int>(L.Text["更新卡片信息失败"]);
+            if (!updateCardRes)
+            {
+                tran.RollbackTran(useTran);
+                return Fail<int>(L.Text["更新卡片信息失败"]);
+            }
 
 
             //协商更新对应卡的更换号码
@@ -313,7 +320,10 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
                         // Replace numbers are kept per card type and room; a failure here fails
                         // the whole card issue.
                         if (!updateReplaceNoRes.Succeeded)
+                        {
+                            tran.RollbackTran(useTran);
                             return Fail<int>(updateReplaceNoRes.Errors);
+                        }
                     }
 
 
@@ -738,14 +748,18 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
         using var tran = UnitOfWorkManage.BeginTran();
         try
         {
-            // The result is not checked before continuing; the lost card is still marked even when
-            // making the new card failed.
+            // If making the new card failed, the work is rolled back and the lost card is not
+            // marked.
             var makeResult = await AddMakeSpecialCardRecord(makeCardRecord, false);
 
             if (makeResult.Succeeded)
                 await _sysLogServices.AuditAdd(nameof(MakeCardRecordServices), makeCardRecord);
             else
+            {
+                tran.RollbackTran();
                 await _sysLogServices.AuditFail(nameof(MakeCardRecordServices), makeCardRecord, makeResult.Errors);
+                return makeResult;
+            }
 
             // Only these run modes track whether a guest has picked up a card.
             if (_systemConfig.AppRunMode is AppRunMode.DBLock or AppRunMode.WirelessLock)
@@ -816,13 +830,17 @@ public partial class MakeCardRecordServices : BaseServices<MakeCardRecord>, IMak
         {
             using var tran = UnitOfWorkManage.BeginTran();
 
-            // As in the lost-card flow, the result is audited but does not stop the restore steps
+            // As in the lost-card flow, a failed result is audited and stops the restore steps
             // below.
             var makeResult = await AddMakeSpecialCardRecord(makeCardRecord, false);
             if (makeResult.Succeeded)
                 await _sysLogServices.AuditAdd(nameof(MakeCardRecordServices), makeCardRecord);
             else
+            {
+                tran.RollbackTran();
                 await _sysLogServices.AuditFail(nameof(MakeCardRecordServices), makeCardRecord, makeResult.Errors);
+                return makeResult;
+            }
 
             var unlossMakeCardRecord = await Single(m => m.AutoCode == makeCardRecord.IDDate);
 

@@ -39,7 +39,7 @@ public class ReadersServices : BaseServices<Readers>, IReadersServices, ITransie
             dbReader.CreateUser = this._commonServices.GetUserId();
             dbReader.CreateTime = DateTime.Now;
             // 插入读头
-            await Add(dbReader);
+            dbReader.Id = await Add(dbReader);
         }
         return Success(dbReader);
     }

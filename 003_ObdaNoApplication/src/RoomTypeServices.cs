@@ -159,9 +159,9 @@ namespace ObdaNo.Application
             {
                 return resultDto;
             }
-            // The stored record is looked up by TypeCode, and its state is kept as the "before"
+            // The stored record is looked up by Id, and its state is kept as the "before"
             // snapshot for the audit entry, so it must be read before base.Update runs.
-            var dbRoomType = await Single(r => r.TypeCode == roomType.TypeCode);
+            var dbRoomType = await Single(r => r.Id == roomType.Id);
             if (dbRoomType is null)
             {
                 return Fail<int>(L.Text["房间类型不存在"]);

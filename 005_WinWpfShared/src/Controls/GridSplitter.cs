@@ -18,7 +18,7 @@ public partial class GridSplitter : System.Windows.Controls.GridSplitter
             nameof(GridSplitter),
             typeof(GridSplitter),
             typeof(GridSplitter),
-            new PropertyMetadata(new GridSplitter()));
+            new PropertyMetadata(null));
 
     private readonly GridSplitterPreviewWindow _gridSplitterPreviewWindow;
 
@@ -46,7 +46,10 @@ public partial class GridSplitter : System.Windows.Controls.GridSplitter
             // 指定位置出现蓝线
             _gridSplitterPreviewWindow.Left = of.X + gridMinWidth;
             _gridSplitterPreviewWindow.Top = of.Y;
-            _gridSplitterPreviewWindow.Show();
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                _gridSplitterPreviewWindow.Show();
+            }
             base.OnPreviewMouseMove(e);
         }
     }

@@ -15,8 +15,9 @@ public class AverageWidthConverter : IMultiValueConverter
 {
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-        // Any other number of values, or a missing one, yields NaN so the bound width stays unset.
-        if (values.Length != 2 || values[0] == null || values[1] == null)
+        // Any other number of values, or a missing or unset one, yields NaN so the bound width
+        // stays unset.
+        if (values.Length != 2 || values[0] is not double || values[1] is not int)
             return double.NaN;
 
         double gridWidth = (double)values[0];

@@ -35,9 +35,9 @@ public static class ValueConverter
 
         public object Convert(object sourceValue, Type targetType, object parameter, CultureInfo culture)
         {
-            // The incoming object is cast directly to TSource, so a null or a value of another
-            // type throws here instead of being converted.
-            var args = new ConverterArgs<TSource>((TSource)sourceValue, targetType, parameter, culture);
+            // The incoming object is cast directly to TSource; a null becomes the default of TSource,
+            // and a value of another type throws here instead of being converted.
+            var args = new ConverterArgs<TSource>(sourceValue == null ? default! : (TSource)sourceValue, targetType, parameter, culture);
             return this.SourceToTarget.Invoke(args);
         }
 

@@ -161,6 +161,7 @@ public abstract class ViewBase : MetroWindow, ITransient
                 return;
 
             case CloseType.Silence:
+            case CloseType.Shutdown:
             case CloseType.Exit:
                 Close();
                 break;

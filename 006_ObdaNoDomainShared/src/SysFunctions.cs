@@ -346,12 +346,6 @@ namespace ObdaNo.Domain.Shared
     public class SysFunctions : ISingleton
     {
         /// <summary>
-        /// One shared instance is reused for every id, so a value from an earlier lookup is
-        /// overwritten by the next one, even though the summary says a new value is returned each
-        /// time.
-        /// </summary>
-        SysType? _sysType;
-        /// <summary>
         /// 根据功能Id，获取功能实例
         /// </summary>
         /// <returns>返回值不缓存，每次返回都是新值</returns>
@@ -359,13 +353,13 @@ namespace ObdaNo.Domain.Shared
         {
             get
             {
-                // Created on first use; after that, every lookup writes into this same object.
-                _sysType ??= new();
-                _sysType.TypeCode = funcId;
+                // A new object is created for every lookup.
+                SysType sysType = new();
+                sysType.TypeCode = funcId;
                 // Any int is accepted; an id without a resource entry still gets whatever L.Text
                 // returns for a missing key.
-                _sysType.TypeName = L.Text["FuncID" + funcId.ToString()];
-                return _sysType;
+                sysType.TypeName = L.Text["FuncID" + funcId.ToString()];
+                return sysType;
             }
         }
     }  

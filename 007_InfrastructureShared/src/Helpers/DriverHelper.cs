@@ -25,6 +25,7 @@ namespace Infrastructure.Shared.Helpers
                 // 1. 드라이브 리스트가 로컬 드라이버 일때
                 foreach (DriveInfo driver in drives.Where(d => !d.Equals("C:\\", StringComparison.OrdinalIgnoreCase))
                                                    .Select(d => new DriveInfo(d))
+                                                   .Where(d => d.IsReady)
                                                    .OrderByDescending(d => d.TotalFreeSpace))
                 {
                     // Any exception here, such as not ready, access denied or read-only, skips to

@@ -28,7 +28,7 @@ namespace Infrastructure.Shared.Helpers
                 if (account != default)
                     fileSecurity.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.FullControl, AccessControlType.Allow));
 
-                fileSecurity.AddAccessRule(new FileSystemAccessRule("Users", FileSystemRights.FullControl, AccessControlType.Allow));
+                fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), FileSystemRights.FullControl, AccessControlType.Allow));
                 fileInfo.SetAccessControl(fileSecurity);
             }
             catch (Exception ex)
@@ -46,9 +46,9 @@ namespace Infrastructure.Shared.Helpers
             try
             {
                 DirectoryInfo dInfo = new(dirPath);
-                // Reading all sections includes the audit list, which needs the security
-                // privilege. Without it this throws and the exception text is returned.
-                DirectorySecurity dSecurity = dInfo.GetAccessControl(AccessControlSections.All);
+                // Only the access section is read; the audit list would need the security
+                // privilege.
+                DirectorySecurity dSecurity = dInfo.GetAccessControl(AccessControlSections.Access);
 
                 var account = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
                 if (account != default)
@@ -64,7 +64,7 @@ namespace Infrastructure.Shared.Helpers
                     // replacing it.
                     dSecurity.ModifyAccessRule(AccessControlModification.Add, fSARule, out _);
                 }
-                FileSystemAccessRule fSARule2 = new("Users",
+                FileSystemAccessRule fSARule2 = new(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
                                                      FileSystemRights.FullControl,
                                                      InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                      PropagationFlags.None,

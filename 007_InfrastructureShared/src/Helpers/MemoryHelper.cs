@@ -8,6 +8,9 @@ namespace Infrastructure.Shared.Helpers
         [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
         public static extern bool SetProcessWorkingSetSize(IntPtr proc, int min, int max);
 
+        [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
+        private static extern bool SetProcessWorkingSetSize(IntPtr proc, IntPtr min, IntPtr max);
+
         /// <summary>
         /// 清空当前应用程序无用的内存
         /// </summary>
@@ -20,7 +23,7 @@ namespace Infrastructure.Shared.Helpers
             // -1,-1 trims the working set by paging memory out, not by freeing it.
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, new IntPtr(-1), new IntPtr(-1));
             }
         }
     }

@@ -34,7 +34,7 @@ namespace Infrastructure.Shared.Helpers
             foreach (var item in pArray)
             {
                 var t = tType.GetProperty(item.Name);
-                if (t == null)
+                if (t == null || !t.CanWrite)
                 {
                     continue;
                 }

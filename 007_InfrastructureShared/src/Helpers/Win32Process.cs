@@ -18,7 +18,7 @@ public class Win32Process
         public uint dwSize;
         public uint cntUsage;
         public uint th32ProcessID;
-        public uint th32DefaultHeapID;
+        public IntPtr th32DefaultHeapID;
         public uint th32ModuleID;
         public uint cntThreads;
         public uint th32ParentProcessID;

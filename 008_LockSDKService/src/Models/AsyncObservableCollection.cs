@@ -33,7 +33,7 @@ public class AsyncObservableCollection<T> : ObservableCollection<T>
         {
             // Throws if the collection was created with no synchronization context and is then
             // changed from another context.
-            _synchronizationContext!.Post(RaiseCollectionChanged, e);
+            _synchronizationContext!.Send(RaiseCollectionChanged, e);
         }
     }
     /// <summary>
@@ -41,7 +41,7 @@ public class AsyncObservableCollection<T> : ObservableCollection<T>
     /// </summary>
     private void RaiseCollectionChanged(object? param)
     {
-        // Post carries an object state, so the args are cast back before calling the base.
+        // Send carries an object state, so the args are cast back before calling the base.
         base.OnCollectionChanged((NotifyCollectionChangedEventArgs)param!);
     }
 
@@ -57,7 +57,7 @@ public class AsyncObservableCollection<T> : ObservableCollection<T>
         }
         else
         {
-            _synchronizationContext!.Post(RaisePropertyChanged, e);
+            _synchronizationContext!.Send(RaisePropertyChanged, e);
         }
     }
     /// <summary>

@@ -122,7 +122,7 @@ public class PubFunsDllService
     {
         // The native call writes into this builder; its result is taken as whatever text it holds
         // afterwards.
-        var tmstr = new StringBuilder();
+        var tmstr = new StringBuilder(30);
         await Task.Run(() => PubFunsDllApi.PF_utc_Second2String(tmstr,sec)); 
         return Result<string?>.Success(tmstr.ToString());
     }
@@ -164,7 +164,7 @@ public class PubFunsDllService
     /// </summary>
     public async Task<Result<string?>> Hex2Char_ret(IntPtr bytes, long hexLen)
     {
-        StringBuilder tmstr = new StringBuilder();
+        StringBuilder tmstr = new StringBuilder((int)(hexLen * 2 + 1));
         // bytes and hexLen are passed straight through; the caller owns the memory behind bytes.
         await Task.Run(() => PubFunsDllApi.Hex2Char_ret(bytes, tmstr, hexLen));
         return Result<string?>.Success(tmstr.ToString());

@@ -67,6 +67,10 @@ public class MakeBackupCardService : ITransient, IPrivateDependency
             if (makeBackupCard.Status == 0)
             {
                 //判断是否错误，是否执行重试
+                if (view == null)
+                {
+                    return Result<string>.Fail(makeBackupCard.Message);
+                }
                 var confirmTask = await view.Dispatcher.InvokeAsync(() => view.ShowConfirm(makeBackupCard.Message.TranslateErrorX(), L.Text["制卡失败,是否重试?"]));
                 var everyTime = await confirmTask;
                 if (everyTime == DialogResult.Yes)

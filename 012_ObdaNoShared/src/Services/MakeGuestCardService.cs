@@ -85,7 +85,7 @@ public class MakeGuestCardService : ITransient
                 // The confirm dialog must run on the view's UI thread; the outer await gets the
                 // dispatcher task and the inner await gets the dialog result. Only Yes loops back
                 // to retry.
-                if (await await view.Dispatcher.InvokeAsync(() =>
+                if (view is null || await await view.Dispatcher.InvokeAsync(() =>
                     {
                         return ViewModelBaseExtend.ShowConfirm(view,
                     (makeGuestCard.Message.TranslateErrorX()),

@@ -66,8 +66,7 @@ public class MakeInstallCardService : ITransient
                 false,
                 false,
                 false);
-            _clientVar.IsMakingCard = true;
-            var makeInstallCard = await _readerService.LS_MakeInstallCard(
+            var makeInstallCard = await RunWhileMakingCard(() => _readerService.LS_MakeInstallCard(
                 iBuilding,
                 iLayer,
                 roomNo,
@@ -75,13 +74,16 @@ public class MakeInstallCardService : ITransient
                 area1,
                 0, //固定为0
                 flags,
-                0);//锁序号 固定为0
-            _clientVar.IsMakingCard = false;
+                0));//锁序号 固定为0
             // Status 0 means the write failed; any other status is treated as success.
             if (makeInstallCard.Status == 0)
             {
                 // The dialog is shown on the view's UI thread; any answer other than Yes ends the
                 // loop.
+                if (view == null)
+                {
+                    return Result<string>.Fail(makeInstallCard.Message.TranslateErrorX());
+                }
                 if (await await view.Dispatcher.InvokeAsync(() =>
                     {
                         return ViewModelBaseExtend.ShowConfirm(view,
@@ -97,6 +99,19 @@ public class MakeInstallCardService : ITransient
                 // The card number is the first 8 characters of the returned data.
                 return Result<string>.Success(makeInstallCard.Data.Left(8));
             }
+        }
+    }
+
+    private async Task<T> RunWhileMakingCard<T>(Func<Task<T>> action)
+    {
+        _clientVar.IsMakingCard = true;
+        try
+        {
+            return await action();
+        }
+        finally
+        {
+            _clientVar.IsMakingCard = false;
         }
     }
 }

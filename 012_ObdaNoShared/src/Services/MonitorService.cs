@@ -133,14 +133,14 @@ public class MonitorService : ISingleton
     {
         ReadCardInfo();
 
-        // The view is notified only when both the last and current card are present and differ in
-        // refresh count, number, type, building, floor or room list. Placing the first card or
-        // removing a card returns here with no notification.
+        // The view is notified when a card is placed with no last card, or when both the last and
+        // current card are present and differ in refresh count, number, type, building, floor or
+        // room list. Removing a card returns here with no notification.
         if (_clientVar is null || (
             _clientVar.LastCardInfo == null && _clientVar.CurrCardInfo == null)
-            || (_clientVar.LastCardInfo == null && _clientVar.CurrCardInfo != null)
             || (_clientVar.LastCardInfo != null && _clientVar.CurrCardInfo == null)
-            || (_clientVar.LastCardInfo.Value.iRefreshCnt == _clientVar.CurrCardInfo.Value.iRefreshCnt
+            || (_clientVar.LastCardInfo != null
+            && _clientVar.LastCardInfo.Value.iRefreshCnt == _clientVar.CurrCardInfo.Value.iRefreshCnt
             && _clientVar.LastCardInfo.Value.CardNo == _clientVar.CurrCardInfo.Value.CardNo
             && _clientVar.LastCardInfo.Value.CardType == _clientVar.CurrCardInfo.Value.CardType
             && _clientVar.LastCardInfo.Value.BuildingList == _clientVar.CurrCardInfo.Value.BuildingList

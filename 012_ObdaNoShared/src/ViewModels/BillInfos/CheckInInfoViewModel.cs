@@ -486,22 +486,22 @@ public partial class CheckInInfoViewModel : ViewModelBase
 
         switch (BillOperate)
         {
-            case BillOperate.ADD_ROOM:
+            case BillOperate.ADD_ROOM when AddRoomIsEnabled:
                 await AddRoom();
                 break;
-            case BillOperate.CHANGE_ROOM:
+            case BillOperate.CHANGE_ROOM when ChangeRoomIsEnabled:
                 await ChangeRoom();
                 break;
-            case BillOperate.REISSUE_CARD:
+            case BillOperate.REISSUE_CARD when ReIssueCardIsEnabled:
                 await ReIssueCard();
                 break;
-            case BillOperate.ISSUE_DUPLICATE_CARD:
+            case BillOperate.ISSUE_DUPLICATE_CARD when IssueDuplicateCardIsEnabled:
                 await IssueDuplicateCard();
                 break;
-            case BillOperate.CHANGE_TIME:
+            case BillOperate.CHANGE_TIME when ChangeTimeIsEnabled:
                 await ChangeTime();
                 break;
-            case BillOperate.CHECK_OUT:
+            case BillOperate.CHECK_OUT when CheckOutIsEnabled:
                 await CheckOut();
                 break;
             case BillOperate.NONE:

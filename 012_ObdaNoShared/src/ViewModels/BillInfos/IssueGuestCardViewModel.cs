@@ -418,6 +418,7 @@ public partial class IssueGuestCardViewModel : ViewModelBase
 
                     //keytype (N:新授权卡 D:删除授权卡)
                     string keyType = "N";
+                    bool abortOldCardUsed = false;
                     if (BillInfo.IsPlan())
                     {
                         keyType = "N";
@@ -446,11 +447,11 @@ public partial class IssueGuestCardViewModel : ViewModelBase
                                     break;
                                 case IssueGuestCardMode.ReissueGuestCard:
                                     // The abort-old-card request is consumed by the first reissued
-                                    // card. Later cards in the same session fall back to "D".
+                                    // card that is saved. Later cards in the same session fall back to "D".
                                     if (ReIssueAbortOldCard)
                                     {
                                         keyType = "N";
-                                        ReIssueAbortOldCard = false;
+                                        abortOldCardUsed = true;
                                     }
                                     else
                                     {
@@ -574,6 +575,11 @@ public partial class IssueGuestCardViewModel : ViewModelBase
                     if (BillInfo.BillNo.IsNullOrWhiteSpace())
                     {
                         BillInfo.BillNo = resultDto.Data.BillNo;
+                    }
+
+                    if (abortOldCardUsed)
+                    {
+                        ReIssueAbortOldCard = false;
                     }
 
                     _clientVar.IsMakingCard = false;
@@ -713,8 +719,10 @@ public partial class IssueGuestCardViewModel : ViewModelBase
     [RelayCommand]
     private async Task CheckInNoCard()
     {
+        await Semaphore.WaitAsync();
         if (_clientVar.IsMakingCard == true)
         {
+            Semaphore.Release();
             return;
         }
 
@@ -837,6 +845,7 @@ public partial class IssueGuestCardViewModel : ViewModelBase
         finally
         {
             loading?.Dispose();
+            Semaphore.Release();
         }
     }
 

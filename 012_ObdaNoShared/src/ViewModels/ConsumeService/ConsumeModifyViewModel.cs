@@ -24,6 +24,7 @@ public partial class ConsumeModifyViewModel : UserControlViewModelBase
     #region http
     private readonly HttpClient _httpClient;
     private readonly SysPowerServices _sysPowerServices;
+    private int _detailLoadVersion;
     
     #endregion
 
@@ -138,6 +139,7 @@ public partial class ConsumeModifyViewModel : UserControlViewModelBase
     /// <param name="consumeOrder"></param>
     public async Task GetConsumeOrderDetail(MakeCardRecord? consumeOrder)
     {
+        var version = ++_detailLoadVersion;
         try
         {
             // Clears before the null check so that deselecting an order, or an empty search
@@ -150,6 +152,10 @@ public partial class ConsumeModifyViewModel : UserControlViewModelBase
             
             var checkResult = await _httpClient.PostAsync<List<CardConsumeOrders>>(
                 $"{"/Api/CardConsumeOrders/GetConsumeOrderDetailByOrderNo"}/{consumeOrder.AutoCode}");
+            if (version != _detailLoadVersion)
+            {
+                return;
+            }
             if (!checkResult.Succeeded)
             {
                 await View.ShowError(checkResult.Errors, "Error");

@@ -46,7 +46,8 @@ public partial class UpdateViewModel : ObdaNo.Shared.ViewModels.Base.ViewModelBa
         if (!response.Succeeded)
         {
             await View.ShowError(response.Errors, "Error");
-            // On failure the form keeps its defaults, and saving it would send them under this Id.
+            // On failure the form closes, so its defaults are never sent under this Id.
+            View.Close();
             return;
         }
 

@@ -176,9 +176,9 @@ public partial class DatabasesBackupViewModel(
             }
         }
         {
-            // AutoBackupTime must have a value here, because .Value is read directly. The value is
+            // An unset AutoBackupTime is stored as no value. Otherwise the value is
             // stored as 24-hour text, for example 02:30:00.
-            var sysVarDefine = new SysVarDefine() { GroupID = "DB", VarName = "AutoBackupTime", VarValue = AutoBackupTime.Value.ToString("HH:mm:ss") };
+            var sysVarDefine = new SysVarDefine() { GroupID = "DB", VarName = "AutoBackupTime", VarValue = AutoBackupTime?.ToString("HH:mm:ss") };
             var resultDto = await httpClient.PostJsonAsync<SysVarDefine, int>("/Api/SysVarDefine/AddOrUpdate", sysVarDefine);
             if (!resultDto.Succeeded)
             {

@@ -154,18 +154,23 @@ public partial class DatabasesRestoreViewModel(HttpClient httpClient, SysPowerSe
     {
         // This is awaited inside RestoreDatabase, so the window's close button stays disabled and
         // the loading overlay stays up until a final status arrives.
+        var failures = 0;
         while (true)
         {
             // Each pass asks the server for the restore log; a failed request shows its errors in
-            // red and retries after three seconds, so the loop only ends on status 1, 2 or null.
+            // red and retries after three seconds, and five failures in a row end the loop, which
+            // otherwise only ends on status 1, 2 or null.
             var result = await _httpClient.PostAsync<DatabaseRestoreLogDto>("/Api/DatabaseBackupLog/GetRestoreLogs");
             if (!result.Succeeded)
             {
                 RestoreInfo = result.Errors;
                 RestoreForeground = "Red";
+                if (++failures >= 5)
+                    return;
                 await Task.Delay(3000);
                 continue;
             }
+            failures = 0;
             // Status 0 means the restore is still running, 1 succeeded and 2 failed; any other
             // value falls out of the switch and polls again at once, with no delay.
             switch (result.Data!.RestoreStatus)

@@ -167,17 +167,18 @@ public partial class CancelLostCardViewModel : UserControlViewModelBase
                     return;
                 }
 
-                // Looking up the typed number also moves the grid selection, which writes the
-                // found card's code back into LostCardNo; when nothing matches, SelectedLostCard
-                // becomes null and LostCardNo becomes null too.
-                SelectedLostCard = LostCards.FirstOrDefault(l => l.CardCode == LostCardNo);
+                // Looking up the typed number also moves the grid selection, whose handler rewrites
+                // LostCardNo; the typed number is kept in cardNo, used for the server lookup and
+                // written back afterwards.
+                var cardNo = LostCardNo;
+                SelectedLostCard = LostCards.FirstOrDefault(l => l.CardCode == cardNo);
                 if (SelectedLostCard is null)
                 {
                     // The card is not on the current page or filter, so the server is asked for it
                     // by number alone; if it returns nothing, the issue still goes ahead with no
                     // room details in the record.
                     var queryDto = new QueryDto<LostCardInfoQueryModel>(
-                        new LostCardInfoQueryModel() { LostCardNo = LostCardNo }, new PaginationModel());
+                        new LostCardInfoQueryModel() { LostCardNo = cardNo }, new PaginationModel());
                     var result =
                         await httpClient.PostJsonAsync<
                             QueryDto<LostCardInfoQueryModel>,
@@ -191,6 +192,8 @@ public partial class CancelLostCardViewModel : UserControlViewModelBase
 
                     SelectedLostCard = result.Data.FirstOrDefault();
                 }
+
+                LostCardNo = cardNo;
             }
             else
             {

@@ -258,7 +258,9 @@ public partial class LostCardViewModel : UserControlViewModelBase
             }
 
             // 在已加载的列表中查找对应的挂失卡信息
-            SelectedLostCard = LostCards.FirstOrDefault(l => l.CardCode == LostCardNo);
+            var enteredCardNo = LostCardNo;
+            SelectedLostCard = LostCards.FirstOrDefault(l => l.CardCode == enteredCardNo);
+            LostCardNo = enteredCardNo;
             if (SelectedLostCard == null)
             {
                 // 列表中未找到，通过 API 查询

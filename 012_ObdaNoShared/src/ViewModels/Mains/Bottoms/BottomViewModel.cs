@@ -138,9 +138,10 @@ namespace ObdaNo.Shared.ViewModels.Mains.Bottoms
                 }
                 else
                 {
-                    // Polls every 10 seconds until CheckReader succeeds. This never times out, so
-                    // _isEnter stays true and every later USB event is ignored until the reader
-                    // answers or an exception is thrown.
+                    // Polls every 10 seconds until CheckReader succeeds, detecting the reader again
+                    // between polls; when no reader type is found any more, the reader counts as
+                    // disconnected and polling stops. While a reader type is still found this never
+                    // times out, so _isEnter stays true and later USB events are ignored.
                     while (true)
                     {
                         if (await checkRewriterService.CheckReader())
@@ -148,6 +149,14 @@ namespace ObdaNo.Shared.ViewModels.Mains.Bottoms
                             break;
                         }
                         await Task.Delay(10000);
+                        (readerType, ssRederInfo) = await checkRewriterService.ConnetReader();
+                        if (readerType == null)
+                        {
+                            clientVar.ReaderConnected = false;
+                            clientVar.EnableConsume = false;
+                            clientVar.EnableRemoteIssue = false;
+                            break;
+                        }
                     }
                 }
                 // Only the else branch above sets ReaderConnected itself; when a reader type is

@@ -517,7 +517,10 @@ public partial class ExpressCheckInViewModel : UserControlViewModelBase
             case (int)CalcPriceTypeValue.DayRoom:
                 // Only whole days count, so the time of day is ignored; a checkout date earlier
                 // than check-in sets the stay to 1 day.
-                StayTime = PlanOutDate.Subtract(InDate).Days;
+                // Check-ins before the day separator time count one day more, matching
+                // CalcPlanOutDateTime.
+                StayTime = PlanOutDate.Subtract(InDate).Days +
+                           (InTime < SystemConfig.System_IDDateSepTime.GetValueOrDefault() ? 1 : 0);
                 if (StayTime < 0)
                     StayTime = 1;
                 break;

@@ -31,6 +31,10 @@ public partial class TopV4ViewModel : TopViewModel
     /// Read after every rule refresh to decide whether the consumption menu is shown.
     /// </summary>
     private readonly ClientVar _clientVar;
+    /// <summary>
+    /// Set on the first load so later Loaded calls do nothing, including the base load.
+    /// </summary>
+    private bool _isLoaded;
 
     /// <summary>
     /// 构造函数
@@ -64,13 +68,17 @@ public partial class TopV4ViewModel : TopViewModel
     /// <returns></returns>
     public override async Task Loaded(object sender, EventArgs e)
     {
+        // Loaded can fire again when the view is re-attached, and registering the same recipient
+        // twice for the same message would throw, so every call after the first returns here.
+        if (_isLoaded) return;
+        _isLoaded = true;
+
         // This runs once at load without awaiting, so the menu reflects the current reader before
         // any ReaderChangeMessage arrives; null arguments are fine because the handler ignores
         // both parameters.
         CheckConsumeServiceIsEnabled(null, null);
         
         // The registration is keyed on View, so each later reader change fetches the rules again.
-        // Loaded has no guard here, so a second call would try to register the same View again.
         WeakReferenceMessenger.Default.Register<ReaderChangeMessage>(View, CheckConsumeServiceIsEnabled);
         
         // The base load runs only after the check has been started, and the fetch may still be in

@@ -249,12 +249,21 @@ namespace ObdaNo.Shared.ViewModels.MakeSpecialCard
             await GetReplaceNo(ReplaceLastOne);
 
             // The stored daylight-saving rule fills the pickers only when the configuration turns
-            // the feature on. Otherwise the lists stay empty until SetSummerTime is used.
+            // the feature on. Otherwise the lists are filled with nothing selected.
             if (_systemConfig.System_SetSummerTime == true)
             {
                 SetSummerTime = true;
                 SetSummerTimeStart(_systemConfig.System_SummerTimeStart);
                 SetSummerTimeEnd(_systemConfig.System_SummerTimeEnd);
+            }
+            else
+            {
+                SummerTimeSMonth.ClearAll().AddRange(Months.Items.ToArray());
+                SummerTimeSWeek.ClearAll().AddRange(MonthWeeks.Items.ToArray());
+                SummerTimeSDay.ClearAll().AddRange(WeekDays.Items.ToArray());
+                SummerTimeEMonth.ClearAll().AddRange(Months.Items.ToArray());
+                SummerTimeEWeek.ClearAll().AddRange(MonthWeeks.Items.ToArray());
+                SummerTimeEDay.ClearAll().AddRange(WeekDays.Items.ToArray());
             }
 
             // Detach first, then attach, so a screen loaded more than once gets only one clock

@@ -429,9 +429,9 @@ public partial class LockSettingViewModel : ObdaNo.Shared.ViewModels.Base.UserCo
                 string str = _forbidClientVar.ReaderInfo.Value.appFwVersion;
                 // This drops the first character and the last three characters of the firmware
                 // version string. For example, "X9.1abc" gives "9.1". The result is compared as
-                // plain text against "9.1".
+                // a version number against 9.1.
                 string versionString = str.Substring(1, str.Length - 3 - 1);
-                ParaSettingCardIsEnabled = string.Compare(versionString, "9.1", StringComparison.OrdinalIgnoreCase) >= 0;
+                ParaSettingCardIsEnabled = Version.TryParse(versionString, out var fwVersion) && fwVersion >= new Version(9, 1);
             }
 
             // 检查LockSDK.dll版本是否满足要求

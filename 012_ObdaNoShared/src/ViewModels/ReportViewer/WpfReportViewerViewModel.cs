@@ -69,7 +69,7 @@ public class WpfReportViewerViewModel(ReportViewerMessages reportViewerMessages)
         {
             return this;
         }
-        using FileStream fs = new(reportPath, FileMode.Open);
+        using FileStream fs = new(reportPath, FileMode.Open, FileAccess.Read);
         ReportViewer.LocalReport.LoadReportDefinition(fs);
         return this;
     }
@@ -238,7 +238,7 @@ public class WpfReportViewerViewModel(ReportViewerMessages reportViewerMessages)
         foreach (DataGridColumn column in dataGrid.Columns)
         {
             string name = column.SortMemberPath;
-            string label = column.Header.ToString();
+            string label = column.Header is string s ? s : column.Header is FrameworkElement fe ? fe.Tag?.ToString() : column.Header?.ToString();
             bool visible = column.Visibility == Visibility.Visible;
             if (rpic[name] != null)
                 lrp.Add(new Microsoft.Reporting.WinForms.ReportParameter(name, label));

@@ -42,12 +42,19 @@ public partial class CopyLayerViewModel : ObdaNo.Shared.ViewModels.Base.ViewMode
 
     public Task? SelectedSourceBuildingTask;
 
+    private int _sourceLayerRequest;
+
     public async Task ReadSourceBuildingLayer(Building building)
     {
         // The list is cleared before the request, so a failed request leaves it empty rather than
         // showing the previous building's floors.
         SourceBuildingLayers.Clear();
+        var request = ++_sourceLayerRequest;
         var results = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetLayerList", building);
+        if (request != _sourceLayerRequest)
+        {
+            return;
+        }
         if (!results.Succeeded)
         {
             await View.ShowError(results.Errors, "Error");
@@ -81,11 +88,15 @@ public partial class CopyLayerViewModel : ObdaNo.Shared.ViewModels.Base.ViewMode
 
     public Task? SelectedTargetBuildingTask;
     
+    private int _targetLayerRequest;
+
     public async Task ReadTargetBuildingLayer(Building building)
     {
+        var request = ++_targetLayerRequest;
         TargetBuildingLayers.Clear();
         // Unlike the source side, which uses GetLayerList, the target side uses GetAllLayerList.
         var results = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetAllLayerList", building);
+        if (request != _targetLayerRequest) return;
         if (!results.Succeeded)
         {
             await View.ShowError(results.Errors, "Error");

@@ -159,8 +159,13 @@ public partial class LangEditorViewModel : UserControlViewModelBase
         }
         else
         {
+            var previousTarget = SelectedTargetLanguage;
             SelectedTargetLanguage = TargetLanguages.FirstOrDefault(t => t.Name == oldTarget)
                                      ?? TargetLanguages.FirstOrDefault();
+            if (ReferenceEquals(previousTarget, SelectedTargetLanguage))
+            {
+                OnSelectedTargetLanguageChanged(previousTarget, SelectedTargetLanguage);
+            }
         }
 
         PreviewSourceLanguageToolTip = $"{L.Text["预览"]} {newValue.NativeName}";

@@ -253,10 +253,8 @@ namespace ObdaNo.Application
                 return validResult;
             }
 
-            // The record to update is found by TypeCode, not by Id. The TypeCode therefore cannot
-            // be changed through this method, and the assignment of TypeCode further down writes
-            // back the same value.
-            CardConsumeType? dbCardConsumeType = await Single(a => a.TypeCode == inputValue.TypeCode);
+            // The record to update is found by Id, so its TypeCode can be changed to an unused one.
+            CardConsumeType? dbCardConsumeType = await Single(a => a.Id == inputValue.Id);
             if (dbCardConsumeType == null)
             {
                 return Fail<int>(L.Text["类别代码不存在"]);
@@ -295,7 +293,6 @@ namespace ObdaNo.Application
 
             // Clients are notified only after a successful update and audit.
             await _hubCtx.Clients.All.SendAsync("OnEntityChanged", nameof(CardConsumeType));
-            // This returns the caller's Id, not the Id of the record found by TypeCode.
             return Success(inputValue.Id);
         }
 

@@ -126,9 +126,8 @@ namespace ObdaNo.Application
                 return checkResult;
             }
 
-            // The row to update is located by TypeCode, not Id, so TypeCode itself can never be
-            // changed through this method.
-            var dbCustomerType = await Single(a => a.TypeCode == inputCustomerType.TypeCode);
+            // The row to update is located by Id, so its TypeCode can be changed to an unused one.
+            var dbCustomerType = await Single(a => a.Id == inputCustomerType.Id);
             if (dbCustomerType == null)
             {
                 return Fail<int>(L.Text["客户类型不存在"]);

@@ -60,9 +60,15 @@ public class MakeBackupCardService : ITransient, IPrivateDependency
             var flags = _readerService.GetMakeCardFlagsValue(canOpenDBLock, chanelMode, false, false, true);
 
             //制备用卡
-            var makeBackupCard = await _readerService.LS_MakeBackupCard(roomNo, sDateTime, eDateTime, flags, replaceNo);
-
-            _clientVar.IsMakingCard = false;
+            Result<string> makeBackupCard;
+            try
+            {
+                makeBackupCard = await _readerService.LS_MakeBackupCard(roomNo, sDateTime, eDateTime, flags, replaceNo);
+            }
+            finally
+            {
+                _clientVar.IsMakingCard = false;
+            }
             // A Status of 0 means issuing failed, and Message holds the SDK error.
             if (makeBackupCard.Status == 0)
             {

@@ -75,10 +75,17 @@ public class MakeGuestCardService : ITransient
                 isNewCard);
             // A blank or whitespace floor list selects the plain write; any floor text selects the
             // extended write that also carries the floors.
-            var makeGuestCard = floorList.IsNullOrWhiteSpace()
-                ? await _readerService.LS_MakeGuestCard(lockNo, areaList, sDateTime, eDateTime, flags)
-                : await _readerService.LS_MakeGuestCard_EX1(lockNo, areaList, floorList, sDateTime, eDateTime, flags);
-            _clientVar.IsMakingCard = false;
+            Result<string> makeGuestCard;
+            try
+            {
+                makeGuestCard = floorList.IsNullOrWhiteSpace()
+                    ? await _readerService.LS_MakeGuestCard(lockNo, areaList, sDateTime, eDateTime, flags)
+                    : await _readerService.LS_MakeGuestCard_EX1(lockNo, areaList, floorList, sDateTime, eDateTime, flags);
+            }
+            finally
+            {
+                _clientVar.IsMakingCard = false;
+            }
             // Status 0 means the write failed; any other status is treated as success.
             if (makeGuestCard.Status == 0)
             {

@@ -253,6 +253,8 @@ public partial class CheckInInfoViewModel : ViewModelBase
     [ObservableProperty]
     public partial ObservableCollection<CardConsumeOrders> ConsumeOrderDetails { get; set; }
 
+    private int _detailLoadVersion;
+
     [ObservableProperty]
     public partial Visibility ConsumeOrderDetailsVisibility { get; set; }
 
@@ -267,6 +269,7 @@ public partial class CheckInInfoViewModel : ViewModelBase
     /// </summary>
     public async Task GetConsumeOrderDetail(MakeCardRecord? consumeOrder)
     {
+        var version = ++_detailLoadVersion;
         try
         {
             ConsumeOrderDetails.ClearAll();
@@ -287,6 +290,10 @@ public partial class CheckInInfoViewModel : ViewModelBase
             }
 
             ResultDto<List<CardConsumeOrders>> result = await _httpClient.PostAsync<List<CardConsumeOrders>>($"{"/Api/CardConsumeOrders/GetConsumeOrderDetailByOrderNo"}/{consumeOrder.AutoCode}");
+            if (version != _detailLoadVersion)
+            {
+                return;
+            }
             if (!result.Succeeded)
             {
                 await View.ShowError(result.Errors);

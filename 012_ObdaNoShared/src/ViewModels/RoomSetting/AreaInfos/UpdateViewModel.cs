@@ -45,7 +45,8 @@ public partial class UpdateViewModel : ViewModelBase
         if (!result.Succeeded)
         {
             await View.ShowError(result.Errors, "Error");
-            // On failure the fields stay unset, so OK stays disabled.
+            // On failure the form closes, so its unset fields are never sent under this Id.
+            View.Close();
             return;
         }
 

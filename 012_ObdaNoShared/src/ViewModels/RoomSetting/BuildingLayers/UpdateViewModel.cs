@@ -74,6 +74,7 @@ public partial class UpdateViewModel : ViewModelBase
         if (!result.Succeeded)
         {
             await View.ShowError(result.Errors, $"Error");
+            View.Close();
             return;
         }
         // Overwrites the bound fields with the stored floor; each setter re-evaluates whether OK

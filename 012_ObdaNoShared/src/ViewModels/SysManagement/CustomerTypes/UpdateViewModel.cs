@@ -79,6 +79,7 @@ public partial class UpdateViewModel : ViewModelBase
         if (!resultTemp.Succeeded)
         {
             await View.ShowError(resultTemp.Errors!);
+            View.Close();
             return;
         }
 

@@ -10,13 +10,14 @@ public partial class UpdateViewModel(HttpClient httpClient) : ViewModelBase
     public override async Task Loaded(object sender, RoutedEventArgs e)
     {
         using var loading = View.ShowLoading();
-        // Loads the record by Id, so Id must be set before the view loads; on failure the fields
-        // stay empty.
+        // Loads the record by Id, so Id must be set before the view loads; on failure the form
+        // closes.
         var result = await httpClient.PostAsync<PaperType>($"/Api/PaperType/Read/{Id}", null);
 
         if (!result.Succeeded)
         {
             await View.ShowError(result.Errors);
+            View.Close();
             return;
         }
         // Copies the loaded fields into this view model, which raises the change notifications

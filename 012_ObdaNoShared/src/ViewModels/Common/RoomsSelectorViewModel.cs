@@ -364,8 +364,11 @@ public partial class RoomsSelectorViewModel : ObdaNo.Shared.ViewModels.Base.View
         Buildings.AddRange(result.Data.ToArray());
     }
 
+    private int _layerRequest;
+
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         BuildingLayers.Clear();
         BuildingLayers.Add(new BuildingLayer { Id = -1, LayerCode = "", LayerName = L.Text["全部"] });
         // Floors are only requested for a concrete building; the "all" building has an empty code,
@@ -373,6 +376,7 @@ public partial class RoomsSelectorViewModel : ObdaNo.Shared.ViewModels.Base.View
         if (SelectedBuilding is not null && SelectedBuilding.BuildingCode.IsNotNullOrEmpty() == true)
         {
             var result = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetLayerList", SelectedBuilding);
+            if (request != _layerRequest) return;
             if (!result.Succeeded)
             {
                 await View.ShowError(result.Errors, "Error");

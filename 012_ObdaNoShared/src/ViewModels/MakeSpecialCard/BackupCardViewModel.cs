@@ -302,12 +302,15 @@ public partial class BackupCardViewModel : UserControlViewModelBase
         Buildings.AddRange([.. res.Data]);
     }
 
+    private int _layerRequest;
+
     /// <summary>
     /// 读取楼层
     /// </summary>
     /// <returns></returns>
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         BuildingLayers.Clear();
         BuildingLayers.Add(new BuildingLayer() { Id = -1, LayerCode = "", LayerName = L.Text["全部"] });
 
@@ -316,6 +319,7 @@ public partial class BackupCardViewModel : UserControlViewModelBase
         if (SelectedBuilding is null || SelectedBuilding.BuildingCode.IsNotNullOrEmpty() == false) return;
 
         var res = await httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetLayerList", SelectedBuilding!);
+        if (request != _layerRequest) return;
 
         if (!res.Succeeded)
         {

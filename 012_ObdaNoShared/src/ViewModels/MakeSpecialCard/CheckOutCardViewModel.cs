@@ -90,8 +90,11 @@ public partial class CheckOutCardViewModel(
         }
     }
 
+    private int _layerRequest;
+
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         // The list and counter are reset before the early return, so choosing no building always
         // leaves an empty floor list.
         BuildingLayers.Clear();
@@ -107,6 +110,7 @@ public partial class CheckOutCardViewModel(
         SelectedBuilding!.ShowAll = false;
         var result = await _httpClient.PostJsonAsync<BuildingDto, List<BuildingLayerDto>>("/Api/BuildingLayer/GetLayerList",
             SelectedBuilding);
+        if (request != _layerRequest) return;
         if (result.Succeeded != true)
         {
             await View.ShowError(result.Errors!);

@@ -122,11 +122,14 @@ public partial class ElevatorCardViewModel : global::ObdaNo.Shared.ViewModels.Ba
 		await ReadBuildingLayer();
 	}
 
+	private int _layerRequest;
+
 	/// <summary>
 	/// 读取楼层
 	/// </summary>
 	public async Task ReadBuildingLayer()
 	{
+		var request = ++_layerRequest;
 		// The list is cleared first so a null building or a failed request leaves no floors from
 		// the previous building.
 		BuildingLayers.Clear();
@@ -138,6 +141,7 @@ public partial class ElevatorCardViewModel : global::ObdaNo.Shared.ViewModels.Ba
 			SelectedBuilding.ShowAll = false;
 			ResultDto<List<BuildingLayerDto>> res =
 				await _httpClient.PostJsonAsync<BuildingDto, List<BuildingLayerDto>>("/Api/BuildingLayer/GetLayerList", SelectedBuilding);
+			if (request != _layerRequest) return;
 			if(false == res.Succeeded)
 			{
 				await base.View.ShowError(res.Errors);

@@ -127,11 +127,14 @@ public partial class LayerCardViewModel(HttpClient httpClient, SysPowerServices 
     [ObservableProperty] private bool openDBLock;
 
 
+    private int _layerRequest;
+
     /// <summary>
     /// 读取楼栋层列表
     /// </summary>
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         BuildingLayers.Clear();
         SelectedBuildingLayerCount = $"0/{MaxBuildingLayerCount}";
         if (SelectedBuilding?.BuildingCode.IsNotNullOrEmpty() == true)
@@ -140,6 +143,7 @@ public partial class LayerCardViewModel(HttpClient httpClient, SysPowerServices 
             // query.
             SelectedBuilding.ShowAll = false;
             var result = await httpClient.PostJsonAsync<BuildingDto, List<BuildingLayerDto>>("/Api/BuildingLayer/GetLayerList", SelectedBuilding);
+            if (request != _layerRequest) return;
             if (!result.Succeeded)
             {
                 await View.ShowError(result.Errors, "Error");

@@ -314,8 +314,11 @@ public partial class RoomInfoViewModel : ObdaNo.Shared.ViewModels.Base.UserContr
     #endregion
 
     #region 楼层
+    private int _layerRequest;
+
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         BuildingLayers.Clear();
         BuildingLayers.Add(new BuildingLayer { Id = -1, LayerCode = "", LayerName = L.Text["全部"] });
 
@@ -324,6 +327,7 @@ public partial class RoomInfoViewModel : ObdaNo.Shared.ViewModels.Base.UserContr
         if (SelectedBuilding?.BuildingCode.IsNotNullOrEmpty() ?? false)
         {
             var res = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetAllLayerList", SelectedBuilding);
+            if (request != _layerRequest) return;
             if (!res.Succeeded)
             {
                 await View.ShowError(res.Errors);

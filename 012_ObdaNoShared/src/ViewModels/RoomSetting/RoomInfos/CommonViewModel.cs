@@ -71,17 +71,21 @@ public partial class CommonViewModel : ObdaNo.Shared.ViewModels.Base.ViewModelBa
         await SelectedBuildingTask;
     }
 
+    private int _layerRequest;
+
     /// <summary>
     /// 读取楼栋层Async方法
     /// </summary>
     /// <param name="building">Building 属性</param>
     public async Task ReadBuildingLayer(Building building)
     {
+        var request = ++_layerRequest;
         // The list is cleared before the request, so a failed request leaves it empty.
         BuildingLayers.Clear();
         var resultDto =
             await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetAllLayerList",
                 building);
+        if (request != _layerRequest) return;
         if (!resultDto.Succeeded)
         {
             await View.ShowError(resultDto.Errors);

@@ -111,11 +111,14 @@ public partial class FloorGateInstallCardViewModel : ViewModelBase
     public partial BuildingLayer SelectedBuildingLayer { get; set; }
 
 
+    private int _layerRequest;
+
     /// <summary>
     /// 读取楼栋楼层
     /// </summary>
     public async Task ReadBuildingLayer()
     {
+        var request = ++_layerRequest;
         // Floors are cleared before the request, so on failure or a building without a code the
         // list stays empty and OK stops at the floor check.
         BuildingLayers.Clear();
@@ -123,6 +126,7 @@ public partial class FloorGateInstallCardViewModel : ViewModelBase
         if (SelectedBuilding is not null && SelectedBuilding.BuildingCode.IsNotNullOrEmpty())
         {
             var r = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetAllLayerList", SelectedBuilding);
+            if (request != _layerRequest) return;
             if (!r.Succeeded)
             {
                 await View.ShowError(r.Errors, "Error");

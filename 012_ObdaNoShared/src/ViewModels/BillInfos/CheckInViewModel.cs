@@ -423,9 +423,10 @@ public partial class CheckInViewModel(
         switch (SelectedCalcPriceType.TypeCode)
         {
             case 0:
-                // Only whole days count, and time of day is ignored. A negative span is clamped to
-                // 1, but a span of exactly zero stays 0.
-                StayTime = (PlanOutDate.Subtract(InDate)).Days;
+                // Only whole days count, and time of day is ignored; check-ins before the day-split
+                // time count one day more, matching CalcPlanOutDateTime. A negative span is clamped
+                // to 1, but a span of exactly zero stays 0.
+                StayTime = (PlanOutDate.Subtract(InDate)).Days + (InTime < SystemConfig.System_IDDateSepTime ? 1 : 0);
                 if (StayTime < 0)
                 {
                     StayTime = 1;

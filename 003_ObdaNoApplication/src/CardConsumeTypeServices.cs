@@ -267,7 +267,7 @@ namespace ObdaNo.Application
             }
 
             //记录操作前值
-            var originalPaperType = dbCardConsumeType.ShallowCopy();
+            var originalCardConsumeType = dbCardConsumeType.ShallowCopy();
 
             dbCardConsumeType.TypeCode = inputValue.TypeCode;
             dbCardConsumeType.ConsumeName = inputValue.ConsumeName;
@@ -281,14 +281,13 @@ namespace ObdaNo.Application
             dbCardConsumeType.UpdateUser = commonServices.GetUserId();
             dbCardConsumeType.UpdateTime = DateTime.Now;
 
-            var dbCardConsumeTypeAA = await Update(dbCardConsumeType);
-            if (!dbCardConsumeTypeAA)
+            if (!await Update(dbCardConsumeType))
             {
                 return Fail<int>(L.Text["更新消费类别失败"]);
             }
 
             // 审计日志
-            await sysLogServices.AuditUpdate<CardConsumeType>(nameof(CardConsumeTypeServices), originalPaperType,
+            await sysLogServices.AuditUpdate<CardConsumeType>(nameof(CardConsumeTypeServices), originalCardConsumeType,
                 dbCardConsumeType, nameof(UpdateX));
 
             // Clients are notified only after a successful update and audit.

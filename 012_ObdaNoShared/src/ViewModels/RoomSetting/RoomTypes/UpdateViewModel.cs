@@ -112,10 +112,10 @@ public partial class UpdateViewModel : ObdaNo.Shared.ViewModels.Base.ViewModelBa
        
         // Builds the request from the current field values, so anything not copied by
         // ObjectCopyHelper is not sent.
-        var person = ObjectCopyHelper.MapTo<RoomType>(this);
-        person.Remark = Remarks.GetRemark(SelectedRemark);
+        var roomType = ObjectCopyHelper.MapTo<RoomType>(this);
+        roomType.Remark = Remarks.GetRemark(SelectedRemark);
 
-        var result = await _httpClient.PostJsonAsync<RoomType, int>("/Api/RoomType/Update", person);
+        var result = await _httpClient.PostJsonAsync<RoomType, int>("/Api/RoomType/Update", roomType);
         if (!result.Succeeded)
         {
             await View.ShowError(result.Errors, "Error"); 

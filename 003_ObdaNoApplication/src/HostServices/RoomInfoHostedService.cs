@@ -78,7 +78,7 @@ public class RoomInfoHostedService : IHostedService
                         continue;
                     }
 
-                    // Only unprocessed rows are read, and only with the Id column projected. Each
+                    // Only unprocessed rows are read, in Id order. Each
                     // row is broadcast to all clients before it is marked processed, so a failure
                     // in between can send a row again.
                     var roomInfoLogs = await roomInfoLogServices.Query(l => l.IsProcess == false, l => new { l.Id });

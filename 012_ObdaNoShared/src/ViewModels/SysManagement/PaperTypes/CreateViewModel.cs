@@ -51,8 +51,7 @@ public partial class CreateViewModel : ViewModelBase
 
     private bool CanOk()
     {
-        // An end time is required here, but the update dialog does not check it; remark is
-        // optional.
+        // An end time is required here, as in the update dialog; remark is optional.
         return TypeCode.IsNotNullOrWhiteSpace() && TypeName.IsNotNullOrWhiteSpace() && EndTime.HasValue;
     }
 }

@@ -1,74 +1,57 @@
-using System;
-using System.Net.Http;
-using System.Threading.Tasks;
-using System.Windows;
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
 using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Shared.ViewModels.Base;
-using Infrastructure.Shared.Helpers;
+using ObdaNo.Shared.Views.SysManagement.CustomerTypes;
+using System.Net.Http;
 using WinWpf.Shared.Controls;
-using WinWpf.Shared.Extensions;
-using WinWpf.Shared.ViewModels.Base;
-using Z.ExtensionMethods.VB;
+namespace ObdaNo.Shared.ViewModels.SysManagement.CustomerTypes;
 
-namespace ObdaNo.Shared.ViewModels.SysManagement.CustomerTypes
+public partial class CreateViewModel : ViewModelBase
 {
-    public partial class CreateViewModel(HttpClient httpClient) : ObdaNo.Shared.ViewModels.Base.ViewModelBase
+    readonly HttpClient httpClient;
+    public CreateViewModel(HttpClient httpClient)
     {
-        #region 字段、属性
+        this.httpClient = httpClient;
+        // New types start enabled.
+        Enabled = true;
+    }
+    public int Id { get; set; }
+    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
+    string typeCode;
 
-        /// <summary>
-        /// Not bound to any input here; it travels into the mapped PaperType with the other
-        /// properties.
-        /// </summary>
-        public int Id { get; set; }
+    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
+    string typeName;
 
-        [ObservableProperty]
-        [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        private string? typeCode;
+    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
+    TimeOnly? endTime;
 
-        [ObservableProperty]
-        [NotifyCanExecuteChangedFor(nameof(OkCommand))]
-        private string? typeName;
+    [ObservableProperty]
+    bool enabled;
 
-        [ObservableProperty]
-        private string? remark;
+    [ObservableProperty]
+    string remark;
 
-        #endregion 字段、属性
+    [RelayCommand(CanExecute = nameof(CanOk))]
+    private async Task OkAsync()
+    {
+        using var loading = this.ShowLoading();
 
-        #region 方法
+        // Maps the properties of this view model onto the entity by name, so property names must
+        // match the entity's fields.
+        var customerType = this.MapTo<CustomerType>();
 
-        [RelayCommand(CanExecute = nameof(CanOk))]
-        private async Task OkAsync()
+        var result = await httpClient.PostJsonAsync<CustomerType, int>("/Api/CustomerType/Create", customerType);
+
+        if (!result.Succeeded)
         {
-            using Loading loading = this.ShowLoading();
-            // Maps by property name, so TypeCode, TypeName and Remark must match PaperType's
-            // property names to be sent.
-            var dto = this.MapTo<PaperType>();
-
-            var result = await httpClient.PostJsonAsync<PaperType, int>("/Api/PaperType/Create",dto);
-
-            //3、创建
-            if (!result.Succeeded)
-            {
-                await View.ShowError(result.Errors!);
-                return;
-            }
-
-            //关闭窗口
-            ((Window)View).Close();
+            await View.ShowError(result.Errors);
+            return;
         }
 
-        /// <summary>
-        /// Remark is optional; only code and name must contain a non-whitespace character before OK
-        /// is enabled.
-        /// </summary>
-        private bool CanOk()
-        {
-            return TypeCode.IsNotNullOrWhiteSpace() && TypeName.IsNotNullOrWhiteSpace();
-        }
+        View.Close();
+    }
 
-        #endregion 方法
+    private bool CanOk()
+    {
+        // An end time is required here, as in the update dialog; remark is optional.
+        return TypeCode.IsNotNullOrWhiteSpace() && TypeName.IsNotNullOrWhiteSpace() && EndTime.HasValue;
     }
 }

@@ -1,57 +1,74 @@
-using ObdaNo.Domain.Model.Entities;
-using ObdaNo.Shared.Views.SysManagement.PaperTypes;
+using System;
 using System.Net.Http;
+using System.Threading.Tasks;
+using System.Windows;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using ObdaNo.Domain.Model.Entities;
+using ObdaNo.Shared.ViewModels.Base;
+using Infrastructure.Shared.Helpers;
 using WinWpf.Shared.Controls;
-namespace ObdaNo.Shared.ViewModels.SysManagement.PaperTypes;
+using WinWpf.Shared.Extensions;
+using WinWpf.Shared.ViewModels.Base;
+using Z.ExtensionMethods.VB;
 
-public partial class CreateViewModel : ViewModelBase
+namespace ObdaNo.Shared.ViewModels.SysManagement.PaperTypes
 {
-    readonly HttpClient httpClient;
-    public CreateViewModel(HttpClient httpClient)
+    public partial class CreateViewModel(HttpClient httpClient) : ObdaNo.Shared.ViewModels.Base.ViewModelBase
     {
-        this.httpClient = httpClient;
-        // New types start enabled.
-        Enabled = true;
-    }
-    public int Id { get; set; }
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
-    string typeCode;
+        #region 字段、属性
 
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
-    string typeName;
+        /// <summary>
+        /// Not bound to any input here; it travels into the mapped PaperType with the other
+        /// properties.
+        /// </summary>
+        public int Id { get; set; }
 
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(OkCommand))]
-    TimeOnly? endTime;
+        [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(OkCommand))]
+        private string? typeCode;
 
-    [ObservableProperty]
-    bool enabled;
+        [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(OkCommand))]
+        private string? typeName;
 
-    [ObservableProperty]
-    string remark;
+        [ObservableProperty]
+        private string? remark;
 
-    [RelayCommand(CanExecute = nameof(CanOk))]
-    private async Task OkAsync()
-    {
-        using var loading = this.ShowLoading();
+        #endregion 字段、属性
 
-        // Maps the properties of this view model onto the entity by name, so property names must
-        // match the entity's fields.
-        var customerType = this.MapTo<CustomerType>();
+        #region 方法
 
-        var result = await httpClient.PostJsonAsync<CustomerType, int>("/Api/CustomerType/Create", customerType);
-
-        if (!result.Succeeded)
+        [RelayCommand(CanExecute = nameof(CanOk))]
+        private async Task OkAsync()
         {
-            await View.ShowError(result.Errors);
-            return;
+            using Loading loading = this.ShowLoading();
+            // Maps by property name, so TypeCode, TypeName and Remark must match PaperType's
+            // property names to be sent.
+            var dto = this.MapTo<PaperType>();
+
+            var result = await httpClient.PostJsonAsync<PaperType, int>("/Api/PaperType/Create",dto);
+
+            //3、创建
+            if (!result.Succeeded)
+            {
+                await View.ShowError(result.Errors!);
+                return;
+            }
+
+            //关闭窗口
+            ((Window)View).Close();
         }
 
-        View.Close();
-    }
+        /// <summary>
+        /// Remark is optional; only code and name must contain a non-whitespace character before OK
+        /// is enabled.
+        /// </summary>
+        private bool CanOk()
+        {
+            return TypeCode.IsNotNullOrWhiteSpace() && TypeName.IsNotNullOrWhiteSpace();
+        }
 
-    private bool CanOk()
-    {
-        // An end time is required here, as in the update dialog; remark is optional.
-        return TypeCode.IsNotNullOrWhiteSpace() && TypeName.IsNotNullOrWhiteSpace() && EndTime.HasValue;
+        #endregion 方法
     }
 }

@@ -8,7 +8,7 @@ DB_PORT=${DB_PORT:-3366}
 DB_NAME=${DB_NAME:-obdano}
 DB_DIR=${DB_DIR:-/tmp/obdano-mariadb}
 ROOT=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
-SCHEMA="$ROOT/009_ObdaNoInfrastructureSqlSugar/Sql/schema.sql"
+SCHEMA="$ROOT/ObdaNo.Infrastructure.SqlSugar/Sql/schema.sql"
 
 if ! command -v mariadbd >/dev/null && ! command -v mysqld >/dev/null; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server mariadb-client >/dev/null

@@ -22,7 +22,7 @@ public class BaseRepository<TEntity> : IBaseRepository<TEntity>, ITransient wher
     public ISqlSugarClient Db => _unitOfWorkManage.GetDbClient();
 
     /// <summary>
-    /// x => x.Id == id (the key is the property named Id, as 015 maps it)
+    /// x => x.Id == id (the key is the property named Id, as Infrastructure.SqlSugar maps it)
     /// </summary>
     private static Expression<Func<TEntity, bool>> IdIs(object id)
     {

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the card-encoder SDK (LockSDK.dll) and the USB encoder device: the LS_/LSN_/TP_
- * functions that 008_LockSDKService calls, acting on one simulated encoder with one card slot
+ * functions that LockSDK.Service calls, acting on one simulated encoder with one card slot
  * (state.c). Registration and licence checks always report "not registered"; no registration or
  * setting code is ever accepted.
  */

@@ -2,7 +2,7 @@
  * Stand-in for the card-encoder SDK (LockSDK / PubFuns / MF0SIM) and the USB encoder device.
  * One simulated encoder with one card slot; its state lives in a small text file
  * (LOCKSDK_STATE, default LockSDK.state beside the library). Written from the callers in
- * 014_LockSDKApi / 008_LockSDKService; struct layouts match the C# declarations there
+ * LockSDK.Api / LockSDK.Service; struct layouts match the C# declarations there
  * (LayoutKind.Sequential, ByValTStr/ByValArray sizes below).
  */
 #ifndef LOCKSDK_STUB_H

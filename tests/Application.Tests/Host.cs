@@ -8,8 +8,8 @@ using ObdaNo.Infrastructure.SqlSugar;
 namespace Application.Tests;
 
 /// <summary>
-/// The services as the Service host (017 Program) wires them: Furion's Inject with auto-registered background
-/// services off, the scheduler, 009 AddSqlSugar (ConnectionStrings__Default from scripts/db.sh), SignalR and the
+/// The services as the Service host (ObdaNo.Web Program) wires them: Furion's Inject with auto-registered background
+/// services off, the scheduler, ObdaNo.Infrastructure.SqlSugar AddSqlSugar (ConnectionStrings__Default from scripts/db.sh), SignalR and the
 /// controllers with the unified result. The host is built, not started.
 /// </summary>
 internal static class Host
@@ -45,7 +45,7 @@ internal static class Host
     public static string Code(int length = 6) => Guid.NewGuid().ToString("N")[..length].ToUpperInvariant();
 }
 
-/// <summary>The assemblies the Service host (017 Configs/SingleFilePublish) has Furion scan; names that don't load are skipped.</summary>
+/// <summary>The assemblies the Service host (ObdaNo.Web Configs/SingleFilePublish) has Furion scan; names that don't load are skipped.</summary>
 public class SingleFilePublish : Furion.ISingleFilePublish
 {
     public System.Reflection.Assembly[] IncludeAssemblies() => [];

@@ -13,7 +13,7 @@ using ObdaNo.Domain.Shared;
 
 namespace Cards.Tests;
 
-/// <summary>Rooms of a building of its own per test, and the check-in DTO the client (012 IssueGuestCardViewModel) fills.</summary>
+/// <summary>Rooms of a building of its own per test, and the check-in DTO the client (ObdaNo.Shared IssueGuestCardViewModel) fills.</summary>
 internal static class Hotel
 {
     public static async Task<List<RoomInfo>> NewRooms(AsyncServiceScope scope, int count)

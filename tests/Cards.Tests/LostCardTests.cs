@@ -6,7 +6,7 @@ namespace Cards.Tests;
 
 public class LostCardTests
 {
-    /// <summary>The record the client (012 LostCardViewModel / CancelLostCardViewModel) saves with the card the encoder made.</summary>
+    /// <summary>The record the client (ObdaNo.Shared LostCardViewModel / CancelLostCardViewModel) saves with the card the encoder made.</summary>
     private static MakeCardRecord Marker(RoomInfo room, string lostCard, int autoCode, byte type) => new()
     {
         CardCode = Hotel.Card(), CardTypeCode = type, CardType = type == 7 ? "LOST_CARD" : "UN_LOST_CARD", UserID = "Admin", UserName = "Admin",

@@ -7,7 +7,7 @@ using SqlSugar;
 namespace Data.Tests;
 
 /// <summary>
-/// The database client as the server wires it: 009 AddSqlSugar reading ConnectionStrings:Default
+/// The database client as the server wires it: ObdaNo.Infrastructure.SqlSugar AddSqlSugar reading ConnectionStrings:Default
 /// (here from the environment variable ConnectionStrings__Default that scripts/db.sh exports).
 /// </summary>
 internal static class Db

@@ -5,13 +5,13 @@ using ObdaNo.Domain.Shared;
 namespace Domain.Tests;
 
 /// <summary>
-/// The client (012) posts IssueGuestCardDto/NoIssueGuestCardDto with its own names of the issue
-/// mode; the server (003) switches on its names. The mode goes over JSON as a number, so each
+/// The client (ObdaNo.Shared) posts IssueGuestCardDto/NoIssueGuestCardDto with its own names of the issue
+/// mode; the server (ObdaNo.Application) switches on its names. The mode goes over JSON as a number, so each
 /// client name must arrive as the server name of the same act.
 /// </summary>
 public class EnumContractTests
 {
-    // The server's JSON options (017 Program.cs: property names kept).
+    // The server's JSON options (ObdaNo.Web Program.cs: property names kept).
     private static readonly JsonSerializerOptions Server = new(JsonSerializerDefaults.Web) { PropertyNamingPolicy = null };
 
     private static IssueGuestCardMode Issue(IssueGuestCardMode clientMode) =>

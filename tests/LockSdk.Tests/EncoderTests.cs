@@ -6,7 +6,7 @@ using LockSDK.Service;
 namespace LockSdk.Tests;
 
 /// <summary>
-/// The client's card jobs through 008's services, against the card-encoder stand-in (stubs/LockSDK).
+/// The client's card jobs through LockSDK.Service's services, against the card-encoder stand-in (stubs/LockSDK).
 /// </summary>
 public class EncoderTests
 {

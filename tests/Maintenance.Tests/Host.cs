@@ -23,7 +23,7 @@ using ObdaNo.Infrastructure.SqlSugar;
 namespace Maintenance.Tests;
 
 /// <summary>
-/// The Service host as 017 Program wires it (Furion Inject without auto-registered background services, the scheduler,
+/// The Service host as ObdaNo.Web Program wires it (Furion Inject without auto-registered background services, the scheduler,
 /// AddSqlSugar, the three hosted services, SignalR with /ServerHub), listening on a free loopback port. It works on a
 /// database of its own (<see cref="DbName"/>, made afresh from the schema on the server of ConnectionStrings__Default),
 /// so backup, restore and clear never touch another database. mysqldump/mysql are the distribution's, reached through
@@ -110,7 +110,7 @@ internal static class Host
             await command.ExecuteNonQueryAsync();
         }
         // The schema holds triggers with DELIMITER, which only the mysql client reads.
-        var schema = Path.Combine(RepoRoot(), "009_ObdaNoInfrastructureSqlSugar", "Sql", "schema.sql");
+        var schema = Path.Combine(RepoRoot(), "ObdaNo.Infrastructure.SqlSugar", "Sql", "schema.sql");
         var mysql = Process.Start(new ProcessStartInfo("mysql",
             ["-h", server.Server, "-P", server.Port.ToString(), "-u" + server.UserID, "-p" + server.Password, DbName])
         { RedirectStandardInput = true, RedirectStandardError = true })!;
@@ -178,7 +178,7 @@ internal static class Host
     }
 }
 
-/// <summary>The assemblies the Service host (017 Configs/SingleFilePublish) has Furion scan; names that don't load are skipped.</summary>
+/// <summary>The assemblies the Service host (ObdaNo.Web Configs/SingleFilePublish) has Furion scan; names that don't load are skipped.</summary>
 public class SingleFilePublish : Furion.ISingleFilePublish
 {
     public System.Reflection.Assembly[] IncludeAssemblies() => [];

@@ -16,7 +16,7 @@ public class UpdateInfoEventArgs : EventArgs
     public bool IsStartServiceUI { get; set; }
 }
 
-/// <summary>App-cast text handed to a custom parser (002 lists it for JSON source generation).</summary>
+/// <summary>App-cast text handed to a custom parser (Winform.Base.Shared lists it for JSON source generation).</summary>
 public class ParseUpdateInfoEventArgs : EventArgs
 {
 }

@@ -1,4 +1,4 @@
-// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the members 003 (ObdaNo.Application) calls,
+// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the members ObdaNo.Application calls,
 // and the classes its jobs import statically.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the string conversions and checks the WPF client (012) calls.
+// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the string conversions and checks the WPF client (ObdaNo.Shared) calls.
 using System;
 using System.Linq;
 using System.Text;

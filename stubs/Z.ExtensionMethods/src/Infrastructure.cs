@@ -1,4 +1,4 @@
-// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the members Infrastructure.Shared (007) calls.
+// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the members Infrastructure.Shared calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

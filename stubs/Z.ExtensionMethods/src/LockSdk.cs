@@ -1,4 +1,4 @@
-// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the conversion 008_LockSDKService uses.
+// Stand-in for Z.ExtensionMethods (namespace Z.ExtensionMethods.VB): the conversion LockSDK.Service uses.
 using System;
 using System.Globalization;
 

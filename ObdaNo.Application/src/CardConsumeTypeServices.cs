@@ -15,6 +15,7 @@ using Furion;
 using Furion.Localization;
 using Furion.UnifyResult;
 using Microsoft.AspNetCore.SignalR;
+using ObdaNo.Domain.Shared;
 using Z.ExtensionMethods.VB;
 
 namespace ObdaNo.Application
@@ -137,7 +138,7 @@ namespace ObdaNo.Application
         {
             // The permission check uses operation number 52 with an empty extra argument. Create,
             // UpdateX and Delete all pass through this check.
-            var checkPowerResult = await sysOperatorPowerServices.CheckPower(52, "");
+            var checkPowerResult = await sysOperatorPowerServices.CheckPower(SysFunctionsConsts.消费类别定义, "");
             if (!checkPowerResult.Succeeded)
             {
                 return Fail<int>(checkPowerResult.Errors);

@@ -4,6 +4,7 @@ using ObdaNo.Domain.Model.Entities;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Furion.Localization;
+using ObdaNo.Domain.Shared;
 using Z.ExtensionMethods.VB;
 
 namespace ObdaNo.Application
@@ -57,7 +58,7 @@ namespace ObdaNo.Application
         /// </summary>
         private async Task<ResultDto<int>> CheckPower()
         {
-            var checkResult = await sysOperatorPowerServices.CheckPower(78, "");
+            var checkResult = await sysOperatorPowerServices.CheckPower(SysFunctionsConsts.客户类型, "");
 
             return !checkResult.Succeeded ? Fail<int>(checkResult.Errors) : Success(1);
         }

@@ -317,7 +317,7 @@ public partial class DatabaseBackupLogServices : BaseServices<DatabaseBackupLog>
     /// </summary>
     public async Task<ResultDto<bool>> RestoreDatabase(DatabaseBackupFileDto backupFile)
     {
-        var result = await CheckPower(6);
+        var result = await CheckPower(SysFunctionsConsts.数据还原);
         if (!result.Succeeded)
         {
             return result;

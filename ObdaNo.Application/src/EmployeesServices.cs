@@ -17,6 +17,7 @@ using Application.Contracts;
 using Application.Contracts.Dtos;
 using Domain.Model;
 using Domain.Model.Entities;
+using ObdaNo.Domain.Shared;
 using Z.ExtensionMethods.VB;
 
 namespace ObdaNo.Application
@@ -317,7 +318,7 @@ namespace ObdaNo.Application
         /// <returns></returns>
         public async Task<ResultDto<bool>> UpdateAccess(EmployeesAccessDto employeesAccessDto)
         {
-            var r1 = await _sysOperatorPowerServices.CheckPower(3, ""); //管理员的人才能访问权限设置。
+            var r1 = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.用户管理, ""); //管理员的人才能访问权限设置。
             if (!r1.Succeeded)
             {
                 return Fail<bool>(r1.Errors);
@@ -450,7 +451,7 @@ namespace ObdaNo.Application
 
         public async Task<ResultDto<int>> Create(CreateEmployeesDto createEmployeesDto)
         {
-            var r1 = await _sysOperatorPowerServices.CheckPower(3, ""); //管理员的人才能访问权限设置。
+            var r1 = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.用户管理, ""); //管理员的人才能访问权限设置。
             if (!r1.Succeeded)
             {
                 return Fail<int>(r1.Errors);
@@ -586,7 +587,7 @@ namespace ObdaNo.Application
 
         public async Task<ResultDto<int>> UpdateX(UpdateEmployeesDto updateEmployeesDto)
         {
-            var r1 = await _sysOperatorPowerServices.CheckPower(3, ""); //管理员的人才能访问权限设置。
+            var r1 = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.用户管理, ""); //管理员的人才能访问权限设置。
             if (!r1.Succeeded)
             {
                 return Fail<int>(r1.Errors);
@@ -646,7 +647,7 @@ namespace ObdaNo.Application
         }
         public async Task<ResultDto<bool>> Delete(int id)
         {
-            var r1 = await _sysOperatorPowerServices.CheckPower(3, ""); //管理员的人才能访问权限设置。
+            var r1 = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.用户管理, ""); //管理员的人才能访问权限设置。
             if (!r1.Succeeded)
             {
                 return Fail<bool>(r1.Errors);

@@ -176,7 +176,7 @@ public class RoomInfoServices : BaseServices<RoomInfo>, IRoomInfoServices, ITran
 
     private async Task<ResultDto<int>> Valid(RoomInfo roomInfo)
     {
-        var rtn = await _sysOperatorPowerServices.CheckPower(11, "");
+        var rtn = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.客房信息, "");
         if (!rtn) return Fail<int>(rtn.Errors);
         if (roomInfo == null || !roomInfo.BuildingCode.IsNotNullOrEmpty())
             return Fail<int>(L.Text["楼栋不能为空"]);
@@ -290,7 +290,7 @@ public class RoomInfoServices : BaseServices<RoomInfo>, IRoomInfoServices, ITran
     /// <returns>返回一个包含创建结果的任务。</returns>
     public async Task<ResultDto<string>> BatchCreate(BatchCreateRoomInfoDto batchCreateRoomInfoDto)
     {
-        var resultDto = await _sysOperatorPowerServices.CheckPower(11, "");
+        var resultDto = await _sysOperatorPowerServices.CheckPower(SysFunctionsConsts.客房信息, "");
         if (!resultDto)
         {
             return Fail(resultDto.Errors);

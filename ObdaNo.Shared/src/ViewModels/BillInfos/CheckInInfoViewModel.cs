@@ -365,7 +365,7 @@ public partial class CheckInInfoViewModel : ViewModelBase
 
         // Function 50 gates count editing. Without this check, any user able to double-click a
         // record could open the editor.
-        if (!await HasPower(true, 50))
+        if (!await HasPower(true, SysFunctionsConsts.计次消费卡管理))
         {
             return;
         }
@@ -469,22 +469,22 @@ public partial class CheckInInfoViewModel : ViewModelBase
 
         // Each permission is asked separately, and showError is true, so a user lacking several
         // permissions sees one error for each.
-        bool addRoomIsEnabled = await HasPower(true, 43);
+        bool addRoomIsEnabled = await HasPower(true, SysFunctionsConsts.加房);
         AddRoomIsEnabled = addRoomIsEnabled;
 
-        bool changeRoomIsEnabled = await HasPower(true, 15);
+        bool changeRoomIsEnabled = await HasPower(true, SysFunctionsConsts.更换客房);
         ChangeRoomIsEnabled = changeRoomIsEnabled;
 
-        bool reIssueCardIsEnabled = await HasPower(true, 42);
+        bool reIssueCardIsEnabled = await HasPower(true, SysFunctionsConsts.补卡);
         ReIssueCardIsEnabled = reIssueCardIsEnabled;
         // Duplicate-card issuing has no permission of its own and follows the reissue permission
         // (function 42).
         IssueDuplicateCardIsEnabled = ReIssueCardIsEnabled;
 
-        bool changeTimeIsEnabled = await HasPower(true, 14);
+        bool changeTimeIsEnabled = await HasPower(true, SysFunctionsConsts.更改有效期);
         ChangeTimeIsEnabled = changeTimeIsEnabled;
 
-        bool checkOutIsEnabled = await HasPower(true, 39);
+        bool checkOutIsEnabled = await HasPower(true, SysFunctionsConsts.退房_回收卡片);
         CheckOutIsEnabled = checkOutIsEnabled;
 
         // The operation requested by the caller starts only after the data has loaded, because the
@@ -632,7 +632,7 @@ public partial class CheckInInfoViewModel : ViewModelBase
     {
         // This checks function 15 again at run time, because the command can be reached through
         // BillOperate without the button.
-        if (!await HasPower(true, 15))
+        if (!await HasPower(true, SysFunctionsConsts.更换客房))
         {
             return;
         }

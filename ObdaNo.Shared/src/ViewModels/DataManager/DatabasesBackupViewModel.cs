@@ -153,7 +153,7 @@ public partial class DatabasesBackupViewModel(
         // sees the question first.
         if (await View.ShowConfirm(L.Text["是否确定更改数据库备份参数?"], "Question") != System.Windows.Forms.DialogResult.Yes)
             return;
-        if (!await HasPower(true, 45)) return;
+        if (!await HasPower(true, SysFunctionsConsts.自动备份设置)) return;
         {
             // The three settings are saved one at a time. The first failure stops the sequence,
             // and any settings already written stay on the server.

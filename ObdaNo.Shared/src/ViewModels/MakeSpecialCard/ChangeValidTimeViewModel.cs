@@ -145,7 +145,7 @@ public partial class ChangeValidTimeViewModel(
     {
         // Each card kind is guarded by its own function right: 20 here, 19 building, 18 master, 75
         // elevator, 37 checkout.
-        if ((await HasPower(20)).IsFalse())
+        if ((await HasPower(SysFunctionsConsts.楼层卡)).IsFalse())
             return;
 
         if (clientVar.CurrCardInfo is null)
@@ -274,7 +274,7 @@ public partial class ChangeValidTimeViewModel(
 
     async Task ReIssueBuildingCard()
     {
-        if ((await HasPower(19)).IsFalse())
+        if ((await HasPower(SysFunctionsConsts.楼栋卡)).IsFalse())
             return;
         if (clientVar.CurrCardInfo is null)
         {
@@ -359,7 +359,7 @@ public partial class ChangeValidTimeViewModel(
 
     async Task ReIssueChiefCard()
     {
-        if ((await HasPower(18)).IsFalse())
+        if ((await HasPower(SysFunctionsConsts.总卡)).IsFalse())
             return;
         if (clientVar.CurrCardInfo is null)
         {
@@ -441,7 +441,7 @@ public partial class ChangeValidTimeViewModel(
 
     async Task ReIssueElevatorCard()
     {
-        if ((await HasPower(75)).IsFalse())
+        if ((await HasPower(SysFunctionsConsts.电梯卡)).IsFalse())
             return;
         if (clientVar.CurrCardInfo is null)
         {
@@ -549,7 +549,7 @@ public partial class ChangeValidTimeViewModel(
 
     async Task ReIssueCheckOutCard()
     {
-        if ((await HasPower(37)).IsFalse())
+        if ((await HasPower(SysFunctionsConsts.退房卡)).IsFalse())
             return;
         if (clientVar.CurrCardInfo is null)
         {

@@ -226,11 +226,11 @@ public partial class RoomInfoViewModel : ObdaNo.Shared.ViewModels.Base.UserContr
         // Each flag is checked separately: 60 for handset download, 22 for install cards, 36 for
         // backup cards. The matching commands test these cached flags instead of calling the
         // service again.
-        DownToHandSetPower = await _sysPowerServices.CheckPower(60, "");
+        DownToHandSetPower = await _sysPowerServices.CheckPower(SysFunctionsConsts.下载房间信息到手持机, "");
 
-        IssueInstallCardPower = await _sysPowerServices.CheckPower(22, "");
+        IssueInstallCardPower = await _sysPowerServices.CheckPower(SysFunctionsConsts.房间设置卡, "");
 
-        IssueBackupCardPower = await _sysPowerServices.CheckPower(36, "");
+        IssueBackupCardPower = await _sysPowerServices.CheckPower(SysFunctionsConsts.后备宾客卡, "");
     }
     #endregion
 

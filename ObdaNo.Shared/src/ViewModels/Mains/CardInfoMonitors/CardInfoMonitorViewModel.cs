@@ -203,19 +203,19 @@ namespace ObdaNo.Shared.ViewModels.Mains.CardInfoMonitors
 
             // Each permission is queried without an error dialog, so a missing permission only
             // disables its button. Function 65 is the default when no ID is given.
-            ViewLockInfoIsEnabled = await HasPower(false, 58);
-            ViewOpenLockDataIsEnabled = await HasPower(false, 35);
-            ViewBillInfoIsEnabled = await HasPower(false, 53);
-            ChangeRoomIsEnabled = await HasPower(false, 15);
-            ChangeValidTimeIsEnabled = await HasPower(false, 14);
+            ViewLockInfoIsEnabled = await HasPower(false, SysFunctionsConsts.查看锁体信息);
+            ViewOpenLockDataIsEnabled = await HasPower(false, SysFunctionsConsts.查看开门记录);
+            ViewBillInfoIsEnabled = await HasPower(false, SysFunctionsConsts.客单查看);
+            ChangeRoomIsEnabled = await HasPower(false, SysFunctionsConsts.更换客房);
+            ChangeValidTimeIsEnabled = await HasPower(false, SysFunctionsConsts.更改有效期);
             // Special-card validity changes share the permission for guest validity changes, and
             // batch return shares the permission for single return.
             SpecialCardChangeValidTimeIsEnabled = ChangeValidTimeIsEnabled;
-            DownloadRoomInfoIsEnabled = await HasPower(false, 60);
+            DownloadRoomInfoIsEnabled = await HasPower(false, SysFunctionsConsts.下载房间信息到手持机);
             // The hand-held setting is enabled only for the user ID "Admin", compared without
             // regard to case. A null UserId disables it.
             HandSimSettingIsEnabled = clientVar.UserId?.Equals("Admin", StringComparison.OrdinalIgnoreCase) == true ? true : false;
-            ReturnCardIsEnabled = await HasPower(false, 39);
+            ReturnCardIsEnabled = await HasPower(false, SysFunctionsConsts.退房_回收卡片);
             BatchReturnGuestCardIsEnabled = ReturnCardIsEnabled;
 
             // The first refresh runs before the hub handlers are registered. A change notice that

@@ -61,7 +61,7 @@ public partial class RoomStatusViewModel : UserControlViewModelBase
         if (SelectedBillRoom == null) return;
         // Function 53 is checked first with showError set, so a denied user sees the server's
         // errors; the building check runs only if this passes.
-        if (!await HasPower(53, true)) return;
+        if (!await HasPower(SysFunctionsConsts.客单查看, true)) return;
         if (!await HasBuildingPower(SelectedBillRoom.BuildingCode)) return;
 
         // The view is resolved from the container and its view model filled in before showing, so

@@ -40,7 +40,7 @@ public partial class RoomStatusViewModel
     {
         // The permission check runs before the selection check, so a user without right 40 is
         // stopped even when no room is selected.
-        if (!await HasPower(40))
+        if (!await HasPower(SysFunctionsConsts.更改房态))
         {
             return;
         }
@@ -74,7 +74,7 @@ public partial class RoomStatusViewModel
     async Task MenuChangeToVacantClean()
     {
         // Uses the same right 40 and occupied guard as the change to vacant dirty.
-        if (!await HasPower(40))
+        if (!await HasPower(SysFunctionsConsts.更改房态))
         {
             return;
         }

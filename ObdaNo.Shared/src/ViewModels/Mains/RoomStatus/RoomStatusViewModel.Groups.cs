@@ -100,17 +100,17 @@ namespace ObdaNo.Shared.ViewModels.Mains.RoomStatus
 
             // Each menu item is enabled by its own permission number; the three room-state changes
             // all share permission 40.
-            MenuViewBillInfoIsEnabled = await HasPower(53);
-            MenuChangeTimeIsEnabled = await HasPower(14);
-            MenuReIssueCardIsEnabled = await HasPower(42);
-            MenuChangeRoomIsEnabled = await HasPower(15);
-            MenuAddRoomIsEnabled = await HasPower(43);
-            MenuCheckOutIsEnabled = await HasPower(39);
-            MenuCheckOutNoCardIsEnabled = await HasPower(13);
-            MenuCheckInIsEnabled = await HasPower(12);
-            MenuCheckInRecordIsEnabled = await HasPower(59);
+            MenuViewBillInfoIsEnabled = await HasPower(SysFunctionsConsts.客单查看);
+            MenuChangeTimeIsEnabled = await HasPower(SysFunctionsConsts.更改有效期);
+            MenuReIssueCardIsEnabled = await HasPower(SysFunctionsConsts.补卡);
+            MenuChangeRoomIsEnabled = await HasPower(SysFunctionsConsts.更换客房);
+            MenuAddRoomIsEnabled = await HasPower(SysFunctionsConsts.加房);
+            MenuCheckOutIsEnabled = await HasPower(SysFunctionsConsts.退房_回收卡片);
+            MenuCheckOutNoCardIsEnabled = await HasPower(SysFunctionsConsts.无卡退房);
+            MenuCheckInIsEnabled = await HasPower(SysFunctionsConsts.入住发卡);
+            MenuCheckInRecordIsEnabled = await HasPower(SysFunctionsConsts.查看历史单据);
 
-            MenuChangeToMaintainingIsEnabled = await HasPower(40);
+            MenuChangeToMaintainingIsEnabled = await HasPower(SysFunctionsConsts.更改房态);
             MenuChangeToVacantDirtyIsEnabled = MenuChangeToMaintainingIsEnabled;
             MenuChangeToVacantCleanIsEnabled = MenuChangeToMaintainingIsEnabled;
             RegisterHubHandler();

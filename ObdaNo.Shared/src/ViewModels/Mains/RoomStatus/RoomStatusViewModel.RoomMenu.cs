@@ -220,7 +220,7 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     private async Task MenuViewBillInfo()
     {
         // 判断用户权限
-        if (!await HasPower(53, true)) return;
+        if (!await HasPower(SysFunctionsConsts.客单查看, true)) return;
 
         // Checked after the permission prompt, so a selection cleared while that prompt was open
         // ends the action quietly.
@@ -240,7 +240,7 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     private async Task MenuViewPlanBillInfo()
     {
         // 判断用户权限
-        if (!await HasPower(53, true)) return;
+        if (!await HasPower(SysFunctionsConsts.客单查看, true)) return;
 
         if (SelectedRoomStatus is null) return;
 
@@ -280,7 +280,7 @@ public partial class RoomStatusViewModel : ObdaNo.Shared.ViewModels.Base.UserCon
     private async Task MenuChangeTime()
     {
         // 判断用户权限
-        if (!await HasPower(14, true)) return;
+        if (!await HasPower(SysFunctionsConsts.更改有效期, true)) return;
 
         if (SelectedRoomStatus is null) return;
 

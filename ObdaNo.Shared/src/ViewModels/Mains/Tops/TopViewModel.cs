@@ -257,7 +257,7 @@ public partial class TopViewModel : ObdaNo.Shared.ViewModels.Base.UserControlVie
         // The toggle is cleared before the permission check so the menu item never stays checked,
         // even when access is denied.
         ShowRoomStatusSettingIsChecked = false;
-        if (!await HasPower(44)) return;
+        if (!await HasPower(SysFunctionsConsts.房态图显示设置)) return;
         var view = Ioc.Default.GetRequiredService<RoomStatusSettingView>();
         view.ShowDialog();
     }

@@ -66,15 +66,24 @@ public class MakeInstallCardService : ITransient
                 false,
                 false,
                 false);
-            var makeInstallCard = await RunWhileMakingCard(() => _readerService.LS_MakeInstallCard(
-                iBuilding,
-                iLayer,
-                roomNo,
-                iLockType,
-                area1,
-                0, //固定为0
-                flags,
-                0));//锁序号 固定为0
+            _clientVar.IsMakingCard = true;
+            Result<string> makeInstallCard;
+            try
+            {
+                makeInstallCard = await _readerService.LS_MakeInstallCard(
+                    iBuilding,
+                    iLayer,
+                    roomNo,
+                    iLockType,
+                    area1,
+                    0, //固定为0
+                    flags,
+                    0);//锁序号 固定为0
+            }
+            finally
+            {
+                _clientVar.IsMakingCard = false;
+            }
             // Status 0 means the write failed; any other status is treated as success.
             if (makeInstallCard.Status == 0)
             {
@@ -99,19 +108,6 @@ public class MakeInstallCardService : ITransient
                 // The card number is the first 8 characters of the returned data.
                 return Result<string>.Success(makeInstallCard.Data.Left(8));
             }
-        }
-    }
-
-    private async Task<T> RunWhileMakingCard<T>(Func<Task<T>> action)
-    {
-        _clientVar.IsMakingCard = true;
-        try
-        {
-            return await action();
-        }
-        finally
-        {
-            _clientVar.IsMakingCard = false;
         }
     }
 }

@@ -96,7 +96,10 @@ public partial class CopyLayerViewModel : ObdaNo.Shared.ViewModels.Base.ViewMode
         TargetBuildingLayers.Clear();
         // Unlike the source side, which uses GetLayerList, the target side uses GetAllLayerList.
         var results = await _httpClient.PostJsonAsync<Building, List<BuildingLayer>>("/Api/BuildingLayer/GetAllLayerList", building);
-        if (request != _targetLayerRequest) return;
+        if (request != _targetLayerRequest)
+        {
+            return;
+        }
         if (!results.Succeeded)
         {
             await View.ShowError(results.Errors, "Error");

@@ -226,8 +226,8 @@ public static partial class Program
                 {
                     // Only the endpoint on the configured HTTPS port gets the certificate. The
                     // path is concatenated directly, so it relies on BaseDirectory ending with a
-                    // separator.
-                    listenOptions.UseHttps($"{AppContext.BaseDirectory}Resources\\tx.pfx", "CERTIFICATE_PASSWORD");
+                    // separator. The certificate's password is the setting CertificatePassword.
+                    listenOptions.UseHttps($"{AppContext.BaseDirectory}Resources\\tx.pfx", builder.Configuration["CertificatePassword"]);
                 }
             });
         });

@@ -1,3 +1,4 @@
+using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
 using System.Net;
 using System.Net.Sockets;
@@ -23,5 +24,11 @@ public class HelperTests
         Assert.False(IPHelper.IsIPPort("0"));
         Assert.False(IPHelper.IsIPPort("65536"));
         Assert.False(IPHelper.IsIPPort("port"));
+    }
+
+    [Fact]
+    public void The_sql_filter_also_strips_a_keyword_that_a_removal_joins()
+    {
+        Assert.Equal("", "seselectlect".ReplaceSqlChar());
     }
 }

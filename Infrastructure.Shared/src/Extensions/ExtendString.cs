@@ -167,6 +167,7 @@ public static class ExtendString
             return string.Empty;
         }
 
+        var input = str;
         // Sql注入过滤
         str = str.Replace("'", "", StringComparison.OrdinalIgnoreCase);
         str = str.Replace(";", "", StringComparison.OrdinalIgnoreCase);
@@ -213,7 +214,9 @@ public static class ExtendString
         str = Regex.Replace(str, "truncate", "", RegexOptions.IgnoreCase);
         str = Regex.Replace(str, "declare", "", RegexOptions.IgnoreCase);
         str = Regex.Replace(str, "mid", "", RegexOptions.IgnoreCase);
-        return str;
+        // A removal can join the text around it into another keyword, so the filter runs again
+        // until nothing changes.
+        return str == input ? str : str.ReplaceSqlChar();
     }
 
     public static bool IsHexString(this string hexString)

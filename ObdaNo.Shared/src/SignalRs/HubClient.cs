@@ -113,9 +113,9 @@ namespace ObdaNo.Shared.SignalRs
         {
             try
             {
+                _isStart = false;
                 if (Connection.State == HubConnectionState.Disconnected)
                     return true;
-                _isStart = false;
                 await Connection.StopAsync();
                 return true;
             }

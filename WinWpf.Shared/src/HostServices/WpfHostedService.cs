@@ -45,10 +45,8 @@ public class WpfHostedService : IHostedService
 
     private void OnStopping()
     {
+        // Shutdown ends Run, and the host then goes on with its own stop steps and exit code.
         this._wpfApplication.Dispatcher.Invoke(() => this._wpfApplication.Shutdown(Environment.ExitCode));
-        // Exits with code 0 right after Shutdown, so the host's own stop steps and the exit code
-        // passed to Shutdown do not decide the process result.
-        Environment.Exit(0);
     }
 
     // 当停止应用程序

@@ -135,7 +135,12 @@ public partial class HandSimSettingViewModel : ViewModelBase
         // The password is saved only after the device accepted every step; any error returns
         // before this point.
         var sysVar = new SysVarDefine() { GroupID = "System", VarName = nameof(HandSimPswd), VarValue = info.opeatorPassword, Remark = "update HandSimPswd" };
-        await httpClient.PostJsonAsync<SysVarDefine, int>("/Api/SysVarDefine/UpdateX", sysVar);
+        var saveResult = await httpClient.PostJsonAsync<SysVarDefine, int>("/Api/SysVarDefine/UpdateX", sysVar);
+        if (!saveResult.Succeeded)
+        {
+            await this.View.ShowError(saveResult.Errors, "Error");
+            return;
+        }
         await View.ShowInfo(L.Text["设置成功"], "Information");
         View.Close();
     }
